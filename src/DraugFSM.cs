@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DraugFSM 
+{
+		public static FSMMachine CreateMachine(Draug draug)
+		{
+				FSMMachine machine = draug.GetComponent<FSMMachine>() ?? draug.gameObject.AddComponent<FSMMachine>();
+				
+				DraugIdle 				idleState 	= new DraugIdle(machine, draug);
+				DraugFollow 			followState = new DraugFollow ( machine, draug );
+				DraugAttack 			atkState 		= new DraugAttack ( machine , draug );
+
+				// Attack state can be entered from either of the other two states.
+				FSMTransition.MultipleStateCharacterTransition(machine, new List<FSMState>(new FSMState[2]{idleState, followState}),
+						atkState, 
+						false,
+						draug,
+						null,
+						() => Vector3.Distance(draug.PlayerCharacter.transform.position, draug.transform.position) < draug.AttackRange);
+				
+				// Follow state to Idle state.
+				CharacterTransition t1 = new CharacterTransition ( machine , followState , idleState , false, draug );
+				// Gives up at a fixed 30 units rather than FollowRange; with the default
+				// FollowRange of 30 the two thresholds meet.
+				t1.SetDelegates ( null , () => Vector3.Distance( draug.transform.position, draug.PlayerCharacter.transform.position ) > 30f );
+				
+				// Idle state to Follow state.
+				CharacterTransition t2 = new CharacterTransition ( machine , idleState , followState , false, draug);
+				t2.SetDelegates ( null , () => Vector3.Distance ( draug.transform.position, draug.PlayerCharacter.transform.position ) < draug.FollowRange );
+
+				return machine;
+		}
+}
