@@ -223,7 +223,7 @@ public class CameraControl : MonoBehaviour {
         y *= invertYMovement ? -1 : 1;
         // Mouse deltas scale with frame time, so the value is turned into a per-frame rate. 100
         // makes a 0.01 s frame count as 1. Gamepad axes are already rates.
-        if(PlayerInput.lastInputDevice != InputDevice.GAMEPAD) {
+        if(PlayerInput.lastInputDevice != PlayerInput.Devices.GAMEPAD) {
             x *= Time.smoothDeltaTime * 100;
             y *= Time.smoothDeltaTime * 100;
         }

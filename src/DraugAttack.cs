@@ -39,8 +39,8 @@ public class DraugAttack : FSMState
 		
 		Debug.Log(side);
 		
-        GameObject player = (GameObject)Instantiate(Resources.Load("Objects/KarenClean"),playerTransform.position, playerTransform.rotation); 
-		GameObject enemy  = (GameObject)Instantiate(Resources.Load("Objects/DraugClean"), playerTransform.position, playerTransform.rotation); 
+        GameObject player = (GameObject)Object.Instantiate(Resources.Load("Objects/KarenClean"),playerTransform.position, playerTransform.rotation); 
+		GameObject enemy  = (GameObject)Object.Instantiate(Resources.Load("Objects/DraugClean"), playerTransform.position, playerTransform.rotation); 
 		Animator playerAnim = player.GetComponent<Animator>();
 		Animator enemyAnim = enemy.GetComponent<Animator>();
 		int randomAnimation;

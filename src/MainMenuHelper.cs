@@ -1,4 +1,4 @@
-using DialogueSystem;
+using static DialogueSystem;
 using UnityEngine;
 
 public class MainMenuHelper : MonoBehaviour
@@ -17,7 +17,7 @@ public class MainMenuHelper : MonoBehaviour
         PlayerInput.UpdateInputDevice();
         // Any device other than mouse and keyboard hides and locks the cursor, so it cannot drift
         // over the menu.
-        if (PlayerInput.lastInputDevice == DialogueSystem.DialogueSystemController.InputType.MouseKeyboard)
+        if (PlayerInput.lastInputDevice == PlayerInput.Devices.KEYBOARD_MOUSE)
         {
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.Confined;

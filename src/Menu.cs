@@ -66,7 +66,7 @@ public class Menu : MonoBehaviour
 
 		bool IsinMenu = GameManager.Instance.GamePaused || MenuType == MenuTypes.Main;
 		PlayerInput.UpdateInputDevice();
-		if (PlayerInput.lastInputDevice == PlayerInput.InputDevice.KeyboardMouse)
+		if (PlayerInput.lastInputDevice == PlayerInput.Devices.KEYBOARD_MOUSE)
 		{
 			Cursor.visible = IsinMenu;
 			// Resets to None before the final mode is set. Confined keeps the cursor in the window

@@ -57,7 +57,7 @@ public class StateFindHiding : FSMState {
 
     void HideEndOfPath(Character.MoveCompleteStatus status, int nodesTraveled, int nodesTotal, float time, Vector3 target)
     {
-        if (status == Character.MoveCompleteStatus.Success)
+        if (status == Character.MoveCompleteStatus.Finished)
         {
             AtHidingPlace = true;
         }

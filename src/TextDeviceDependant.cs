@@ -27,7 +27,7 @@ public class TextDeviceDependant : MonoBehaviour
             case PlayerInput.Devices.GAMEPAD:
                 Text.text = gamepad;
                 break;
-            case PlayerInput.Devices.KEYBOARD:
+            case PlayerInput.Devices.KEYBOARD_MOUSE:
                 Text.text = keyboard;
                 break;
         }

@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using RootMotion.FinalIK;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The build list and the objects each scene holds, built in code as the scene files would hold them:
+/// 0 boot, 1 loading, game scene groups 0-9 at 2-11, their splash scenes at 12-21, the logo scene and
+/// BrightnessScene.
+/// </summary>
+public static class GameScenes
+{
+	public const int Groups = 10;
+
+	public static void Register()
+	{
+		BindInput();
+		Host.RegisterScene(0, "Boot", () => New("Boot").AddComponent<StartGameInBootScene>().thisIsBootScene = true);
+		Host.RegisterScene(1, "Loading", Loading);
+		for (int g = 0; g < Groups; g++)
+		{
+			int group = g;
+			Host.RegisterScene(group + 2, "Level" + group, () => Level(group));
+			Host.RegisterScene(group + 12, "Splash" + group, () => Splash(group));
+		}
+		Host.RegisterScene(22, "Logo", Logo);
+		Host.RegisterScene(23, "BrightnessScene", () => New("Brightness").AddComponent<StartGameInBootScene>());
+	}
+
+	/// <summary>The project's input settings: the named axes that PlayerInput reads, driven by keys.</summary>
+	static void BindInput()
+	{
+		Input.BindAxis("k_WS", KeyCode.S, KeyCode.W);
+		Input.BindAxis("k_AD", KeyCode.A, KeyCode.D);
+		var keys = new Dictionary<string, KeyCode>
+		{
+			{ "k_Escape", KeyCode.Escape }, { "k_E", KeyCode.E }, { "k_Q", KeyCode.Q }, { "k_LMB", KeyCode.Mouse0 },
+			{ "k_Shift", KeyCode.LeftShift }, { "k_Ctrl", KeyCode.LeftControl }, { "k_Space", KeyCode.Space }, { "k_Enter", KeyCode.Return }
+		};
+		foreach (var k in keys) Input.BindAxis(k.Key, KeyCode.None, k.Value);
+		// The event system's standard axes.
+		Input.BindAxis("Horizontal", KeyCode.LeftArrow, KeyCode.RightArrow);
+		Input.BindAxis("Vertical", KeyCode.DownArrow, KeyCode.UpArrow);
+		Input.BindAxis("Submit", KeyCode.None, KeyCode.Return);
+	}
+
+	public static GameObject New(string name, Transform parent = null, Vector3 position = default(Vector3))
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.transform.localPosition = position;
+		return go;
+	}
+
+	static void Loading()
+	{
+		Image bar = New("ProgressBar").AddComponent<Image>();
+		New("LoadingScreen").AddComponent<LoadingScreen>().progressbar = bar;
+	}
+
+	static void Logo()
+	{
+		GameObject logo = New("Logo");
+		logo.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture")) { mainTexture = new MovieTexture() };
+		logo.AddComponent<AntagonistLogoLogic>();
+	}
+
+	/// <summary>What every scene of play holds: the managers, the event system and the menu.</summary>
+	static Menu Common()
+	{
+		New("AudioManager").AddComponent<AudioManager>();
+		New("OverlayImages").AddComponent<OverlayImages>();
+		New("EventSystem").AddComponent<EventSystem>();
+		return BuildMenu();
+	}
+
+	public static Menu BuildMenu()
+	{
+		GameObject root = New("Menu");
+		Menu menu = root.AddComponent<Menu>();
+		menu.SwapSource = root.AddComponent<AudioSource>();
+		menu.PauseAudioSources = new List<AudioSource> { menu.SwapSource };
+
+		MainMenuPanel main = Panel<MainMenuPanel>("MainMenuPanel", root.transform, null);
+		main.FirstSelectedObject = ButtonTo(main.transform, "Continue", main.ContinueButton);
+		ButtonTo(main.transform, "Quit", main.QuitButton);
+		menu.MainMenuPanel = main;
+
+		PausePanel pause = Panel<PausePanel>("PausePanel", root.transform, null);
+		pause.FirstSelectedObject = ButtonTo(pause.transform, "Resume", pause.ResumeButton);
+		ButtonTo(pause.transform, "Exit", pause.ExitButton);
+		menu.PausePanel = pause;
+		return menu;
+	}
+
+	public static T Panel<T>(string name, Transform parent, BasePanel parentPanel) where T : BasePanel
+	{
+		GameObject go = New(name, parent);
+		go.SetActive(false);
+		T panel = go.AddComponent<T>();
+		panel.Parent = parentPanel;
+		return panel;
+	}
+
+	public static GameObject ButtonTo(Transform panel, string name, UnityEngine.Events.UnityAction onClick)
+	{
+		GameObject go = New(name, panel);
+		go.AddComponent<Button>().onClick.AddListener(onClick);
+		New("Text", go.transform).AddComponent<Text>().text = name;
+		return go;
+	}
+
+	public static Player BuildPlayer(Vector3 position)
+	{
+		GameObject go = New("Player", null, position);
+		go.tag = LayersAndTags.Player_Tag;
+		go.layer = LayersAndTags.Player_Layer;
+		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+		capsule.height = 1.8f;
+		capsule.radius = 0.3f;
+		capsule.center = new Vector3(0f, 0.9f, 0f);
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		go.AddComponent<Animator>();
+		go.AddComponent<MovementBiped>().capsule = capsule;
+		GameObject head = New("Head", go.transform, new Vector3(0f, 1.7f, 0f));
+		FullBodyBipedIK body = go.AddComponent<FullBodyBipedIK>();
+		body.solver.leftArmChain.nodes[0].transform = New("LeftShoulder", go.transform, new Vector3(-0.2f, 1.45f, 0f)).transform;
+		LookAtIK lookAt = go.AddComponent<LookAtIK>();
+		lookAt.solver.head.transform = head.transform;
+		lookAt.solver.target = New("LookAtIKTarget", go.transform, new Vector3(0f, 1.7f, 2f)).transform;
+		Flashlight flashlight = go.AddComponent<Flashlight>();
+		flashlight.lightSource = New("FlashlightTip", go.transform, new Vector3(0.2f, 1.3f, 0.3f)).AddComponent<Light>();
+		flashlight.MeshHolder = New("FlashlightMesh", go.transform, new Vector3(0.2f, 1.3f, 0.2f));
+		flashlight.glassRenderer = flashlight.MeshHolder.AddComponent<MeshRenderer>();
+		flashlight.glassRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+		flashlight.armOptions.flashlightIK = go.AddComponent<AimIK>();
+		flashlight.armOptions.flashlightIK.solver.target = New("FlashlightAim", go.transform, new Vector3(0.2f, 1.3f, 3f)).transform;
+		flashlight.armOptions.animator = go.GetComponent<Animator>();
+		Player player = go.AddComponent<Player>();
+		player.CameraHook = New("CameraHook", go.transform, new Vector3(0f, 1.6f, 0f));
+		player.lookAtTarget = New("LookAtTarget", go.transform, new Vector3(0f, 1.6f, 2f));
+		player.HeadForward = New("HeadForward", go.transform, new Vector3(0f, 1.7f, 0.1f));
+		return player;
+	}
+
+	public static CameraControl BuildCamera(Player player)
+	{
+		GameObject go = New("Main Camera", null, player.transform.position + new Vector3(0f, 1.6f, -1.2f));
+		go.tag = "MainCamera";
+		go.AddComponent<Camera>();
+		go.AddComponent<AudioListener>();
+		go.AddComponent<LookAtTarget>();
+		CameraControl control = go.AddComponent<CameraControl>();
+		control.actors.Add(player);
+		control.objectToOrbit = player.CameraHook;
+		control.characterCollider = player.GetComponent<CapsuleCollider>();
+		return control;
+	}
+
+	static void Ground()
+	{
+		GameObject ground = New("Ground", null, new Vector3(0f, -0.5f, 0f));
+		ground.layer = 10;
+		ground.tag = LayersAndTags.Terrain_Tag;
+		ground.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
+	}
+
+	/// <summary>A game scene: checkpoints group*10 + 0..2 along the path, the player and camera, the scene handler.</summary>
+	public static void Level(int group)
+	{
+		Common();
+		Ground();
+		for (int slot = 0; slot < 3; slot++)
+		{
+			GameObject cp = New("Checkpoint" + slot, null, new Vector3(0f, 0f, slot * 20f));
+			cp.AddComponent<BoxCollider>().isTrigger = true;
+			cp.GetComponent<BoxCollider>().size = new Vector3(6f, 3f, 2f);
+			cp.AddComponent<Checkpoint>().ID = group * 10 + slot;
+		}
+		Player player = BuildPlayer(Vector3.zero);
+		SceneHandler handler = New("SceneHandler").AddComponent<SceneHandler>();
+		handler.player = player;
+		handler.playerCamera = BuildCamera(player);
+	}
+
+	/// <summary>A splash scene: the level's view with the logo, music, voice and tape, and the main menu.</summary>
+	public static void Splash(int group)
+	{
+		Common();
+		Ground();
+		Player player = BuildPlayer(new Vector3(0f, 0f, group));
+		CameraControl camera = BuildCamera(player);
+		GameObject logo = New("Logo", null, new Vector3(0f, 2f, 5f));
+		logo.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+		SplashScreenGDC2016 splash = New("Splash").AddComponent<SplashScreenGDC2016>();
+		splash.startPosition = New("StartPosition", null, new Vector3(0f, 2f, 2f));
+		splash.cameraObject = camera.gameObject;
+		splash.logoRenderer = logo.GetComponent<MeshRenderer>();
+		splash.musicSource = New("Music").AddComponent<AudioSource>();
+		splash.voiceSource = New("Voice").AddComponent<AudioSource>();
+		splash.tapeSource = New("Tape").AddComponent<AudioSource>();
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Does Unity's part: registers the build list, starts the boot scene and runs the frame loop.
+/// Each line of standard input is one step: the keys held (KeyCode names, e.g. "W LeftShift"), optional
+/// "mouse=dx,dy", and the number of frames to hold them (default 1); "quit" stops. Without input the
+/// game runs for the frames given as the first argument (default 600). The log goes to the console.
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Application.dataPath = args.Length > 1 ? args[1] : System.IO.Path.Combine(Environment.CurrentDirectory, "savedata");
+		System.IO.Directory.CreateDirectory(Application.dataPath);
+		GameScenes.Register();
+		Host.Start(0);
+		if (!Console.IsInputRedirected)
+		{
+			Host.Run(args.Length > 0 ? int.Parse(args[0]) : 600);
+			return 0;
+		}
+		string line;
+		while (!Host.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
+		{
+			string[] words = line.Split(new[] { ' ', '+' }, StringSplitOptions.RemoveEmptyEntries);
+			int frames = words.Length > 0 && int.TryParse(words.Last(), out int n) ? n : 1;
+			Input.ReleaseAll();
+			foreach (string word in words)
+			{
+				if (word.StartsWith("mouse="))
+				{
+					float[] d = word.Substring(6).Split(',').Select(float.Parse).ToArray();
+					Input.SetAxis("k_Mouse_X", d[0]);
+					Input.SetAxis("k_Mouse_Y", d.Length > 1 ? d[1] : 0f);
+				}
+				else if (!int.TryParse(word, out _) && Enum.TryParse(word, true, out KeyCode key)) Input.SetKey(key, true);
+			}
+			Host.Run(frames);
+			Console.WriteLine("[frame " + Time.frameCount + "] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+		return 0;
+	}
+}

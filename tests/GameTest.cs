@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the game afresh, as a new launch would: no objects, a new save folder, the build list of
+/// the example, and the game's static singletons emptied.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataPath = Directory.CreateTempSubdirectory("game-test").FullName;
+
+	protected GameTest()
+	{
+		Host.Reset();
+		Application.dataPath = dataPath;
+		foreach (var (type, field) in new[] { (typeof(SaveManager), "_saveFileInMemory"), (typeof(GameSettings), "_instance"),
+			(typeof(GraphicSettings), "_instance"), (typeof(GameManager), "instance"), (typeof(AudioManager), "instance") })
+			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Menu.MenuType = Menu.MenuTypes.Main;
+		MainMenuPanel.IsStarting = false;
+		SceneHandler.CurrentProgress = 0;
+		GameScenes.Register();
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		Directory.Delete(dataPath, true);
+	}
+
+	protected static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+	/// <summary>Runs frames until the condition holds; fails after the given number of frames.</summary>
+	protected static void RunUntil(Func<bool> condition, int maxFrames = 2000)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++) Host.Step();
+		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+	}
+
+	/// <summary>Holds keys for some frames, then releases them for one.</summary>
+	protected static void Press(int frames, params KeyCode[] keys)
+	{
+		foreach (KeyCode k in keys) Input.SetKey(k, true);
+		Host.Run(frames);
+		Input.ReleaseAll();
+		Host.Step();
+	}
+}
