@@ -9,13 +9,14 @@ using UnityEngine.UI;
 /// 0 boot, 1 loading, game scene groups 0-9 at 2-11, their splash scenes at 12-21, the logo scene and
 /// BrightnessScene.
 /// </summary>
-public static class GameScenes
+public static partial class GameScenes
 {
 	public const int Groups = 10;
 
 	public static void Register()
 	{
 		BindInput();
+		RegisterPlayerAssets();
 		Host.RegisterScene(0, "Boot", () => New("Boot").AddComponent<StartGameInBootScene>().thisIsBootScene = true);
 		Host.RegisterScene(1, "Loading", Loading);
 		for (int g = 0; g < Groups; g++)
@@ -71,8 +72,10 @@ public static class GameScenes
 	{
 		New("AudioManager").AddComponent<AudioManager>();
 		New("OverlayImages").AddComponent<OverlayImages>();
-		New("EventSystem").AddComponent<EventSystem>();
-		return BuildMenu();
+		EventSystem events = New("EventSystem").AddComponent<EventSystem>();
+		Menu menu = BuildMenu();
+		events.firstSelectedGameObject = menu.MainMenuPanel.FirstSelectedObject;
+		return menu;
 	}
 
 	public static Menu BuildMenu()
@@ -91,6 +94,7 @@ public static class GameScenes
 		pause.FirstSelectedObject = ButtonTo(pause.transform, "Resume", pause.ResumeButton);
 		ButtonTo(pause.transform, "Exit", pause.ExitButton);
 		menu.PausePanel = pause;
+		MenuPanels(menu, main, pause);
 		return menu;
 	}
 
@@ -120,7 +124,7 @@ public static class GameScenes
 		capsule.height = 1.8f;
 		capsule.radius = 0.3f;
 		capsule.center = new Vector3(0f, 0.9f, 0f);
-		go.AddComponent<Rigidbody>().isKinematic = true;
+		go.AddComponent<Rigidbody>();
 		go.AddComponent<Animator>();
 		go.AddComponent<MovementBiped>().capsule = capsule;
 		GameObject head = New("Head", go.transform, new Vector3(0f, 1.7f, 0f));
@@ -138,6 +142,7 @@ public static class GameScenes
 		flashlight.armOptions.flashlightIK.solver.target = New("FlashlightAim", go.transform, new Vector3(0.2f, 1.3f, 3f)).transform;
 		flashlight.armOptions.animator = go.GetComponent<Animator>();
 		Player player = go.AddComponent<Player>();
+		go.AddComponent<Torch>().animator = go.GetComponent<Animator>();
 		player.CameraHook = New("CameraHook", go.transform, new Vector3(0f, 1.6f, 0f));
 		player.lookAtTarget = New("LookAtTarget", go.transform, new Vector3(0f, 1.6f, 2f));
 		player.HeadForward = New("HeadForward", go.transform, new Vector3(0f, 1.7f, 0.1f));
@@ -150,6 +155,7 @@ public static class GameScenes
 		go.tag = "MainCamera";
 		go.AddComponent<Camera>();
 		go.AddComponent<AudioListener>();
+		go.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
 		go.AddComponent<LookAtTarget>();
 		CameraControl control = go.AddComponent<CameraControl>();
 		control.actors.Add(player);
@@ -170,6 +176,8 @@ public static class GameScenes
 	public static void Level(int group)
 	{
 		Common();
+		// First, so it wakes before any script of the level plays a sound (the sound events are added in Sounds).
+		New("UnfabricManager").AddComponent<UnfabricManager>();
 		Ground();
 		for (int slot = 0; slot < 3; slot++)
 		{
@@ -182,6 +190,11 @@ public static class GameScenes
 		SceneHandler handler = New("SceneHandler").AddComponent<SceneHandler>();
 		handler.player = player;
 		handler.playerCamera = BuildCamera(player);
+		PlayerJobs(group, player);
+		Creatures(group, player);
+		Story(group, player);
+		Sounds(group, player);
+		ScriptedEvents(group, player);
 	}
 
 	/// <summary>A splash scene: the level's view with the logo, music, voice and tape, and the main menu.</summary>

@@ -38,7 +38,9 @@ public static class Program
 				else if (!int.TryParse(word, out _) && Enum.TryParse(word, true, out KeyCode key)) Input.SetKey(key, true);
 			}
 			Host.Run(frames);
-			Console.WriteLine("[frame " + Time.frameCount + "] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Player player = UnityEngine.Object.FindObjectOfType<Player>();
+			Console.WriteLine("[frame " + Time.frameCount + "] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name
+				+ (player != null ? ", player at " + player.transform.position : "") + (GameManager.Instance.GamePaused ? ", paused" : ""));
 		}
 		return 0;
 	}

@@ -837,9 +837,9 @@ public class ChapterPanel : BasePanel
             }
         }
 
-        // Reads the gameobject set in SetupButton on the current array's holders. Inactive objects
-        // cannot hold the selection, which is why this comes after the SetActive loop.
-        eventSystem.SetSelectedGameObject(chapters[index].Checkpoints[0].gameobject);
+        // The buttons are shared by every language array. Inactive objects cannot hold the
+        // selection, which is why this comes after the SetActive loop.
+        eventSystem.SetSelectedGameObject(checkpointHelpers[index][0].gameObject);
     }
 
     /// <summary>
@@ -871,7 +871,6 @@ public class ChapterPanel : BasePanel
         public Sprite Img;
         /// <summary>
         /// Filled only on the holders of the language array that was active during Awake.
-        /// SelectChapterMenu reads it to pick the selected button.
         /// </summary>
         public GameObject gameobject;
         public CheckpointButton buttonGUIHelper;

@@ -54,5 +54,6 @@ public class FN_OffsetByParentVelocity : MonoBehaviour
 	{
 		initialized = true;
 		originalOffset = this.transform.position - parent.position;
+		lastPosition = parent.position;
 	}
 }

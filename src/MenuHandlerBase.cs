@@ -36,6 +36,7 @@ public class MenuHandlerBase : MonoBehaviour
 			if (activateParent)
 			{
 				OpenMenu(parent);
+				return;
 			}
 		}
 		SetSelected(null);

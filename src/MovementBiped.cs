@@ -45,6 +45,7 @@ public class MovementBiped : MonoBehaviour
 
 	private VirtualGamepad gamepad;
 	private Animator animator;
+	private Rigidbody body;
 	private bool limited;
 
 	public float ScaledRadius
@@ -80,6 +81,7 @@ public class MovementBiped : MonoBehaviour
 		}
 		gamepad = GetComponent<VirtualGamepad>();
 		animator = GetComponentInChildren<Animator>();
+		body = GetComponent<Rigidbody>();
 	}
 
 	/// <summary>
@@ -130,7 +132,15 @@ public class MovementBiped : MonoBehaviour
 			}
 		}
 
-		transform.position += velocity * deltaTime;
+		// A body that physics moves is given the velocity; otherwise the transform moves.
+		if (body != null && !body.isKinematic)
+		{
+			body.velocity = velocity;
+		}
+		else
+		{
+			transform.position += velocity * deltaTime;
+		}
 
 		Vector3 facing = input;
 		if (behaviourOptions.lockOn && behaviourOptions.lockOnTarget != null)

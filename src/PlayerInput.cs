@@ -103,9 +103,8 @@ public class PlayerInput
 
         public void SetCurrentValue(float newValue)
         {
-            // Clamping to 0..1 means a negative axis value is stored as 0, so a negative stick or
-            // key axis never reads as pressed.
-            currentValue = Mathf.Clamp01(newValue);
+            // Clamped to -1..1 so a negative stick or key axis keeps its sign and reads as pressed.
+            currentValue = Mathf.Clamp(newValue, -1f, 1f);
             UpdateState();
         }
 

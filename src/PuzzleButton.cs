@@ -35,15 +35,15 @@ public class PuzzleButton : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A pushed button ignores further pushes until Reset; the pushed flag is set after the parent
+	/// A pushed button ignores further pushes until Reset; the pushed flag is set before the parent
 	/// call, which may itself reset this button.
 	/// </summary>
 	public void Push() {
 		if (pushed) return;
 		AnimatePush(false);
 		Selected(true);
-		puzzleParent.ButtonPushed(Letter);
 		pushed = true;
+		puzzleParent.ButtonPushed(Letter);
 	}
 
 	public void Reset() {

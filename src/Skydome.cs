@@ -235,11 +235,10 @@ public class Skydome : MonoBehaviour {
 
 				// Only the brightest directional light gets soft shadows and drives the flat
 				// ambient colour; every other light loses its shadows.
+				lights[i].lightSource.shadows = LightShadows.None;
 				if(lights[i].lightSource.type == LightType.Directional && lights[i].lightSource.intensity > highestIntensity) {
 					highestIntensityTarget = i;
 					highestIntensity = lights[i].lightSource.intensity;
-				} else {
-					lights[i].lightSource.shadows = LightShadows.None;
 				}
 			}
 		}

@@ -53,6 +53,7 @@ public class StateFindHiding : FSMState {
 
         boar.InputWeight = 1f;
         boar.SprintWeight = 0.5f;
+        boar.MoveTo(boar.homePoints[0].position, boar.InputWeight, boar.SprintWeight, HideEndOfPath);
     }
 
     void HideEndOfPath(Character.MoveCompleteStatus status, int nodesTraveled, int nodesTotal, float time, Vector3 target)

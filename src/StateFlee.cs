@@ -43,7 +43,7 @@ public class StateFlee : CharacterBaseState
         var direction = Vector3.ProjectOnPlane(character.transform.position - target.transform.position, Vector3.up);
         direction.Normalize();
         direction *= distance;
-        fleePath.aim = direction;
+        fleePath.aim = character.transform.position + direction;
         fleePath.aimStrength = 1;
 
         Path path = character.pathfinder.StartPath(fleePath);
@@ -60,6 +60,7 @@ public class StateFlee : CharacterBaseState
 
             character.SprintWeight = 1f;
             character.InputWeight = 1f;
+            character.MoveTo(path.vectorPath[path.vectorPath.Count - 1], character.InputWeight, character.SprintWeight, EndFleePath);
         }
     }
 
@@ -74,6 +75,7 @@ public class StateFlee : CharacterBaseState
 
     protected override IEnumerator ExitStateCoroutine()
     {
+        character.StopWalking();
         if (behavour != null)
             character.StopCoroutine(behavour);
 

@@ -62,16 +62,16 @@ public class TextLanguageSupport : MonoBehaviour
         Zoom,
         ZoomOut,
         Pan,
+        Vestlandet,
+        SneakTutorialGamepad,
+        RunTutorialGamepad,
+        TorchTutorialGamepad,
+        FlashlightTutorialGamepad,
         WalkTutorialKeyboard,
         SneakTutorialKeyboard,
         RunTutorialKeyboard,
-        FlashlightTutorialKeyboard,
         TorchTutorialKeyboard,
-        WalkTutorialGamepad,
-        SneakTutorialGamepad,
-        RunTutorialGamepad,
-        FlashlightTutorialGamepad,
-        TorchTutorialGamepad
+        FlashlightTutorialKeyboard
 
     }
 

@@ -38,7 +38,7 @@ public class TouchEnvironment : MonoBehaviour
         IKEffector bodyIKeffector = bodyIK.solver.leftHandEffector;
         Vector3 shoulderLocation = bodyIK.solver.leftArmChain.nodes[0].solverPosition;
 
-        Vector3 frontDir = (transform.forward - transform.up).normalized;
+        Vector3 frontDir = (transform.forward - transform.right * 0.1f - transform.up).normalized;
         Vector3 leftDir = (transform.forward - transform.right - transform.up).normalized;
 
         // Checking angles for debugging

@@ -272,7 +272,7 @@ public class UnfabricManager : MonoBehaviour
            if (playProcesses[i].active && playProcesses[i].coroutine == null)
            {
                // Start audio play process
-               DoPlayAudio(i);
+               playProcesses[i].coroutine = StartCoroutine(DoPlayAudio(i));
            }
        }
    }

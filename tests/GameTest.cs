@@ -21,6 +21,12 @@ public abstract class GameTest : IDisposable
 		foreach (var (type, field) in new[] { (typeof(SaveManager), "_saveFileInMemory"), (typeof(GameSettings), "_instance"),
 			(typeof(GraphicSettings), "_instance"), (typeof(GameManager), "instance"), (typeof(AudioManager), "instance") })
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		// The clock restarts with each test: button states and the interact cooldown of the last one would hold.
+		foreach (PlayerInput.ButtonData data in PlayerInput.playerButtonData)
+			foreach (FieldInfo f in typeof(PlayerInput.ButtonData).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+				f.SetValue(data, Activator.CreateInstance(f.FieldType));
+		PlayerInput.lastInputDevice = PlayerInput.Devices.KEYBOARD_MOUSE;
+		typeof(EventPlay).GetField("lastInteractTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
 		Menu.MenuType = Menu.MenuTypes.Main;
 		MainMenuPanel.IsStarting = false;
 		SceneHandler.CurrentProgress = 0;

@@ -1,20 +1,111 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Start and session: boot, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
+/// <summary>Start and session: boot, loading, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
 public class SessionTests : GameTest
 {
+	void Save(int current, int progression) { File.WriteAllText(Path.Combine(dataPath, "Savefile.json"), "{\"Progression\":" + progression + ",\"Current\":" + current + "}"); }
+	SaveManager.SaveFile SavedFile() { return JsonUtility.FromJson<SaveManager.SaveFile>(File.ReadAllText(Path.Combine(dataPath, "Savefile.json"))); }
+
 	[Fact]
-	public void BootGoesThroughLoadingToTheSplashOfTheSavedCheckpoint()
+	public void BootGoesThroughTheLoadingBarToTheSplashOfTheSavedCheckpoint()
 	{
-		File.WriteAllText(Path.Combine(dataPath, "Savefile.json"), "{\"Progression\":21,\"Current\":21}");
+		Save(21, 21);
 		Host.Start(0);
 		RunUntil(() => ActiveScene == "Loading");
+		Image bar = Object.FindObjectOfType<LoadingScreen>().progressbar;
+		RunUntil(() => bar.fillAmount > 0.5f);
+		Assert.Equal("Loading", ActiveScene);
 		RunUntil(() => ActiveScene == "Splash2");
-		Assert.NotNull(Object.FindObjectOfType<SplashScreenGDC2016>());
 		Assert.True(Object.FindObjectOfType<MainMenuPanel>().gameObject.activeInHierarchy);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ContinueLoadsTheSavedCheckpointAndSpawnsThePlayerThere()
+	{
+		Save(1, 2);
+		Host.Start(12);
+		Host.Step();
+		Assert.Equal("Continue", EventSystem.current.currentSelectedGameObject.name);
+		Press(1, KeyCode.Return);
+		RunUntil(() => ActiveScene == "Level0" && Object.FindObjectOfType<SceneHandler>() != null);
+		Host.Step();
+		Checkpoint spawn = Object.FindObjectsOfType<Checkpoint>().Single(c => c.ID == 1);
+		Assert.Equal(spawn.transform.position, Object.FindObjectOfType<Player>().transform.position);
+		Assert.Equal(1, SavedFile().Current);
+		Assert.Equal(2, SavedFile().Progression);
+		Assert.Equal(Menu.MenuTypes.Pause, Menu.MenuType);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void WalkingIntoACheckpointSavesItAndWIsForward()
+	{
+		Menu.MenuType = Menu.MenuTypes.Pause;
+		Host.Start(2);
+		Host.Run(2);
+		Player player = Object.FindObjectOfType<Player>();
+		Vector3 start = player.transform.position;
+		Press(30, KeyCode.W);
+		Assert.True(Vector3.Distance(start, player.transform.position) > 0.3f);
+		player.transform.position = Object.FindObjectsOfType<Checkpoint>().Single(c => c.ID == 2).transform.position;
+		Host.Run(3);
+		Assert.Equal(2, SavedFile().Current);
+		Assert.Equal(2, SavedFile().Progression);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void EscapePausesAndUnpausesAndSavesBothSettingsFiles()
+	{
+		Menu.MenuType = Menu.MenuTypes.Pause;
+		Host.Start(2);
+		Host.Run(2);
+		File.Delete(Path.Combine(dataPath, "GameSettings.json"));
+		File.Delete(Path.Combine(dataPath, "GraphicSettings.json"));
+		Press(1, KeyCode.Escape);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Object.FindObjectOfType<PausePanel>().gameObject.activeInHierarchy);
+		Assert.True(AudioListener.pause);
+		Press(1, KeyCode.Escape);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(AudioListener.pause);
+		Assert.True(File.Exists(Path.Combine(dataPath, "GameSettings.json")));
+		Assert.True(File.Exists(Path.Combine(dataPath, "GraphicSettings.json")));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ADeathIsCountedOnceAndReloadsTheCheckpoint()
+	{
+		Menu.MenuType = Menu.MenuTypes.Pause;
+		Host.Start(2);
+		Host.Run(2);
+		SceneHandler first = SceneHandler.Instance;
+		Player player = Object.FindObjectOfType<Player>();
+		player.SendMessage("Die", 5f);
+		player.SendMessage("Die", 5f);
+		Assert.True(player.IsDead);
+		Assert.Equal(1, SavedFile().Deaths);
+		RunUntil(() => SceneHandler.Instance != null && SceneHandler.Instance != first);
+		Assert.Equal("Level0", ActiveScene);
+		Assert.Equal(1, AchievementsAndStats.Stats[AchievementsAndStats.Stat.player_death]);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheLogoPlaysItsMovieThenLoadsBrightnessSceneAfterSevenSeconds()
+	{
+		Host.Start(22);
+		Host.RunSeconds(6.5f);
+		Assert.Equal("Logo", ActiveScene);
+		Assert.True(((MovieTexture)Object.FindObjectOfType<AntagonistLogoLogic>().GetComponent<Renderer>().material.mainTexture).isPlaying);
+		Host.RunSeconds(1f);
+		Assert.Equal("BrightnessScene", ActiveScene);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the A* Pathfinding plug-in (not rebuilt here): one open-ground graph, every point walkable, paths run straight and are computed at once.
+// Stand-in for the A* Pathfinding plug-in (not rebuilt here): one open-ground graph, every point walkable, paths run straight (a node each world unit) and are computed at once.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -86,15 +86,19 @@ namespace Pathfinding
 		public Vector3 startPoint;
 		public Vector3 endPoint;
 
+		// A node each world unit along the straight line, both ends included.
 		internal override void Calculate()
 		{
-			vectorPath = new List<Vector3> { startPoint, endPoint };
+			int steps = Mathf.Max(1, Mathf.CeilToInt(Vector3.Distance(startPoint, endPoint)));
+			vectorPath = new List<Vector3>();
+			for (int i = 0; i <= steps; i++)
+				vectorPath.Add(Vector3.Lerp(startPoint, endPoint, (float)i / steps));
 		}
 	}
 
 	public class FleePath : ABPath
 	{
-		// A direction to lean the flight toward, blended in by aimStrength (0..1).
+		// A point to lean the flight toward, blended in by aimStrength (0..1).
 		public Vector3 aim;
 		public float aimStrength;
 		Vector3 avoid;
@@ -109,7 +113,7 @@ namespace Pathfinding
 		// Runs along the ground, straight away from avoid (leaning toward aim), for length / 100 units.
 		internal override void Calculate()
 		{
-			Vector3 away = Vector3.Lerp((startPoint - avoid).normalized, aim.normalized, aimStrength);
+			Vector3 away = Vector3.Lerp((startPoint - avoid).normalized, (aim - startPoint).normalized, aimStrength);
 			away.y = 0f;
 			endPoint = startPoint + away.normalized * (length / 100f);
 			base.Calculate();

@@ -6,7 +6,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, panStereo, spatialBlend, reverbZoneMix = 1, dopplerLevel = 1, spread, minDistance = 1, maxDistance = 500;
+        float vol = 1;
+        // Kept within 0..1, as the engine does with any value set.
+        public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
+        public float pitch = 1, panStereo, spatialBlend, reverbZoneMix = 1, dopplerLevel = 1, spread, minDistance = 1, maxDistance = 500;
         public int priority = 128;
         public bool loop, mute, playOnAwake = true, ignoreListenerPause, bypassEffects, bypassListenerEffects, bypassReverbZones;
         public AudioRolloffMode rolloffMode;
@@ -55,6 +58,9 @@ namespace UnityEngine
                 paused = value;
             }
         }
+
+        // For Host.Reset, alongside Time.Reset.
+        internal static void Reset() { volume = 1; paused = false; pausedAt = pausedTotal = 0; }
 
         // Unscaled seconds during which the listener was not paused: the clock game sound plays on.
         internal static float clock { get { return (paused ? pausedAt : Time.unscaledTime) - pausedTotal; } }

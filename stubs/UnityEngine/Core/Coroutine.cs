@@ -66,6 +66,8 @@ namespace UnityEngine
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
+			// An inactive object starts none: logged, and null is handed back.
+			if (!owner.gameObject.activeInHierarchy) { Debug.LogError("Coroutine not started: '" + owner.name + "' is inactive"); return null; }
 			var c = new Coroutine(owner);
 			c.stack.Push(routine);
 			owner.coroutines.Add(c);

@@ -49,7 +49,19 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type needed in req.types)
-					if (GetComponent(needed) == null) AddComponent(needed);
+				{
+					if (typeof(Transform).IsAssignableFrom(needed))
+					{
+						if (needed.IsInstanceOfType(transform)) continue;
+						var replacement = (Transform)Activator.CreateInstance(needed, true);
+						transform.HandOver(replacement);
+						transform.destroyed = true;
+						components[components.IndexOf(transform)] = replacement;
+						replacement.owner = this;
+						transform = replacement;
+					}
+					else if (GetComponent(needed) == null) AddComponent(needed);
+				}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Host.Attach(this, c);
 			return c;

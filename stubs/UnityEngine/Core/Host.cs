@@ -51,7 +51,7 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear(); buildList.Clear(); Exceptions.Clear();
 			pendingLoad = null; pendingAsync = null; fixedClock = 0; QuitRequested = false; activeScene = default(Scene);
-			Time.Reset(); Input.Reset(); Resources.Reset();
+			Time.Reset(); Input.Reset(); Resources.Reset(); AudioListener.Reset();
 		}
 
 		/// <summary>Starts the game as the player would: loads the build list's scene (0, the boot scene) now.</summary>
@@ -249,8 +249,8 @@ namespace UnityEngine
 					?? candidates.FirstOrDefault(m => m.GetParameters().Length == 1 && Convertible(arg, m.GetParameters()[0].ParameterType));
 			method = method ?? candidates.FirstOrDefault(m => m.GetParameters().Length == 0);
 			if (method == null) return false;
-			object[] args = method.GetParameters().Length == 0 ? null : new[] { Convert.ChangeType(arg, method.GetParameters()[0].ParameterType) };
-			if (args != null && method.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) args[0] = arg;
+			Type parameter = method.GetParameters().Length == 0 ? null : method.GetParameters()[0].ParameterType;
+			object[] args = parameter == null ? null : new[] { parameter.IsInstanceOfType(arg) ? arg : Convert.ChangeType(arg, parameter) };
 			try
 			{
 				object result = method.Invoke(target, args);

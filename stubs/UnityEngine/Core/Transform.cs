@@ -24,6 +24,17 @@ namespace UnityEngine
 		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
 		public void SetAsLastSibling() { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Add(this); } }
 
+		/// <summary>Hands place, parent and children on to a Transform of another kind (a UI component's RectTransform).</summary>
+		internal void HandOver(Transform other)
+		{
+			other.localPosition = localPosition; other.localRotation = localRotation; other.localScale = localScale;
+			other.parentTransform = parentTransform;
+			if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(this)] = other;
+			other.children.AddRange(children);
+			foreach (Transform child in children) child.parentTransform = other;
+			children.Clear();
+		}
+
 		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (Unity is not rebuilt here): Animator and legacy Animation keep parameters and play state; nothing is evaluated or posed.
+// Stand-in for UnityEngine (Unity is not rebuilt here): Animator and legacy Animation keep parameters and play state; a trigger
+// enters the state the scene set for it and calls that state's behaviours; nothing is evaluated or posed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,8 +17,18 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
+    // A state of the scene's controller: its clip length and the behaviours placed on it.
+    public class AnimatorState
+    {
+        public float length;
+        public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+    }
+
     public class Animator : Behaviour
     {
+        // The states of the base layer, each under the name of the trigger that leads into it.
+        public readonly Dictionary<string, AnimatorState> states = new Dictionary<string, AnimatorState>();
+        AnimatorStateInfo current;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public int layerCount = 1;
@@ -31,15 +42,21 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        // A trigger stays set, as no state machine runs to consume it.
-        public void SetTrigger(string name) { parameters[name] = true; }
+        // A trigger with a state enters it at once and is used up; any other trigger stays set.
+        public void SetTrigger(string name)
+        {
+            AnimatorState state;
+            if (!states.TryGetValue(name, out state)) { parameters[name] = true; return; }
+            current = new AnimatorStateInfo { length = state.length };
+            foreach (StateMachineBehaviour b in state.behaviours) b.OnStateEnter(this, current, 0);
+        }
 
         // The base layer weighs 1 and the others 0 until set.
         public float GetLayerWeight(int layerIndex) { float w; return layerWeights.TryGetValue(layerIndex, out w) ? w : layerIndex == 0 ? 1 : 0; }
         public void SetLayerWeight(int layerIndex, float weight) { layerWeights[layerIndex] = weight; }
 
-        // No state machine runs, so every layer is in an empty state.
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+        // The base layer is in the state its last trigger entered; other layers are in an empty state.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return layerIndex == 0 ? current : new AnimatorStateInfo(); }
     }
 
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }

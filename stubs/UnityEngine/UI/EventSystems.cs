@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity is not rebuilt here): selection, submit and explicit navigation.
+// Stand-in for UnityEngine.EventSystems (Unity is not rebuilt here): selection, submit and navigation.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -25,6 +25,9 @@ namespace UnityEngine.EventSystems
         public bool alreadySelecting { get; private set; }
         bool moving;
 
+        public GameObject firstSelectedGameObject;
+
+        void Start() { SetSelectedGameObject(firstSelectedGameObject); }
         void OnEnable() { systems.Add(this); }
         void OnDisable() { systems.Remove(this); }
 
@@ -44,18 +47,30 @@ namespace UnityEngine.EventSystems
                 if (c is T h && c.isActiveAndEnabled) call(h);
         }
 
-        // What an input module does: one explicit-navigation step per axis press, and Submit to the selection.
+        // What an input module does: one navigation (or slider) step per axis press, and Submit to the selection.
         void Update()
         {
             float x = Input.GetAxisRaw("Horizontal"), y = Input.GetAxisRaw("Vertical");
             bool press = (x != 0 || y != 0) && !moving;
             moving = x != 0 || y != 0;
             var sel = currentSelectedGameObject == null ? null : currentSelectedGameObject.GetComponent<Selectable>();
-            if (press && sel != null && sel.navigation.mode == Navigation.Mode.Explicit)
+            bool across = Mathf.Abs(x) > Mathf.Abs(y);
+            // A slider takes left and right as a tenth of its range.
+            if (press && across && sel is Slider slider)
+                slider.value += Mathf.Sign(x) * (slider.maxValue - slider.minValue) / 10f;
+            else if (press && sel != null && sel.navigation.mode == Navigation.Mode.Explicit)
             {
                 var n = sel.navigation;
-                var to = Mathf.Abs(x) > Mathf.Abs(y) ? (x > 0 ? n.selectOnRight : n.selectOnLeft) : (y > 0 ? n.selectOnUp : n.selectOnDown);
+                var to = across ? (x > 0 ? n.selectOnRight : n.selectOnLeft) : (y > 0 ? n.selectOnUp : n.selectOnDown);
                 if (to != null && to.IsActive()) SetSelectedGameObject(to.gameObject);
+            }
+            else if (press && !across && sel != null && sel.navigation.mode == Navigation.Mode.Automatic)
+            {
+                // There is no layout, so hierarchy order stands for screen order: up and down step through the
+                // active selectables under the same root.
+                var row = new List<Selectable>(sel.transform.root.GetComponentsInChildren<Selectable>()).FindAll(s => s.IsInteractable());
+                int i = row.IndexOf(sel) + (y > 0 ? -1 : 1);
+                if (i >= 0 && i < row.Count) SetSelectedGameObject(row[i].gameObject);
             }
             if (Input.GetButtonDown("Submit"))
                 Send<ISubmitHandler>(currentSelectedGameObject, h => h.OnSubmit(new BaseEventData()));

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
         public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -22,15 +23,16 @@ namespace UnityEngine.UI
 
     public struct Navigation
     {
-        public enum Mode { None, Explicit }
+        public enum Mode { None, Explicit, Automatic }
         public Mode mode;
         public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Navigation navigation;
+        public Navigation navigation = new Navigation { mode = Navigation.Mode.Automatic };
         public bool IsInteractable() { return interactable; }
     }
 
@@ -44,18 +46,43 @@ namespace UnityEngine.UI
     {
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
         bool on;
+        ToggleGroup inGroup;
         public bool isOn
         {
             get { return on; }
-            set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (on == value) return;
+                on = value;
+                // Switching one on in a group switches the others off.
+                if (on && inGroup != null) foreach (Toggle t in inGroup.toggles.ToArray()) if (t != this) t.isOn = false;
+                onValueChanged.Invoke(value);
+            }
         }
-        public void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+        public ToggleGroup group
+        {
+            get { return inGroup; }
+            set { if (inGroup != null) inGroup.toggles.Remove(this); inGroup = value; if (value != null) value.toggles.Add(this); }
+        }
+        // A toggle in a group stays on when submitted again.
+        public void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable() && !(on && inGroup != null)) isOn = !isOn; }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly System.Collections.Generic.List<Toggle> toggles = new System.Collections.Generic.List<Toggle>();
     }
 
     public class Slider : Selectable
     {
-        public float value;
-        public float maxValue = 1;
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+        public float minValue, maxValue = 1;
+        float current;
+        public float value
+        {
+            get { return current; }
+            set { value = Mathf.Clamp(value, minValue, maxValue); if (current == value) return; current = value; onValueChanged.Invoke(value); }
+        }
     }
 
     public class Scrollbar : Selectable { }

@@ -1,0 +1,250 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The creatures in their levels (shared/JOBS.md 17-22), and the state machine rules they rest on.</summary>
+public class CreatureTests : GameTest
+{
+	Player player;
+
+	// Sounds outlive a test (the hearing system is static), so each test starts with none.
+	public CreatureTests() { typeof(AIHearingSystem).GetField("sounds", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.List<AISound>()); }
+
+	/// <summary>Loads the creature's level at its last checkpoint, then puts the player at a spot of the level.</summary>
+	T Level<T>(int group, Vector3 playerAt) where T : Component
+	{
+		SceneHandler.CurrentProgress = group * 10 + 2;
+		Host.Start(group + 2);
+		Host.Step();
+		player = Object.FindObjectOfType<Player>();
+		player.transform.position = playerAt;
+		return Object.FindObjectOfType<T>();
+	}
+
+	static string State(Component c) { return c.GetComponent<FSMMachine>().currentState.stateName; }
+
+	void AssertKilled(int seconds)
+	{
+		RunUntil(() => player.IsDead, seconds * 60);
+		Assert.Equal(1, SaveManager.ReadSaveFile().Deaths);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TrollLoitersHearsAFootstepChasesAndKills()
+	{
+		CH_TrollAI troll = Level<CH_TrollAI>(3, new Vector3(0f, 0f, 120f));
+		Host.RunSeconds(3);
+		Assert.StartsWith("state_Loiter", State(troll));
+		AIHearingSystem.RegisterSound(new AISound(player.gameObject, 50f, 1f));
+		RunUntil(() => State(troll) == "state_Investigate", 2);
+		RunUntil(() => State(troll) == "state_Chase", 1800);
+		AssertKilled(30);
+		Assert.Equal("state_Attack", State(troll));
+	}
+
+	[Fact]
+	public void TrollInvestigatesAGlimpseThenSearchesAndCalmsDown()
+	{
+		CH_TrollAI troll = Level<CH_TrollAI>(3, new Vector3(0f, 0f, 55f));
+		RunUntil(() => State(troll) == "state_Investigate", 600);
+		RunUntil(() => State(troll) == "state_Chase", 1800);
+		player.transform.position = Vector3.zero;
+		RunUntil(() => State(troll) == "state_SearchForPlayer", 900);
+		RunUntil(() => State(troll).StartsWith("state_Loiter"), 1800);
+		Assert.False(player.IsDead);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void WolfWaitsStalksAndKills()
+	{
+		Wolf wolf = Level<Wolf>(4, new Vector3(0f, 0f, 50f));
+		Assert.Equal("Wait", State(wolf));
+		RunUntil(() => State(wolf) == "Stalk", 120);
+		RunUntil(() => State(wolf) == "Attack", 1800);
+		AssertKilled(10);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void WolfFleesFromTheFlashlightOrTheWavedTorchAndComesBack(bool flashlight)
+	{
+		Wolf wolf = Level<Wolf>(4, new Vector3(0f, 0f, 74f));
+		if (flashlight) Press(1, KeyCode.Mouse0);
+		for (int i = 0; i < 8 && State(wolf) != "Flee"; i++)
+			if (flashlight) Host.Run(80); else Press(80, KeyCode.E);
+		Assert.Equal("Flee", State(wolf));
+		float fledFrom = Vector3.Distance(wolf.transform.position, player.transform.position);
+		if (flashlight) Press(1, KeyCode.Mouse0);
+		RunUntil(() => State(wolf) == "Stalk", 900);
+		Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) > fledFrom + 5f);
+		Assert.False(player.IsDead);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void BoarSleepsWakesWhenThePlayerComesNearDefendsAndCharges()
+	{
+		Boar boar = Level<Boar>(6, new Vector3(-36f, 0f, 60f));
+		Host.RunSeconds(3);
+		Assert.Equal("Idle", State(boar));
+		player.transform.position = new Vector3(-36f, 0f, 68f);
+		RunUntil(() => State(boar) == "BoarDefending", 180);
+		RunUntil(() => State(boar) == "Attack", 600);
+		AssertKilled(10);
+	}
+
+	[Fact]
+	public void HuldraCirclesThePlayerThenAttacks()
+	{
+		Huldra huldra = Level<Huldra>(7, new Vector3(0f, 0f, 50f));
+		Assert.Equal("Play", State(huldra));
+		RunUntil(() => Vector3.Distance(huldra.transform.position, player.transform.position) < 18f, 900);
+		Assert.Equal("Play", State(huldra));
+		RunUntil(() => State(huldra) == "Attack", 900);
+		AssertKilled(15);
+	}
+
+	[Fact]
+	public void HuldraFleesFromTheFlashlightHidesAndComesBack()
+	{
+		Huldra huldra = Level<Huldra>(7, new Vector3(0f, 0f, 50f));
+		Press(1, KeyCode.Mouse0);
+		// The player keeps the beam on her.
+		RunUntil(() =>
+		{
+			player.transform.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(huldra.transform.position - player.transform.position, Vector3.up));
+			return State(huldra) == "Flee";
+		}, 2400);
+		RunUntil(() => State(huldra) == "Hidden", 900);
+		Assert.True(huldra.transform.position.y < -1000f);
+		RunUntil(() => State(huldra) == "Play", 900);
+		Assert.True(Vector3.Distance(huldra.transform.position, player.transform.position) > 30f);
+		Assert.False(player.IsDead);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void DraugFollowsQTogglesItsVisionAndItAttacksWhenWatched()
+	{
+		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 55f));
+		DraugController vision = Object.FindObjectOfType<DraugController>();
+		RunUntil(() => State(draug) == "DraugFollow" && Vector3.Distance(draug.transform.position, player.transform.position) < 9f, 1800);
+		Press(1, KeyCode.Q);
+		Assert.True(vision.SwapCamera.activeSelf);
+		Assert.Same(vision.SkyboxMaterial, RenderSettings.skybox);
+		Assert.True(draug.ParticleSystems[0].isPlaying);
+		Press(1, KeyCode.Q);
+		Assert.False(vision.SwapCamera.activeSelf);
+		Assert.True(draug.BeingWatched);
+		RunUntil(() => !player.gameObject.activeSelf, 600);
+		Assert.False(draug.gameObject.activeSelf);
+		Assert.NotNull(GameObject.Find("KarenClean(Clone)"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void NokkenRisesAndChasesInItsWaterZone()
+	{
+		Nokken nokken = Level<Nokken>(8, new Vector3(30f, 0f, 50f));
+		Transform body = nokken.transform.GetChild(0);
+		Host.RunSeconds(2);
+		Assert.Equal(new Vector3(30f, 0f, 80f), nokken.transform.position);
+		player.transform.position = new Vector3(30f, 0f, 70f);
+		RunUntil(() => Vector3.Distance(nokken.transform.position, player.transform.position) < 4.6f, 900);
+		Assert.True(body.localPosition.y > -0.1f);
+		Assert.True(nokken.GetComponent<Animator>().GetBool("Attack"));
+		player.transform.position = new Vector3(30f, 0f, 50f);
+		Host.RunSeconds(1);
+		Vector3 stopped = nokken.transform.position;
+		Host.RunSeconds(2);
+		Assert.Equal(stopped, nokken.transform.position);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void FairyGoesToItsNearestPointAndFliesOffFromTheFlashlight()
+	{
+		Fairy fairy = Level<Fairy>(6, new Vector3(36f, 0f, 64f));
+		Vector3 point = GameObject.Find("FairyPoint0").transform.position;
+		RunUntil(() => fairy.transform.position == point, 600);
+		Press(1, KeyCode.Mouse0);
+		Host.RunSeconds(3);
+		Assert.True(fairy.transform.position.z > point.z + 1f);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void GoblinStartsFleesFromSightHidesAndComesOut()
+	{
+		Goblin goblin = Level<Goblin>(9, Vector3.zero);
+		Host.RunSeconds(2);
+		Assert.IsType<StateIdle>(goblin.GetComponent<FSMMachine>().currentState);
+		player.transform.position = new Vector3(0f, 0f, 60f);
+		RunUntil(() => State(goblin) == "Flee", 60);
+		RunUntil(() => State(goblin) == "Hiding", 900);
+		Assert.True(goblin.transform.position.z > 110f);
+		Assert.Equal(Color.blue, goblin.GetComponent<Light>().color);
+		RunUntil(() => goblin.GetComponent<FSMMachine>().currentState is StateIdle, 900);
+		// Seen again, it flees and hides again for the whole hiding time.
+		player.transform.position = goblin.transform.position - Vector3.forward * 20f;
+		RunUntil(() => State(goblin) == "Hiding", 900);
+		Host.RunSeconds(5);
+		Assert.Equal("Hiding", State(goblin));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(3, "Troll", "state_LoiterWander")]
+	[InlineData(4, "Wolf", "Wait")]
+	public void HuntersLeaveAPlayerInASafeZoneAlone(int group, string creature, string state)
+	{
+		Level<Player>(group, new Vector3(0f, 0f, 62f));
+		GlobalVariables.Instance.SetValue("PlayerInSafeZone", 1);
+		Host.RunSeconds(5);
+		Assert.Equal(state, State(GameObject.Find(creature).transform));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void HuldraFleesFromAPlayerByALantern()
+	{
+		Huldra huldra = Level<Huldra>(7, new Vector3(0f, 0f, 3f));
+		RunUntil(() => State(huldra) == "Flee", 120);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void BoarGoesBackToDefendingWhenThePlayerEscapes()
+	{
+		Boar boar = Level<Boar>(6, new Vector3(-30f, 0f, 74f));
+		RunUntil(() => State(boar) == "Attack", 600);
+		player.transform.position = new Vector3(-30f, 0f, 40f);
+		RunUntil(() => State(boar) == "BoarDefending", 600);
+		Assert.False(player.IsDead);
+	}
+
+	[Fact]
+	public void DraugGivesUpBeyondThirtyUnitsAndGoesHome()
+	{
+		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 60f));
+		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugFollow, 600);
+		RunUntil(() => draug.transform.position.z < 72f, 900);
+		player.transform.position = new Vector3(-30f, 0f, 20f);
+		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugIdle, 60);
+		RunUntil(() => Vector3.Distance(draug.transform.position, draug.SpawnLocation) < 1f, 900);
+	}
+
+	[Fact]
+	public void FindHidingWalksTheBoarHomeAndTellsItArrived()
+	{
+		Boar boar = Level<Boar>(6, new Vector3(-30f, 0f, 40f));
+		FSMMachine fsm = null;
+		Host.Build(() => fsm = new GameObject("HidingMachine").AddComponent<FSMMachine>());
+		StateFindHiding find = new StateFindHiding(fsm, boar);
+		fsm.StartMachine();
+		RunUntil(() => find.AtHidingPlace, 600);
+		Assert.True(Vector3.Distance(boar.transform.position, boar.homePoints[0].position) < 1f);
+	}
+}

@@ -1,0 +1,232 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>Scripted events, puzzles, set pieces, the sky and its lights (shared/JOBS.md 26-29).</summary>
+public class EventTests : GameTest
+{
+	static Transform Player { get { return Object.FindObjectOfType<Player>().transform; } }
+	static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+	static OverlayImages.Overlay Black { get { return OverlayImages.Instance.allOverlays[0]; } }
+
+	/// <summary>The game's clock starts afresh each test, so the last interact time of an earlier test is cleared.</summary>
+	public EventTests()
+	{
+		typeof(EventPlay).GetField("lastInteractTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+	}
+
+	/// <summary>Loads a level at its first checkpoint and runs it past the events' first cooldown.</summary>
+	static void Level(int group)
+	{
+		SceneHandler.CurrentProgress = group * 10;
+		Host.Start(group + 2);
+		Host.RunSeconds(1f);
+	}
+
+	/// <summary>Puts the player on the level's path at z, facing along it, and runs on.</summary>
+	static void Walk(float z, float seconds = 0.2f)
+	{
+		Player.position = new Vector3(0f, 0f, z);
+		Host.RunSeconds(seconds);
+	}
+
+	[Fact]
+	public void PassingTheYardGateLetsTheArrivalRunItsSteps()
+	{
+		Level(0);
+		EventPlay arrival = Find<EventPlay>("Arrival");
+		GameObject lantern = arrival.eventsToPlay[1].objectToManipulate;
+		Walk(12f);
+		Assert.False(arrival.triggered || lantern.activeSelf);
+		Walk(6f);
+		Walk(8f);
+		Walk(12f, 1.2f);
+		Assert.True(lantern.activeSelf);
+		Assert.Null(GameObject.Find("YardGate"));
+		Assert.True(Find<AudioSource>("Bell").isPlaying);
+		Assert.Equal(1, GlobalVariables.Instance.GetValue("outhouse_help"));
+		Assert.True(Find<Animator>("Espen").GetBool("Knock"));
+		Assert.Equal(0.5f, Black.opacity, 3);
+		Host.RunSeconds(2.5f);
+		Assert.Equal(0f, Black.opacity);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheOuthouseDoorOpensOnAnInteractPressWithinReach()
+	{
+		Level(0);
+		GlobalVariables.Instance.SetValue("outhouse_help", 1);
+		EventPlay door = Find<EventPlay>("OuthouseDoorSpot");
+		Walk(11f, 0.5f);
+		Press(2, KeyCode.E);
+		Assert.False(door.triggered);
+		Walk(14.5f, 0.5f);
+		Press(2, KeyCode.E);
+		Assert.False(door.eventsToPlay[1].rigidbody.isKinematic);
+		Assert.True(SaveManager.ReadSaveFile().IsDoorOpened(1));
+	}
+
+	[Fact]
+	public void ARepeatableEventFiresAgainOnlyAfterItsCooldown()
+	{
+		Level(0);
+		Walk(25f, 2f);
+		Assert.Equal(1, GlobalVariables.Instance.GetValue("floor_creaks"));
+		Host.RunSeconds(1.5f);
+		Assert.Equal(2, GlobalVariables.Instance.GetValue("floor_creaks"));
+	}
+
+	[Theory]
+	[InlineData(EventTriggerRequirement.GVEvaluate.EQUALS, 2, false)]
+	[InlineData(EventTriggerRequirement.GVEvaluate.EQUALS, 3, true)]
+	[InlineData(EventTriggerRequirement.GVEvaluate.GREATER_THAN, 2, true)]
+	[InlineData(EventTriggerRequirement.GVEvaluate.LESS_THAN, 3, false)]
+	public void AVariableRequirementComparesTheStoredValue(EventTriggerRequirement.GVEvaluate how, int value, bool holds)
+	{
+		EventPlay e = null;
+		Host.Build(() => e = new GameObject("E").AddComponent<EventPlay>());
+		e.requirements.Add(new EventTriggerRequirement { requirementType = EventTriggerRequirement.RequirementType.GLOBAL_VARIABLE, evaluationMethod = how, variableName = "Rune", variableValue = value });
+		GlobalVariables.Instance.SetValue("rune", 3);
+		Assert.Equal(holds, e.RequirementsFulfilled());
+	}
+
+	static void Turn(string keys)
+	{
+		foreach (char k in keys)
+		{
+			Press(1, (KeyCode)Enum.Parse(typeof(KeyCode), k.ToString()));
+			Host.RunSeconds(0.3f);
+		}
+	}
+
+	[Fact]
+	public void TheCodeLockOpensTheCellarOnlyWithItsCode()
+	{
+		Level(2);
+		CodeLock codeLock = Find<CodeLock>("CodeLock");
+		Rigidbody door = codeLock.unlockEvent.eventsToPlay[0].rigidbody;
+		Walk(4.5f, 0.5f);
+		Press(2, KeyCode.E);
+		Host.RunSeconds(1.2f);
+		Turn("DDDSDSAAA");
+		Assert.True(door.isKinematic);
+		Turn("A");
+		Assert.False(door.isKinematic);
+		Assert.True(SaveManager.ReadSaveFile().IsDoorOpened(2));
+		Assert.True(codeLock.trigger.triggered && codeLock.movement.enabled);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheLetterPuzzleOpensInTheRightOrderAndResetsAfterAWrongRound()
+	{
+		Level(2);
+		Puzzle puzzle = Find<Puzzle>("LetterPuzzle");
+		Rigidbody gate = puzzle.success.eventsToPlay[0].rigidbody;
+		for (int i = 0; i < 6; i++)
+		{
+			Assert.True(gate.isKinematic);
+			puzzle.puzzleButtons.First(b => b.Letter == "omtmot"[i]).trigger.TriggerEvent();
+			Host.RunSeconds(0.6f);
+		}
+		Assert.False(gate.isKinematic);
+		Assert.True(SaveManager.ReadSaveFile().IsDoorOpened(3));
+	}
+
+	[Fact]
+	public void TheRevivalCountsPressesAndEndsWithItsCutscene()
+	{
+		Level(5);
+		RessurectionAttempt revival = Find<RessurectionAttempt>("Revival");
+		Walk(4f);
+		for (int i = 0; i < 6; i++)
+		{
+			Press(1, KeyCode.E);
+			Host.RunSeconds(1.3f);
+		}
+		Assert.Equal(6, revival.buttonPress);
+		Host.RunSeconds(10f);
+		Press(1, KeyCode.Q);
+		Host.RunSeconds(2f);
+		Assert.InRange(revival.actors[0].GetFloat("Grief"), 0.4f, 0.6f);
+		Host.RunSeconds(2.5f);
+		Assert.Equal(1f, revival.actors[0].GetFloat("Grief"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void OdinsBoatBurnsAwayWhenThePlayerReachesTheShore()
+	{
+		Level(2);
+		GameObject boat = GameObject.Find("OdinBoat");
+		ParticleSystem fire = boat.transform.Find("Fire").GetComponent<ParticleSystem>();
+		Walk(28f);
+		Assert.True(boat.transform.Find("Smoke").GetComponent<ParticleSystem>().isPlaying);
+		Host.RunSeconds(1f);
+		Assert.False(boat.GetComponent<Renderer>().enabled);
+		Assert.True(fire.isPlaying);
+		Host.RunSeconds(2f);
+		Assert.False(fire.isPlaying);
+		boat.GetComponent<DissolveEffect>().Reset();
+		Assert.True(boat.GetComponent<Renderer>().enabled);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheGdcEndingGlidesTheCameraAndLoadsCheckpoint20()
+	{
+		Level(1);
+		Walk(46f, 22f);
+		Assert.Equal("Level1", ActiveScene);
+		RunUntil(() => ActiveScene == "Level2", 300);
+		Assert.Equal(20, SceneHandler.CurrentProgress);
+	}
+
+	[Fact]
+	public void ThePreviewEndFadesInAndLoadsCheckpoint30OnAKey()
+	{
+		Level(2);
+		Walk(46f, 1.5f);
+		Assert.Null(GameObject.Find("OdinBoat"));
+		Assert.Equal(1f, OverlayImages.Instance.allOverlays.Last().opacity);
+		Press(1, KeyCode.Space);
+		RunUntil(() => ActiveScene == "Level3", 300);
+		Assert.Equal(30, SceneHandler.CurrentProgress);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheDawnTriggerMovesTheSunLightsAndFogForwardOnly()
+	{
+		Level(0);
+		Skydome sky = Object.FindObjectOfType<Skydome>();
+		Vector3 sun = sky.celestialBodies[1].gameObject.transform.position;
+		float night = sky.ambientFog.Visibility;
+		Walk(30f, 8.5f);
+		Assert.Equal(0.5f, sky.skyProgress);
+		Assert.NotEqual(sun, sky.celestialBodies[1].gameObject.transform.position);
+		Assert.True(sky.ambientFog.Visibility > night);
+		Assert.True(sky.lights[1].lightSource.intensity > 1f && !sky.lights[0].lightSource.enabled);
+		Skydome.FadeSkyProgress(0.3f, 1f);
+		Host.RunSeconds(1.2f);
+		Assert.Equal(0.5f, sky.skyProgress);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(0.2f, LightShadows.Soft, LightShadows.None)]
+	[InlineData(0.5f, LightShadows.None, LightShadows.Soft)]
+	public void OnlyTheBrightestDirectionalLightCastsShadows(float progress, LightShadows moon, LightShadows sun)
+	{
+		Level(0);
+		Skydome.SetSkyProgress(progress);
+		Host.Step();
+		Skydome sky = Object.FindObjectOfType<Skydome>();
+		Assert.Equal(moon, sky.lights[0].lightSource.shadows);
+		Assert.Equal(sun, sky.lights[1].lightSource.shadows);
+	}
+}

@@ -1,0 +1,226 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.PostProcessing;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Menus and settings: panels, chapter select, collection, general and graphics settings, device prompts (shared/JOBS.md 7-12).</summary>
+public class MenuTests : GameTest
+{
+	static string Selected { get { return EventSystem.current.currentSelectedGameObject?.name; } }
+
+	/// <summary>The main menu of the first splash scene, as the game shows it.</summary>
+	static void MainMenu()
+	{
+		Host.Start(12);
+		Host.Step();
+	}
+
+	/// <summary>Clicks the active button of that name, and lets the panel switch happen.</summary>
+	static void Click(string name)
+	{
+		GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
+		Host.Run(2);
+	}
+
+	/// <summary>A new launch: the settings are read from their files again.</summary>
+	static void Restart()
+	{
+		typeof(GameSettings).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(GraphicSettings).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+	}
+
+	static bool Active(string name) { return GameObject.Find(name) != null; }
+
+	[Fact]
+	public void PanelsOpenAndCloseMovingTheSelection()
+	{
+		MainMenu();
+		Click("Settings");
+		Assert.False(Active("MainMenuPanel"));
+		Assert.Equal("General", Selected);
+		Press(1, KeyCode.Escape);
+		Host.Step();
+		Assert.True(Active("MainMenuPanel"));
+		Assert.False(Active("SettingsPanel"));
+		Assert.Equal("Continue", Selected);
+
+		// The handler menus keep a selection only for a gamepad; closing one reopens its parent, selected.
+		Input.SetJoystickNames("pad");
+		Click("Settings");
+		Click("Graphics");
+		Click("Display");
+		Assert.False(Active("GraphicsPanel"));
+		Assert.Equal("Back", Selected);
+		Click("Back");
+		Assert.False(Active("DisplayMenu"));
+		Assert.Equal("Resolution", Selected);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ChapterSelectShowsUnlockedCheckpointsPagesBothWaysAndLoadsOne()
+	{
+		File.WriteAllText(Path.Combine(dataPath, "Savefile.json"), "{\"Progression\":11,\"Current\":0}");
+		MainMenu();
+		Click("Chapters");
+		ChapterPanel panel = Object.FindObjectOfType<ChapterPanel>();
+		string[] Names() { return Object.FindObjectsOfType<CheckpointButton>().Select(b => b.Name.text).ToArray(); }
+		Assert.Equal(new[] { "The Cabin", "Espen?" }, Names());
+		Press(1, KeyCode.A);
+		Assert.Equal("Chapter: 5", panel.textfield.text);
+		Assert.All(Names(), n => Assert.Equal("???", n));
+		Click("Next");
+		Assert.Equal("Chapter: 0", panel.textfield.text);
+
+		// After a subtitle language change the panel is reopened in that language and paging still selects.
+		Press(1, KeyCode.Escape);
+		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
+		Click("Chapters");
+		Press(1, KeyCode.D);
+		Assert.Equal("Kapittel: 1", panel.textfield.text);
+		Assert.Equal(new[] { "Våt landing", "Myrkstad", "???" }, Names());
+		Assert.Equal("Våt landing", EventSystem.current.currentSelectedGameObject.GetComponent<CheckpointButton>().Name.text);
+
+		Press(1, KeyCode.DownArrow);
+		Press(1, KeyCode.DownArrow);
+		Press(1, KeyCode.Return);
+		Host.Run(5);
+		Assert.Equal("Splash0", ActiveScene);
+		Press(1, KeyCode.UpArrow);
+		Press(1, KeyCode.Return);
+		RunUntil(() => ActiveScene == "Level1");
+		Assert.Equal(11, SceneHandler.CurrentProgress);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void CollectionShowsTheTextOfUnlockedItemsOnly()
+	{
+		FieldInfo cache = typeof(PickUp).GetField("_collectibles", BindingFlags.Static | BindingFlags.NonPublic);
+		cache.SetValue(null, null);
+		SaveManager.ReadSaveFile().UnlockItem(1);
+		Collectible page = PickUp.Collectibles.Collectibles.Single(c => c.id == 1);
+		page.name = "Eriks Journal";
+		page.description = "Day one";
+		MainMenu();
+		Click("Collection");
+		CollectionPanel panel = Object.FindObjectOfType<CollectionPanel>();
+		Assert.Equal("Journal", Selected);
+		Assert.False(Active("Item0"));
+		Press(1, KeyCode.DownArrow);
+		Press(1, KeyCode.Return);
+		Assert.True(Active("Item0"));
+		Press(1, KeyCode.DownArrow);
+		Assert.Equal("", panel.ContentHeader.text);
+		Press(1, KeyCode.DownArrow);
+		Assert.Equal("Item1", Selected);
+		Assert.Equal("Eriks Journal", panel.ContentHeader.text);
+		Assert.Equal("Day one", panel.Contentfield.text);
+		Press(1, KeyCode.DownArrow);
+		Assert.Equal("", panel.Contentfield.text);
+		cache.SetValue(null, null);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void GeneralSettingsDriveTheGameAndAreSavedWhenThePanelCloses()
+	{
+		MainMenu();
+		Click("Settings");
+		Click("General");
+		GeneralPanel panel = Object.FindObjectOfType<GeneralPanel>();
+		CameraControl camera = Object.FindObjectOfType<CameraControl>();
+		panel.Volume.value = 50f;
+		Assert.Equal(0.25f, AudioListener.volume, 4);
+		Press(1, KeyCode.DownArrow);
+		Press(1, KeyCode.RightArrow);
+		Assert.Equal(TUtilities.MapValue(panel.CameraSense.value, 0f, 100f, 0.1f, 2f), camera.inputSensitivity, 4);
+		panel.Brightness.value = 40f;
+		Assert.Equal(0.4f, Object.FindObjectOfType<BrightnessAdjustment>().CurrentBrightness, 4);
+		panel.InvertVertAxis.isOn = true;
+		Assert.True(camera.invertYMovement);
+		panel.subNor.isOn = true;
+		Assert.False(panel.subEng.isOn);
+		Press(1, KeyCode.Escape);
+		Host.Step();
+		Assert.Contains("\"masterVolume\":0.5", File.ReadAllText(Path.Combine(dataPath, "GameSettings.json")));
+
+		Restart();
+		Assert.Equal(0.5f, GameSettings.Instance.MasterVolume);
+		Assert.Equal(0.4f, GameSettings.Instance.GameBrightness, 4);
+		Assert.True(GameSettings.Instance.InvertCameraY);
+		Assert.Equal(GameSettings.subtitleType.NOR, GameSettings.Instance.SubtitleLanguage);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void GraphicsSettingsDriveQualityScreenAndPostProcessingAndAreSaved()
+	{
+		MainMenu();
+		Click("Settings");
+		Click("Graphics");
+		GraphicsPanel panel = Object.FindObjectOfType<GraphicsPanel>();
+		panel.Resolution.value = 0f;
+		panel.ShadowDistance.value = 50f;
+		Assert.Equal(50f, QualitySettings.shadowDistance);
+		panel.ShadowResLow.isOn = true;
+		Assert.Equal(ShadowResolution.Low, QualitySettings.shadowResolution);
+		panel.SSAO.isOn = false;
+		Assert.False(Object.FindObjectOfType<PostProcessingBehaviour>().profile.ambientOcclusion.enabled);
+		panel.Windowed.isOn = true;
+		Assert.False(Screen.fullScreen);
+		Click("Display");
+		Click("Low");
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
+		Click("Back");
+		Press(1, KeyCode.Escape);
+		Host.Step();
+		Assert.Equal(1280, Screen.width);
+
+		Restart();
+		Assert.Equal(0, GraphicSettings.Instance.ResolutionIndex);
+		Assert.Equal(50f, GraphicSettings.Instance.ShadowDistance);
+		Assert.False(GraphicSettings.Instance.UseSSAO);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void DevicePromptsFollowTheLastDevice()
+	{
+		MainMenu();
+		Click("Settings");
+		Image image = Object.FindObjectOfType<ImageDeviceDependant>().GetComponent<Image>();
+		Text text = Object.FindObjectOfType<TextDeviceDependant>().Text;
+		Input.SetAxis("x_LStick_Y", 1f);
+		Host.Run(2);
+		Assert.Equal("Pad_B", image.sprite.name);
+		Assert.Equal("B", text.text);
+		Input.ReleaseAll();
+		Press(1, KeyCode.X);
+		Assert.Equal("Key_Escape", image.sprite.name);
+		Assert.Equal("Esc", text.text);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void SettingsFilesThatDoNotParseFallBackToDefaults()
+	{
+		File.WriteAllText(Path.Combine(dataPath, "GameSettings.json"), "{ not json");
+		File.WriteAllText(Path.Combine(dataPath, "GraphicSettings.json"), "{ not json");
+		Assert.Equal(1f, GameSettings.Instance.CameraSensitivity);
+		Assert.Equal(100f, GraphicSettings.Instance.ShadowDistance);
+	}
+
+	[Theory]
+	[InlineData(99, 1)]
+	[InlineData(-3, 0)]
+	public void AResolutionIndexOutOfRangeIsClamped(int index, int expected)
+	{
+		GraphicSettings.Instance.ResolutionIndex = index;
+		Assert.Equal(expected, GraphicSettings.Instance.ResolutionIndex);
+	}
+}
