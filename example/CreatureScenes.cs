@@ -5,7 +5,8 @@ using UnityEngine;
 public static partial class GameScenes
 {
 	/// <summary>The creatures of the levels, with their points and spots (shared/JOBS.md 17-22), far up the path
-	/// (z 80) out of reach of the spawn: 3 troll, 4 wolf, 6 boar and fairy, 7 huldra, 8 draug and nokken, 9 goblin.</summary>
+	/// (z 80) out of reach of the spawn: 3 troll, 4 wolf, 6 boar and fairy, 7 huldra, 8 draug, nokken and the shadow
+	/// people, 9 goblin.</summary>
 	static void Creatures(int group, Player player)
 	{
 		if (group < 3 || group == 5) return;
@@ -17,7 +18,11 @@ public static partial class GameScenes
 			case 4: Wolf(new Vector3(0f, 0f, 80f)); break;
 			case 6: Boar(new Vector3(-30f, 0f, 80f)); Fairy(new Vector3(30f, 1.5f, 80f)); break;
 			case 7: Huldra(new Vector3(0f, 0f, 80f)); break;
-			case 8: Draug(new Vector3(-30f, 0f, 80f)); Nokken(new Vector3(30f, 0f, 80f)); break;
+			case 8:
+				Draug(new Vector3(-30f, 0f, 80f));
+				Nokken(new Vector3(30f, 0f, 80f));
+				New("ShadowPeople").AddComponent<ShadowPeopleController>().Tracker = player.transform;
+				break;
 			case 9: Goblin(new Vector3(0f, 0f, 80f)); break;
 		}
 	}

@@ -17,7 +17,7 @@ public static partial class GameScenes
 	/// </summary>
 	static void Sounds(int group, Player player)
 	{
-		UnfabricManager manager = Object.FindObjectOfType<UnfabricManager>() ?? New("UnfabricManager").AddComponent<UnfabricManager>();
+		UnfabricManager manager = Object.FindObjectOfType<UnfabricManager>();
 		manager.logWarnings = true;
 		SoundBank(manager.transform);
 		AudioMixer mixer = new AudioMixer { name = "MainMixer" };
@@ -41,7 +41,7 @@ public static partial class GameScenes
 		ObjectMoveNoise noise = wheel.AddComponent<ObjectMoveNoise>();
 		noise.noiseSource = ObjectMoveNoise.NoiseSource.AngularVelocity;
 		var noises = (List<MoveNoise>)typeof(ObjectMoveNoise).GetField("moveNoises", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(noise);
-		noises.Add(new MoveNoise { moveAudio = SoundClip("wood_creak_loop", 3f), velocityRange = new Vector2(0f, 2f), stopSoundEvent = "" });
+		noises.Add(new MoveNoise { moveAudio = SoundClip("wood_creak_loop", 3f), velocityRange = new Vector2(0f, 2f) });
 
 		GameObject branch = New("Branch", null, new Vector3(0f, 0.1f, 19f));
 		SoundTrigger(branch, new Vector3(2f, 0.4f, 0.6f));
@@ -54,8 +54,7 @@ public static partial class GameScenes
 		GameObject zone = New("MusicZone", null, new Vector3(0f, 1f, 30f));
 		SoundTrigger(zone, new Vector3(8f, 3f, 1f));
 		MusicTrigger music = zone.AddComponent<MusicTrigger>();
-		music.audioSource = SoundSource(New("ForestMusic", zone.transform), SoundClip("forest_theme", 90f), true, 500f);
-		music.audioSource.spatialBlend = 0f;
+		music.audioSource = SoundSource(New("ForestMusic", zone.transform), SoundClip("forest_theme", 90f), true, 0f);
 		music.maxVolume = 0.8f;
 	}
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Audio;
 using Xunit;
 
 /// <summary>Sound events, music zones, footsteps, breathing and moving-object noise (shared/JOBS.md 25).</summary>
@@ -124,6 +125,25 @@ public class SoundTests : GameTest
 		Assert.Equal(3, played.Take(3).Distinct().Count());
 		Assert.Equal(3, played.Skip(3).Distinct().Count());
 		Assert.All(played, c => Assert.Contains(c, step.randomClips));
+	}
+
+	[Fact]
+	public void LevelStartFadesTheMixerVolumesUpAndASetVolumeEndsAFadeInDecibels()
+	{
+		StartLevel();
+		AudioMixer mixer = AudioManager.Instance.MainMixer;
+		Host.RunSeconds(1.1f);
+		Assert.True(mixer.GetFloat("MusicVolume", out float music));
+		Assert.Equal(0f, music, 3);
+		AudioManager.Instance.FadeVolumeTo(AudioManager.VolumeType.MusicVolume, 0f, 2f);
+		Host.RunSeconds(0.5f);
+		AudioManager.Instance.SetVolume(AudioManager.VolumeType.MusicVolume, 0.5f);
+		Host.RunSeconds(2f);
+		mixer.GetFloat("MusicVolume", out music);
+		Assert.Equal(-6.02f, music, 2);
+		AudioManager.Instance.SetVolume(AudioManager.VolumeType.SFXVolume, 0f);
+		mixer.GetFloat("SFXVolume", out float sfx);
+		Assert.Equal(-80f, sfx);
 	}
 
 	[Fact]
