@@ -54,13 +54,6 @@ public static partial class GameScenes
 		return points;
 	}
 
-	static Renderer Skin(GameObject go)
-	{
-		Renderer r = go.AddComponent<MeshRenderer>();
-		r.sharedMaterial = new Material(Shader.Find("Standard"));
-		return r;
-	}
-
 	static LookAtIK Head(Character c, float height)
 	{
 		LookAtIK ik = c.gameObject.AddComponent<LookAtIK>();
@@ -83,7 +76,7 @@ public static partial class GameScenes
 	static void Wolf(Vector3 home)
 	{
 		Wolf wolf = Creature<Wolf>("Wolf", home, 0.4f, 1f);
-		wolf.wolfRenderer = Skin(wolf.gameObject);
+		wolf.wolfRenderer = Solid(wolf.gameObject);
 		wolf.particles = new List<ParticleSystem> { New("Flames", wolf.transform).AddComponent<ParticleSystem>() };
 		wolf.lookIK = Head(wolf, 0.8f);
 		wolf.waitingSpots = Points("WolfWait", home, new Vector3(-12f, 0f, -10f), new Vector3(12f, 0f, -10f));
@@ -112,7 +105,7 @@ public static partial class GameScenes
 		Resources.Register("Objects/KarenClean", () => KillActor("KarenClean"));
 		Resources.Register("Objects/DraugClean", () => KillActor("DraugClean"));
 		Draug draug = Creature<Draug>("Draug", home);
-		draug.Renderer = Skin(draug.gameObject);
+		draug.Renderer = Solid(draug.gameObject);
 		New("Mist", draug.transform).AddComponent<ParticleSystem>();
 		DraugController vision = New("DraugVision").AddComponent<DraugController>();
 		vision.SwapMaterial = new Material(Shader.Find("Standard"));

@@ -275,13 +275,6 @@ public static partial class GameScenes
 			return scene;
 		}
 
-		static MeshRenderer Solid(GameObject go)
-		{
-			MeshRenderer r = go.AddComponent<MeshRenderer>();
-			r.sharedMaterial = new Material(Shader.Find("Standard"));
-			return r;
-		}
-
 		static Gradient Ramp(Color from, Color to)
 		{
 			return new Gradient { colorKeys = new[] { new GradientColorKey { color = from }, new GradientColorKey { color = to, time = 1f } },

@@ -54,6 +54,14 @@ public static partial class GameScenes
 		return go;
 	}
 
+	/// <summary>A renderer with a plain material of its own.</summary>
+	public static MeshRenderer Solid(GameObject go)
+	{
+		MeshRenderer r = go.AddComponent<MeshRenderer>();
+		r.sharedMaterial = new Material(Shader.Find("Standard"));
+		return r;
+	}
+
 	static void Loading()
 	{
 		Image bar = New("ProgressBar").AddComponent<Image>();
@@ -136,8 +144,7 @@ public static partial class GameScenes
 		Flashlight flashlight = go.AddComponent<Flashlight>();
 		flashlight.lightSource = New("FlashlightTip", go.transform, new Vector3(0.2f, 1.3f, 0.3f)).AddComponent<Light>();
 		flashlight.MeshHolder = New("FlashlightMesh", go.transform, new Vector3(0.2f, 1.3f, 0.2f));
-		flashlight.glassRenderer = flashlight.MeshHolder.AddComponent<MeshRenderer>();
-		flashlight.glassRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+		flashlight.glassRenderer = Solid(flashlight.MeshHolder);
 		flashlight.armOptions.flashlightIK = go.AddComponent<AimIK>();
 		flashlight.armOptions.flashlightIK.solver.target = New("FlashlightAim", go.transform, new Vector3(0.2f, 1.3f, 3f)).transform;
 		flashlight.armOptions.animator = go.GetComponent<Animator>();
@@ -205,7 +212,7 @@ public static partial class GameScenes
 		Player player = BuildPlayer(new Vector3(0f, 0f, group));
 		CameraControl camera = BuildCamera(player);
 		GameObject logo = New("Logo", null, new Vector3(0f, 2f, 5f));
-		logo.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+		Solid(logo);
 		SplashScreenGDC2016 splash = New("Splash").AddComponent<SplashScreenGDC2016>();
 		splash.startPosition = New("StartPosition", null, new Vector3(0f, 2f, 2f));
 		splash.cameraObject = camera.gameObject;

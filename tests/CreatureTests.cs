@@ -6,15 +6,10 @@ public class CreatureTests : GameTest
 {
 	Player player;
 
-	// Sounds outlive a test (the hearing system is static), so each test starts with none.
-	public CreatureTests() { typeof(AIHearingSystem).GetField("sounds", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.List<AISound>()); }
-
 	/// <summary>Loads the creature's level at its last checkpoint, then puts the player at a spot of the level.</summary>
 	T Level<T>(int group, Vector3 playerAt) where T : Component
 	{
-		SceneHandler.CurrentProgress = group * 10 + 2;
-		Host.Start(group + 2);
-		Host.Step();
+		StartLevel(group, 2);
 		player = Object.FindObjectOfType<Player>();
 		player.transform.position = playerAt;
 		return Object.FindObjectOfType<T>();

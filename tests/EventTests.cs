@@ -9,20 +9,12 @@ using Object = UnityEngine.Object;
 public class EventTests : GameTest
 {
 	static Transform Player { get { return Object.FindObjectOfType<Player>().transform; } }
-	static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 	static OverlayImages.Overlay Black { get { return OverlayImages.Instance.allOverlays[0]; } }
-
-	/// <summary>The game's clock starts afresh each test, so the last interact time of an earlier test is cleared.</summary>
-	public EventTests()
-	{
-		typeof(EventPlay).GetField("lastInteractTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
-	}
 
 	/// <summary>Loads a level at its first checkpoint and runs it past the events' first cooldown.</summary>
 	static void Level(int group)
 	{
-		SceneHandler.CurrentProgress = group * 10;
-		Host.Start(group + 2);
+		StartLevel(group);
 		Host.RunSeconds(1f);
 	}
 

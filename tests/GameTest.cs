@@ -19,8 +19,10 @@ public abstract class GameTest : IDisposable
 		Host.Reset();
 		Application.dataPath = dataPath;
 		foreach (var (type, field) in new[] { (typeof(SaveManager), "_saveFileInMemory"), (typeof(GameSettings), "_instance"),
-			(typeof(GraphicSettings), "_instance"), (typeof(GameManager), "instance"), (typeof(AudioManager), "instance") })
+			(typeof(GraphicSettings), "_instance"), (typeof(GameManager), "instance"), (typeof(AudioManager), "instance"), (typeof(PickUp), "_collectibles") })
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(AIHearingSystem).GetField("sounds", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Collections.Generic.List<AISound>());
+		DialogueSystem.TapeGraveyard.Clear();
 		// The clock restarts with each test: button states and the interact cooldown of the last one would hold.
 		foreach (PlayerInput.ButtonData data in PlayerInput.playerButtonData)
 			foreach (FieldInfo f in typeof(PlayerInput.ButtonData).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
@@ -40,6 +42,17 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected static string ActiveScene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+	/// <summary>Loads a game scene as Continue leaves it: the menu in pause mode, the player at the checkpoint slot.</summary>
+	protected static void StartLevel(int group, int slot = 0)
+	{
+		Menu.MenuType = Menu.MenuTypes.Pause;
+		SceneHandler.CurrentProgress = group * 10 + slot;
+		Host.Start(group + 2);
+		Host.Step();
+	}
+
+	protected static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
 
 	/// <summary>Runs frames until the condition holds; fails after the given number of frames.</summary>
 	protected static void RunUntil(Func<bool> condition, int maxFrames = 2000)

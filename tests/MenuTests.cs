@@ -100,8 +100,6 @@ public class MenuTests : GameTest
 	[Fact]
 	public void CollectionShowsTheTextOfUnlockedItemsOnly()
 	{
-		FieldInfo cache = typeof(PickUp).GetField("_collectibles", BindingFlags.Static | BindingFlags.NonPublic);
-		cache.SetValue(null, null);
 		SaveManager.ReadSaveFile().UnlockItem(1);
 		Collectible page = PickUp.Collectibles.Collectibles.Single(c => c.id == 1);
 		page.name = "Eriks Journal";
@@ -122,7 +120,6 @@ public class MenuTests : GameTest
 		Assert.Equal("Day one", panel.Contentfield.text);
 		Press(1, KeyCode.DownArrow);
 		Assert.Equal("", panel.Contentfield.text);
-		cache.SetValue(null, null);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -7,27 +7,18 @@ using Xunit;
 /// collectibles; rails and zones.</summary>
 public class PlayerTests : GameTest
 {
-	static readonly FieldInfo collectibles = typeof(PickUp).GetField("_collectibles", BindingFlags.Static | BindingFlags.NonPublic);
 	Player player;
-
-	public PlayerTests()
-	{
-		collectibles.SetValue(null, null);
-		typeof(EventPlay).GetField("lastInteractTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
-	}
 
 	/// <summary>Plays the level of the group from its first checkpoint, after its first second.</summary>
 	void Level(int group)
 	{
-		Menu.MenuType = Menu.MenuTypes.Pause;
-		Host.Start(group + 2);
-		Host.Run(60);
+		StartLevel(group);
+		Host.Run(59);
 		player = Object.FindObjectOfType<Player>();
 	}
 
 	void MoveTo(float x, float z) { player.transform.position = new Vector3(x, 0f, z); Host.Run(5); }
 
-	static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
 
 	static Vector3 Flat(Vector3 v) { return Vector3.ProjectOnPlane(v, Vector3.up).normalized; }
 
@@ -121,7 +112,6 @@ public class PlayerTests : GameTest
 		Assert.Contains("\"unlocks\":[1,", System.IO.File.ReadAllText(System.IO.Path.Combine(dataPath, "Savefile.json")));
 		Assert.Null(GameObject.Find("Chandelier/MainLight") ?? GameObject.Find("Page/PageMesh"));
 		Assert.Empty(Host.Exceptions);
-		collectibles.SetValue(null, null);
 	}
 
 	[Fact]

@@ -46,9 +46,8 @@ public class SessionTests : GameTest
 	[Fact]
 	public void WalkingIntoACheckpointSavesItAndWIsForward()
 	{
-		Menu.MenuType = Menu.MenuTypes.Pause;
-		Host.Start(2);
-		Host.Run(2);
+		StartLevel(0);
+		Host.Step();
 		Player player = Object.FindObjectOfType<Player>();
 		Vector3 start = player.transform.position;
 		Press(30, KeyCode.W);
@@ -63,9 +62,8 @@ public class SessionTests : GameTest
 	[Fact]
 	public void EscapePausesAndUnpausesAndSavesBothSettingsFiles()
 	{
-		Menu.MenuType = Menu.MenuTypes.Pause;
-		Host.Start(2);
-		Host.Run(2);
+		StartLevel(0);
+		Host.Step();
 		File.Delete(Path.Combine(dataPath, "GameSettings.json"));
 		File.Delete(Path.Combine(dataPath, "GraphicSettings.json"));
 		Press(1, KeyCode.Escape);
@@ -83,9 +81,8 @@ public class SessionTests : GameTest
 	[Fact]
 	public void ADeathIsCountedOnceAndReloadsTheCheckpoint()
 	{
-		Menu.MenuType = Menu.MenuTypes.Pause;
-		Host.Start(2);
-		Host.Run(2);
+		StartLevel(0);
+		Host.Step();
 		SceneHandler first = SceneHandler.Instance;
 		Player player = Object.FindObjectOfType<Player>();
 		player.SendMessage("Die", 5f);

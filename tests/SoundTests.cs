@@ -11,9 +11,8 @@ public class SoundTests : GameTest
 
 	void StartLevel()
 	{
-		Menu.MenuType = Menu.MenuTypes.Pause;
-		Host.Start(2);
-		Host.Run(2);
+		StartLevel(0);
+		Host.Step();
 		player = Object.FindObjectOfType<Player>();
 	}
 

@@ -12,14 +12,12 @@ public class StoryTests : GameTest, System.IDisposable
 	const string Mother = "stage001_mother_in_game_018", Espen = "stage001_espen_in_game_017";
 	static readonly string shippedResources = Resources.root;
 
-	public StoryTests() { DialogueSystem.TapeGraveyard.Clear(); }
 
 	public new void Dispose() { Resources.root = shippedResources; base.Dispose(); }
 
 	static DialogueSystem Level(int group)
 	{
-		Host.Start(group + 2);
-		Host.Step();
+		StartLevel(group);
 		return DialogueSystem.Instance;
 	}
 
