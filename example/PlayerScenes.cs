@@ -72,6 +72,9 @@ public static partial class GameScenes
 			water.layer = LayersAndTags.Water_Layer;
 			Box(water, new Vector3(8f, 1f, 4f));
 			water.AddComponent<LimitMovement>().targets.Add(go);
+			GameObject surface = New("WaterSurface", water.transform, new Vector3(0f, 0.45f, 0f));
+			surface.layer = LayersAndTags.Water_Layer;
+			surface.AddComponent<BoxCollider>().size = new Vector3(8f, 0.1f, 4f);
 			GameObject bush = New("Bush", null, new Vector3(0f, 0.5f, 16f));
 			bush.layer = LayersAndTags.DenseFoliage_Layer;
 			Box(bush, new Vector3(4f, 2f, 3f));

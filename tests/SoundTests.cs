@@ -185,6 +185,9 @@ public class SoundTests : GameTest
 		Input.SetKey(KeyCode.LeftShift, true);
 		RunUntil(() => UnfabricManager.IsEventActive("PlayerFootstepWoodSprint", player.gameObject), 120);
 		Assert.Contains(AIHearingSystem.GetHeardSounds(player.transform.position + Vector3.right * 12f, 0f), s => s.source == player.gameObject);
+		Input.SetKey(KeyCode.LeftShift, false);
+		player.transform.position = GameObject.Find("Water").transform.position;
+		RunUntil(() => UnfabricManager.IsEventActive("PlayerFootstepWater", player.gameObject), 120);
 		Assert.Empty(Host.Exceptions);
 	}
 
