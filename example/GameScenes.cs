@@ -158,7 +158,7 @@ public static partial class GameScenes
 
 	public static CameraControl BuildCamera(Player player)
 	{
-		GameObject go = New("Main Camera", null, player.transform.position + new Vector3(0f, 1.6f, -1.2f));
+		GameObject go = New("Main Camera", null, player.transform.position + new Vector3(-0.5f, 1.6f, -1.2f));
 		go.tag = "MainCamera";
 		go.AddComponent<Camera>();
 		go.AddComponent<AudioListener>();
