@@ -65,29 +65,24 @@ public static class AchievementsAndStats
 
 	public static void UpdateCollectibleProgress()
 	{
-		SaveManager.SaveFile save = SaveManager.ReadSaveFile();
-		int found = 0;
-		for (int id = 0; id < _saveFlagCount; id++)
-		{
-			if (save.IsItemUnlocked(id))
-			{
-				found++;
-			}
-		}
-		SetStat(Stat.collectibles_found, found);
+		SetStat(Stat.collectibles_found, CountFlags(SaveManager.ReadSaveFile().IsItemUnlocked));
 	}
 
 	public static void UpdateDoorsProgress()
 	{
-		SaveManager.SaveFile save = SaveManager.ReadSaveFile();
-		int opened = 0;
+		SetStat(Stat.doors_opened, CountFlags(SaveManager.ReadSaveFile().IsDoorOpened));
+	}
+
+	private static int CountFlags(System.Func<int, bool> isSet)
+	{
+		int count = 0;
 		for (int id = 0; id < _saveFlagCount; id++)
 		{
-			if (save.IsDoorOpened(id))
+			if (isSet(id))
 			{
-				opened++;
+				count++;
 			}
 		}
-		SetStat(Stat.doors_opened, opened);
+		return count;
 	}
 }
