@@ -742,7 +742,7 @@ public class ChapterPanel : BasePanel
     /// </summary>
     private CheckpointButton SetupButton(Transform parent, int index, CheckpointHolder cp)
     {
-        // Stored on the holder so SelectChapterMenu can select this button later.
+        // Kept on the holder of the language array that is active during Awake.
         GameObject checkObj = cp.gameobject = Instantiate(
             CheckpointPrefab.gameObject
         );

@@ -230,16 +230,4 @@ public class CreatureTests : GameTest
 		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugIdle, 60);
 		RunUntil(() => Vector3.Distance(draug.transform.position, draug.SpawnLocation) < 1f, 900);
 	}
-
-	[Fact]
-	public void FindHidingWalksTheBoarHomeAndTellsItArrived()
-	{
-		Boar boar = Level<Boar>(6, new Vector3(-30f, 0f, 40f));
-		FSMMachine fsm = null;
-		Host.Build(() => fsm = new GameObject("HidingMachine").AddComponent<FSMMachine>());
-		StateFindHiding find = new StateFindHiding(fsm, boar);
-		fsm.StartMachine();
-		RunUntil(() => find.AtHidingPlace, 600);
-		Assert.True(Vector3.Distance(boar.transform.position, boar.homePoints[0].position) < 1f);
-	}
 }

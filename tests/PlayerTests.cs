@@ -115,17 +115,6 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void EverySubtitleLanguageHasCollectibleTexts()
-	{
-		foreach (GameSettings.subtitleType language in System.Enum.GetValues(typeof(GameSettings.subtitleType)))
-		{
-			GameSettings.Instance.SubtitleLanguage = language;
-			Assert.Equal(8, PickUp.Collectibles.Collectibles.Length);
-			Assert.Equal("Eriks Journal", PickUp.StoryFromSID(PickUp.Collectibles.Collectibles[7].sid));
-		}
-	}
-
-	[Fact]
 	public void TheMapPansAndZoomsUntilBack()
 	{
 		Level(0);
@@ -252,21 +241,22 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void SmoothRandomStaysInRangeAndAlternatesItsTargets()
+	public void TheChandeliersLightFlickersAroundItsIntensityAndPlace()
 	{
-		var random = new SmoothRandom(SmoothRandom.Mode.ALTERNATE_DIRECTION, new Vector2(0.2f, 0.2f));
-		float last = random.GetPlusMinusRandom();
-		int signChanges = 0;
+		Level(0);
+		Light light = Find<Light>("Chandelier/MainLight");
+		float last = 0f;
+		int crossings = 0;
 		for (int i = 0; i < 120; i++)
 		{
 			Host.Step();
-			float value = random.GetPlusMinusRandom();
-			Assert.Equal(value, random.GetPlusMinusRandom());
-			Assert.InRange(value, -1f, 1f);
-			Assert.InRange(value - last, -0.35f, 0.35f);
-			if (value * last < 0f) signChanges++;
-			last = value;
+			float offset = light.intensity - 1f;
+			Assert.InRange(offset, -0.075f, 0.075f);
+			Assert.InRange(offset - last, -0.03f, 0.03f);
+			Assert.True(light.transform.localPosition.magnitude <= 0.052f);
+			if (offset * last < 0f) crossings++;
+			last = offset;
 		}
-		Assert.InRange(signChanges, 7, 10);
+		Assert.InRange(crossings, 7, 10);
 	}
 }

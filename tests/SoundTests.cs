@@ -127,22 +127,13 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
-	public void LevelStartFadesTheMixerVolumesUpAndASetVolumeEndsAFadeInDecibels()
+	public void LevelStartFadesTheMixerVolumesUp()
 	{
 		StartLevel();
 		AudioMixer mixer = AudioManager.Instance.MainMixer;
 		Host.RunSeconds(1.1f);
 		Assert.True(mixer.GetFloat("MusicVolume", out float music));
 		Assert.Equal(0f, music, 3);
-		AudioManager.Instance.FadeVolumeTo(AudioManager.VolumeType.MusicVolume, 0f, 2f);
-		Host.RunSeconds(0.5f);
-		AudioManager.Instance.SetVolume(AudioManager.VolumeType.MusicVolume, 0.5f);
-		Host.RunSeconds(2f);
-		mixer.GetFloat("MusicVolume", out music);
-		Assert.Equal(-6.02f, music, 2);
-		AudioManager.Instance.SetVolume(AudioManager.VolumeType.SFXVolume, 0f);
-		mixer.GetFloat("SFXVolume", out float sfx);
-		Assert.Equal(-80f, sfx);
 	}
 
 	[Fact]

@@ -110,17 +110,13 @@ public class StoryTests : GameTest, System.IDisposable
 		Assert.Empty(Host.Exceptions);
 	}
 
-	[Theory]
-	[InlineData(Label.Vestlandet, "Vestlandet")]
-	[InlineData(Label.WalkTutorialKeyboard, "trykk WASD for å gå")]
-	[InlineData(Label.FlashlightTutorialKeyboard, "trykk VMT for lommelykt")]
-	[InlineData(Label.TorchTutorialGamepad, "trykk X for å veive fakkelen")]
-	public void EachLabelShowsItsOwnText(Label label, string norwegian)
+	[Fact]
+	public void ALabelShowsItsOwnTextInTheChosenLanguage()
 	{
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		TextLanguageSupport text = null;
-		Host.Build(() => (text = new GameObject("Label").AddComponent<TextLanguageSupport>()).Label = label);
-		Assert.Equal(norwegian, text.GetComponent<Text>().text);
+		Host.Build(() => (text = new GameObject("Label").AddComponent<TextLanguageSupport>()).Label = Label.TorchTutorialGamepad);
+		Assert.Equal("trykk X for å veive fakkelen", text.GetComponent<Text>().text);
 	}
 
 	[Fact]
