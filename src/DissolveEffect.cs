@@ -8,8 +8,8 @@ using System.Collections;
 [RequireComponent(typeof(Renderer))]
 public class DissolveEffect : MonoBehaviour
 {
-    public string amountProperty = "_DissolveAmount";
-    public string originProperty = "_DissolveOrigin";
+    const string amountProperty = "_DissolveAmount";
+    const string originProperty = "_DissolveOrigin";
 
     private Renderer rend;
     private Coroutine dissolving;

@@ -29,7 +29,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -59,6 +58,5 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
 		public void StopCoroutine(IEnumerator routine) { coroutines.FirstOrDefault(c => c.Runs(routine))?.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -13,33 +13,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float seconds) { until = Time.realtimeSinceStartup + seconds; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -52,7 +25,7 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Phase { Fixed, Update, EndOfFrame }
+		internal enum Phase { Update, EndOfFrame }
 
 		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -91,11 +64,9 @@ namespace UnityEngine
 			switch (wait)
 			{
 				case WaitForEndOfFrame _: return phase == Phase.EndOfFrame && Host.phaseTick > tick;
-				case WaitForFixedUpdate _: return phase == Phase.Fixed && Host.phaseTick > tick;
 				case WaitForSeconds _: return phase == Phase.Update && Time.time >= resumeAt && Time.frameCount > frame;
 				case Coroutine other: return phase == Phase.Update && other.done;
 				case AsyncOperation op: return phase == Phase.Update && op.isDone;
-				case CustomYieldInstruction custom: return phase == Phase.Update && !custom.keepWaiting;
 				default: return phase == Phase.Update && Time.frameCount > frame;
 			}
 		}
@@ -116,7 +87,7 @@ namespace UnityEngine
 					return;
 				}
 				object y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
+				if (y is IEnumerator nested) { stack.Push(nested); continue; }
 				Wait(y);
 				return;
 			}

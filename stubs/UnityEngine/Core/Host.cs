@@ -95,7 +95,6 @@ namespace UnityEngine
 				Time.deltaTime = Time.fixedDeltaTime;
 				Each("FixedUpdate");
 				Physics.Step();
-				Resume(Coroutine.Phase.Fixed);
 				Time.deltaTime = dt;
 			}
 			Each("Update");
@@ -310,7 +309,6 @@ namespace UnityEngine
 
 		static SceneEntry Entry(int index) { return buildList.FirstOrDefault(s => s.index == index) ?? throw new ArgumentException("Scene " + index + " is not in the build list"); }
 		static SceneEntry Entry(string name) { return buildList.FirstOrDefault(s => s.name == name) ?? throw new ArgumentException("Scene '" + name + "' is not in the build list"); }
-		internal static Scene SceneAt(int index) { SceneEntry e = buildList.FirstOrDefault(s => s.index == index); return e == null ? default(Scene) : new Scene(e.index, e.name); }
 
 		internal static void RequestLoad(int index) { pendingLoad = Entry(index); }
 		internal static void RequestLoad(string name) { pendingLoad = Entry(name); }
@@ -341,7 +339,7 @@ namespace UnityEngine
 
 		static void LoadNow(SceneEntry entry)
 		{
-			foreach (GameObject go in Roots().ToArray()) if (!go.keepOnLoad) DestroyNow(go);
+			foreach (GameObject go in Roots().ToArray()) DestroyNow(go);
 			activeScene = new Scene(entry.index, entry.name);
 			Time.timeSinceLevelLoad = 0f;
 			Build(entry.build);

@@ -1,21 +1,17 @@
 // Stand-in for UnityEngine.SceneManagement (Unity is not rebuilt here): scenes of the build list the host registers.
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
-
 	public struct Scene
 	{
 		internal Scene(int buildIndex, string name) { this.buildIndex = buildIndex; this.name = name; }
 		public int buildIndex { get; }
 		public string name { get; }
-		public bool IsValid() { return name != null; }
 	}
 
 	public static class SceneManager
 	{
 		public static int sceneCountInBuildSettings { get { return Host.SceneCount; } }
 		public static Scene GetActiveScene() { return Host.activeScene; }
-		public static Scene GetSceneByBuildIndex(int buildIndex) { return Host.SceneAt(buildIndex); }
 		/// <summary>The scene loads at the end of this frame.</summary>
 		public static void LoadScene(int sceneBuildIndex) { Host.RequestLoad(sceneBuildIndex); }
 		public static void LoadScene(string sceneName) { Host.RequestLoad(sceneName); }

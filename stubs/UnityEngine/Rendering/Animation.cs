@@ -10,8 +10,6 @@ namespace UnityEngine
         public int fullPathHash;
     }
 
-    public class RuntimeAnimatorController : Object { }
-
     public class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
@@ -59,7 +57,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return layerIndex == 0 ? current : new AnimatorStateInfo(); }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Clamp = 1 }
     public enum QueueMode { CompleteOthers, PlayNow = 2 }
 
     public class AnimationClip : Object

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit, Forward, DeferredLighting, DeferredShading }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum RenderingPath { UsePlayerSettings = -1, DeferredShading = 3 }
 
     public class Camera : Behaviour
     {
@@ -56,8 +56,8 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightType { Spot, Directional, Point }
+    public enum LightShadows { None, Soft = 2 }
     public enum ShadowResolution { Low, Medium, High, VeryHigh }
 
     public class Light : Behaviour
@@ -118,7 +118,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum LightShadowResolution { FromQualitySettings = -1, Low, Medium, High, VeryHigh }
-    public enum AmbientMode { Skybox, Trilight, Flat = 3, Custom }
-    public enum TextureDimension { Unknown = -1, None, Tex2D = 2, Tex3D, Cube, Tex2DArray }
+    public enum LightShadowResolution { FromQualitySettings = -1 }
+    public enum AmbientMode { Skybox, Trilight }
+    public enum TextureDimension { Tex2D = 2 }
 }

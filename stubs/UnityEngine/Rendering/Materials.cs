@@ -55,11 +55,11 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum CubemapFace { Unknown = -1, PositiveX, NegativeX, PositiveY, NegativeY, PositiveZ, NegativeZ }
+    public enum TextureFormat { ARGB32 = 5 }
+    public enum RenderTextureFormat { ARGBHalf = 2 }
+    public enum FilterMode { Bilinear = 1 }
+    public enum TextureWrapMode { Clamp = 1 }
+    public enum CubemapFace { PositiveX, NegativeX, PositiveY, NegativeY, PositiveZ, NegativeZ }
 
     public class Texture : Object
     {

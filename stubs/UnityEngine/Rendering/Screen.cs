@@ -36,7 +36,7 @@ namespace UnityEngine
         public static CursorLockMode lockState;
     }
 
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum ScaleMode { StretchToFill, ScaleToFit = 2 }
 
     public class GUIStyleState
     {
