@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The build list and the objects each scene holds, built in code as the scene files would hold them:
-/// 0 boot, 1 loading, game scene groups 0-9 at 2-11, their splash scenes at 12-21, the logo scene and
-/// BrightnessScene.
+/// 0 the logo (the game's first scene), 1 loading, game scene groups 0-9 at 2-11, their splash scenes at 12-21,
+/// and BrightnessScene, where the logo leads, which carries on as the boot scene.
 /// </summary>
 public static partial class GameScenes
 {
@@ -17,7 +17,7 @@ public static partial class GameScenes
 	{
 		BindInput();
 		RegisterPlayerAssets();
-		Host.RegisterScene(0, "Boot", () => New("Boot").AddComponent<StartGameInBootScene>().thisIsBootScene = true);
+		Host.RegisterScene(0, "Logo", Logo);
 		Host.RegisterScene(1, "Loading", Loading);
 		for (int g = 0; g < Groups; g++)
 		{
@@ -25,8 +25,7 @@ public static partial class GameScenes
 			Host.RegisterScene(group + 2, "Level" + group, () => Level(group));
 			Host.RegisterScene(group + 12, "Splash" + group, () => Splash(group));
 		}
-		Host.RegisterScene(22, "Logo", Logo);
-		Host.RegisterScene(23, "BrightnessScene", () => New("Brightness").AddComponent<StartGameInBootScene>());
+		Host.RegisterScene(22, "BrightnessScene", () => New("Brightness").AddComponent<StartGameInBootScene>().thisIsBootScene = true);
 	}
 
 	/// <summary>The project's input settings: the named axes that PlayerInput reads, driven by keys.</summary>

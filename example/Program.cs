@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Does Unity's part: registers the build list, starts the boot scene and runs the frame loop.
+/// Does Unity's part: registers the build list, starts its first scene (the logo) and runs the frame loop.
 /// Each line of standard input is one step: the keys held (KeyCode names, e.g. "W LeftShift"), optional
 /// "mouse=dx,dy", and the number of frames to hold them (default 1); "quit" stops. Without input the
 /// game runs for the frames given as the first argument (default 600). The log goes to the console.
@@ -40,7 +40,8 @@ public static class Program
 			Host.Run(frames);
 			Player player = UnityEngine.Object.FindObjectOfType<Player>();
 			Console.WriteLine("[frame " + Time.frameCount + "] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name
-				+ (player != null ? ", player at " + player.transform.position : "") + (GameManager.Instance.GamePaused ? ", paused" : ""));
+				+ (player != null ? ", player at " + player.transform.position : "") + (GameManager.Instance.GamePaused ? ", paused" : "")
+				+ (Camera.main != null ? ", camera at " + Camera.main.transform.position : "") + ", volume " + AudioListener.volume.ToString("0.00"));
 		}
 		return 0;
 	}

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Scales the colour of this object's material by the game brightness (0..1). GameSettings sets it
-/// on every instance in the scene.
+/// Scales the colour of this object's material by the game brightness (0..1), taken from GameSettings
+/// when it wakes. GameSettings sets it on every instance in the scene.
 /// </summary>
 [RequireComponent(typeof(Renderer))]
 public class BrightnessAdjustment : MonoBehaviour
@@ -15,6 +15,7 @@ public class BrightnessAdjustment : MonoBehaviour
     {
         material = GetComponent<Renderer>().material;
         originalColor = material.GetColor("_Color");
+        CurrentBrightness = GameSettings.Instance.GameBrightness;
     }
 
     public float CurrentBrightness

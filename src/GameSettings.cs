@@ -192,6 +192,7 @@ public class GameSettings {
     if (_instance == null) {
       _instance = new GameSettings();
     }
+    _instance.MasterVolume = _instance.MasterVolume;
     SaveSettingsToFile();
   }
 

@@ -5,23 +5,32 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Start and session: boot, loading, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
+/// <summary>Start and session: logo, boot, loading, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
 public class SessionTests : GameTest
 {
 	void Save(int current, int progression) { File.WriteAllText(Path.Combine(dataPath, "Savefile.json"), "{\"Progression\":" + progression + ",\"Current\":" + current + "}"); }
 	SaveManager.SaveFile SavedFile() { return JsonUtility.FromJson<SaveManager.SaveFile>(File.ReadAllText(Path.Combine(dataPath, "Savefile.json"))); }
+	void Settings(string json) { File.WriteAllText(Path.Combine(dataPath, "GameSettings.json"), json); }
 
 	[Fact]
-	public void BootGoesThroughTheLoadingBarToTheSplashOfTheSavedCheckpoint()
+	public void TheLogoLeadsThroughBrightnessSceneAndTheLoadingBarToTheSavedSplashWithTheSavedSettings()
 	{
 		Save(21, 21);
+		Settings("{\"masterVolume\":0.5,\"gameBrightness\":0.4}");
 		Host.Start(0);
+		Host.RunSeconds(6.5f);
+		Assert.Equal("Logo", ActiveScene);
+		Assert.True(((MovieTexture)Object.FindObjectOfType<AntagonistLogoLogic>().GetComponent<Renderer>().material.mainTexture).isPlaying);
+		Host.RunSeconds(1f);
+		Assert.Equal("BrightnessScene", ActiveScene);
 		RunUntil(() => ActiveScene == "Loading");
 		Image bar = Object.FindObjectOfType<LoadingScreen>().progressbar;
 		RunUntil(() => bar.fillAmount > 0.5f);
 		Assert.Equal("Loading", ActiveScene);
 		RunUntil(() => ActiveScene == "Splash2");
 		Assert.True(Object.FindObjectOfType<MainMenuPanel>().gameObject.activeInHierarchy);
+		Assert.Equal(0.25f, AudioListener.volume, 4);
+		Assert.Equal(0.4f, Find<Renderer>("BrightnessOverlay").material.GetColor("_Color").r, 4);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -93,16 +102,5 @@ public class SessionTests : GameTest
 		Assert.Equal("Level0", ActiveScene);
 		Assert.Equal(1, AchievementsAndStats.Stats[AchievementsAndStats.Stat.player_death]);
 		Assert.Empty(Host.Exceptions);
-	}
-
-	[Fact]
-	public void TheLogoPlaysItsMovieThenLoadsBrightnessSceneAfterSevenSeconds()
-	{
-		Host.Start(22);
-		Host.RunSeconds(6.5f);
-		Assert.Equal("Logo", ActiveScene);
-		Assert.True(((MovieTexture)Object.FindObjectOfType<AntagonistLogoLogic>().GetComponent<Renderer>().material.mainTexture).isPlaying);
-		Host.RunSeconds(1f);
-		Assert.Equal("BrightnessScene", ActiveScene);
 	}
 }

@@ -54,7 +54,7 @@ namespace UnityEngine
 			Time.Reset(); Input.Reset(); Resources.Reset(); AudioListener.Reset();
 		}
 
-		/// <summary>Starts the game as the player would: loads the build list's scene (0, the boot scene) now.</summary>
+		/// <summary>Starts the game as the player would: loads the build list's scene (0, the first scene) now.</summary>
 		public static void Start(int sceneIndex = 0) { LoadNow(Entry(sceneIndex)); }
 
 		/// <summary>Creates objects with their Awake and OnEnable held back until build returns, as a loading scene does.</summary>
