@@ -203,7 +203,8 @@ public static partial class GameScenes
 		ScriptedEvents(group, player);
 	}
 
-	/// <summary>A splash scene: the level's view with the logo, music, voice and tape, and the main menu.</summary>
+	/// <summary>A splash scene: the level's view with the logo (white, so it can fade), music, voice and tape (blank
+	/// clips, as the sound bank's), and the main menu.</summary>
 	public static void Splash(int group)
 	{
 		Common();
@@ -211,13 +212,13 @@ public static partial class GameScenes
 		Player player = BuildPlayer(new Vector3(0f, 0f, group));
 		CameraControl camera = BuildCamera(player);
 		GameObject logo = New("Logo", null, new Vector3(0f, 2f, 5f));
-		Solid(logo);
+		Solid(logo).sharedMaterial.SetColor("_Color", Color.white);
 		SplashScreenGDC2016 splash = New("Splash").AddComponent<SplashScreenGDC2016>();
 		splash.startPosition = New("StartPosition", null, new Vector3(0f, 2f, 2f));
 		splash.cameraObject = camera.gameObject;
 		splash.logoRenderer = logo.GetComponent<MeshRenderer>();
-		splash.musicSource = New("Music").AddComponent<AudioSource>();
-		splash.voiceSource = New("Voice").AddComponent<AudioSource>();
-		splash.tapeSource = New("Tape").AddComponent<AudioSource>();
+		splash.musicSource = SoundSource(New("Music"), SoundClip("splash_music", 60f), true, 0f);
+		splash.voiceSource = SoundSource(New("Voice"), SoundClip("splash_voice", 20f), false, 0f);
+		splash.tapeSource = SoundSource(New("Tape"), SoundClip("splash_tape", 20f), true, 0f);
 	}
 }

@@ -15,6 +15,7 @@ public class SplashScreenGDC2016 : MonoBehaviour
     public AudioSource tapeSource;
     CameraControl cameraScript;
     Vector3 goalPos;
+    Quaternion goalRot;
     bool setUp;
     bool ready;
 
@@ -37,10 +38,11 @@ public class SplashScreenGDC2016 : MonoBehaviour
 	void Update ()
     {
 		// Setup runs in the first Update, not in Start, so the camera's resting position is read
-		// after other scripts have placed it; goalPos is kept but not read afterwards.
+		// after other scripts have placed it; the intro flies the camera back to goalPos and goalRot.
 		if(ready && !setUp)
         {
             goalPos = cameraObject.transform.position;
+            goalRot = cameraObject.transform.rotation;
             cameraScript.enabled = false;
             cameraObject.transform.position = startPosition.transform.position;
             cameraObject.transform.rotation = startPosition.transform.rotation;
@@ -104,10 +106,8 @@ public class SplashScreenGDC2016 : MonoBehaviour
             // Camera control is disabled, so the orbit point is set only on the script's own state
             // here.
             cameraScript.SetOrbitPoint(1f);
-            // This lerps from the current camera position, not a stored goal, so the path is not a
-            // straight line; it ends exactly at startPosition when progress reaches 1.
-            cameraObject.transform.position = Vector3.Lerp(startPosition.transform.position, cameraObject.transform.position, moveSmoothProgress);
-            cameraObject.transform.rotation = Quaternion.Slerp(startPosition.transform.rotation, cameraObject.transform.rotation, moveSmoothProgress);
+            cameraObject.transform.position = Vector3.Lerp(startPosition.transform.position, goalPos, moveSmoothProgress);
+            cameraObject.transform.rotation = Quaternion.Slerp(startPosition.transform.rotation, goalRot, moveSmoothProgress);
 
             // Voiceover and tape start once 75 percent of the logo fade has passed, about 1.1 s
             // in.

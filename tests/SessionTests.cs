@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Start and session: logo, boot, loading, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
+/// <summary>Start and session: logo, boot, loading, splash, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
 public class SessionTests : GameTest
 {
 	void Save(int current, int progression) { File.WriteAllText(Path.Combine(dataPath, "Savefile.json"), "{\"Progression\":" + progression + ",\"Current\":" + current + "}"); }
@@ -31,6 +31,26 @@ public class SessionTests : GameTest
 		Assert.True(Object.FindObjectOfType<MainMenuPanel>().gameObject.activeInHierarchy);
 		Assert.Equal(0.25f, AudioListener.volume, 4);
 		Assert.Equal(0.4f, Find<Renderer>("BrightnessOverlay").material.GetColor("_Color").r, 4);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ESplashFadesTheLogoStartsVoiceAndTapeAndFliesTheCameraBackToThePlayer()
+	{
+		Host.Start(12);
+		Transform camera = Camera.main.transform;
+		Vector3 home = camera.position;
+		Host.Step();
+		Assert.Equal(GameObject.Find("StartPosition").transform.position, camera.position);
+		Material logo = Find<Renderer>("Logo").material;
+		Press(1, KeyCode.E);
+		Host.RunSeconds(0.5f);
+		Assert.InRange(logo.GetColor("_Color").a, 0.1f, 0.9f);
+		Host.RunSeconds(1f);
+		Assert.Equal(0f, logo.GetColor("_Color").a);
+		Assert.True(Find<AudioSource>("Voice").isPlaying && Find<AudioSource>("Tape").isPlaying);
+		Host.RunSeconds(15.4f);
+		Assert.True(Vector3.Distance(home, camera.position) < 0.1f);
 		Assert.Empty(Host.Exceptions);
 	}
 
