@@ -22,7 +22,7 @@ public static partial class GameScenes
 	/// <summary>The builders of these levels' event content.</summary>
 	static class Events
 	{
-		/// <summary>Level 0: the sky, the yard gate, the arrival event, the outhouse and a creaking floor.</summary>
+		/// <summary>Level 0: the sky, the yard gate, the arrival event, the outhouse, a creaking floor and the level's end in the cave.</summary>
 		internal static void Yard(GameObject player)
 		{
 			Sky();
@@ -86,6 +86,9 @@ public static partial class GameScenes
 			dawn.GetComponent<BoxCollider>().isTrigger = true;
 			dawn.fadeTo = 0.5f;
 			dawn.fadeTime = 8f;
+
+			Spot("LevelEnd", new Vector3(0f, 1.5f, 52f), new Vector3(20f, 3f, 2f), Zone(player)).eventsToPlay
+				.Add(new EventStep { typeOfEvent = SEND_MESSAGE, objectToManipulate = Object.FindObjectOfType<SceneHandler>().gameObject, magicWord = "LoadNextLevel" });
 		}
 
 		/// <summary>The skydome: five domes, sun and moon with their lights, and the ambient fog, at night (progress 0.2).</summary>

@@ -442,10 +442,8 @@ public class SceneHandler : MonoBehaviour
 
         while (true)
         {
-            // Progress is not clamped, so the last step can overshoot the target volume slightly
-            // before the loop exits.
             float duration = Time.time - startTime;
-            float progress = duration / fadeintime;
+            float progress = Mathf.Clamp01(duration / fadeintime);
 
             GameSettings.Instance.MasterVolume = progress * targetVolume;
 

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Start and session: logo, boot, loading, splash, main menu, checkpoints, pause and death (shared/JOBS.md 1-6).</summary>
+/// <summary>Start and session: logo, boot, loading, splash, main menu, checkpoints, level end, pause and death (shared/JOBS.md 1-6).</summary>
 public class SessionTests : GameTest
 {
 	void Save(int current, int progression) { File.WriteAllText(Path.Combine(dataPath, "Savefile.json"), "{\"Progression\":" + progression + ",\"Current\":" + current + "}"); }
@@ -85,6 +85,22 @@ public class SessionTests : GameTest
 		Host.Run(3);
 		Assert.Equal(2, SavedFile().Current);
 		Assert.Equal(2, SavedFile().Progression);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void WalkingToTheLevelEndUnlocksItsAchievementAndLoadsTheNextLevelKeepingTheSavedVolume()
+	{
+		Settings("{\"masterVolume\":0.8}");
+		StartLevel(0, 2);
+		Host.RunSeconds(1f);
+		Object.FindObjectOfType<Player>().transform.position = GameObject.Find("LevelEnd").transform.position;
+		RunUntil(() => ActiveScene == "Level1" && SceneHandler.Instance != null);
+		Assert.Contains(AchievementsAndStats.Achievement.COMPLETE_STAGE0, AchievementsAndStats.Unlocked);
+		Assert.Equal(1, AchievementsAndStats.Stats[AchievementsAndStats.Stat.chapter_complete]);
+		Host.RunSeconds(1f);
+		Assert.Equal(10, SavedFile().Current);
+		Assert.Equal(0.8f, GameSettings.Instance.MasterVolume);
 		Assert.Empty(Host.Exceptions);
 	}
 
