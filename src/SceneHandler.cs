@@ -306,9 +306,7 @@ public class SceneHandler : MonoBehaviour
             if (Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.Alpha9))
             {
                 debugModeActive = false;
-                // Uses build index minus one, so this loads the first checkpoint of the previous
-                // scene group, not the current one.
-                int sceneRestart = (SceneManager.GetActiveScene().buildIndex - 1 - _gameIndexOffset) * 10;
+                int sceneRestart = (SceneManager.GetActiveScene().buildIndex - _gameIndexOffset) * 10;
                 LoadCheckPoint(sceneRestart);
             }
             if (Input.GetKey(KeyCode.LeftShift))

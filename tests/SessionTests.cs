@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -101,6 +102,21 @@ public class SessionTests : GameTest
 		Host.RunSeconds(1f);
 		Assert.Equal(10, SavedFile().Current);
 		Assert.Equal(0.8f, GameSettings.Instance.MasterVolume);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TheDebugRestartReloadsTheFirstCheckpointOfTheCurrentGroup()
+	{
+		StartLevel(1, 2);
+		Host.Step();
+		SceneHandler first = SceneHandler.Instance;
+		typeof(SceneHandler).GetField("allowDebugMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(first, true);
+		foreach (KeyCode key in new[] { KeyCode.S, KeyCode.U, KeyCode.P, KeyCode.E, KeyCode.R, KeyCode.M, KeyCode.O, KeyCode.M }) Press(1, key);
+		Press(1, KeyCode.LeftShift, KeyCode.Alpha9);
+		RunUntil(() => SceneHandler.Instance != null && SceneHandler.Instance != first);
+		Assert.Equal("Level1", ActiveScene);
+		Assert.Equal(10, SavedFile().Current);
 		Assert.Empty(Host.Exceptions);
 	}
 
