@@ -306,9 +306,7 @@ public class SceneHandler : MonoBehaviour
             if (Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.Alpha9))
             {
                 debugModeActive = false;
-                // Uses build index minus one, so this loads the first checkpoint of the previous
-                // scene group, not the current one.
-                int sceneRestart = (SceneManager.GetActiveScene().buildIndex - 1 - _gameIndexOffset) * 10;
+                int sceneRestart = (SceneManager.GetActiveScene().buildIndex - _gameIndexOffset) * 10;
                 LoadCheckPoint(sceneRestart);
             }
             if (Input.GetKey(KeyCode.LeftShift))
@@ -442,10 +440,8 @@ public class SceneHandler : MonoBehaviour
 
         while (true)
         {
-            // Progress is not clamped, so the last step can overshoot the target volume slightly
-            // before the loop exits.
             float duration = Time.time - startTime;
-            float progress = duration / fadeintime;
+            float progress = Mathf.Clamp01(duration / fadeintime);
 
             GameSettings.Instance.MasterVolume = progress * targetVolume;
 
