@@ -783,13 +783,13 @@ public class ChapterPanel : BasePanel
 
         SubmitEvent.callback.AddListener((eventData) =>
         {
-            // Set before the unlock check, so it also changes on a locked checkpoint.
-            Menu.MenuType = Menu.MenuTypes.Pause;
-
             // Reads the save again at the moment of submit instead of using the state from
             // OnEnable, so a locked entry never loads.
             if (SaveManager.ReadSaveFile().Progression >= cp.Id)
+            {
+                Menu.MenuType = Menu.MenuTypes.Pause;
                 SceneHandler.LoadCheckPoint(cp.Id, true);
+            }
         });
 
         check.EventTrigger.triggers.Add(SubmitEvent);
@@ -802,10 +802,11 @@ public class ChapterPanel : BasePanel
         // Mouse clicks take the same path as submit, because PointerClick does not raise Submit.
         MouseClickEvent.callback.AddListener((eventData) =>
         {
-            Menu.MenuType = Menu.MenuTypes.Pause;
-
             if (SaveManager.ReadSaveFile().Progression >= cp.Id)
+            {
+                Menu.MenuType = Menu.MenuTypes.Pause;
                 SceneHandler.LoadCheckPoint(cp.Id, true);
+            }
         });
 
         check.EventTrigger.triggers.Add(MouseClickEvent);

@@ -73,11 +73,14 @@ public class MenuTests : GameTest
 		Press(1, KeyCode.A);
 		Assert.Equal("Chapter: 5", panel.textfield.text);
 		Assert.All(Names(), n => Assert.Equal("???", n));
+		Press(1, KeyCode.Return);
 		Click("Next");
 		Assert.Equal("Chapter: 0", panel.textfield.text);
 
+		// A locked checkpoint loaded nothing, so back leaves the panel for the main menu, not the pause menu.
 		// After a subtitle language change the panel is reopened in that language and paging still selects.
 		Press(1, KeyCode.Escape);
+		Assert.False(GameManager.Instance.GamePaused);
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		Click("Chapters");
 		Press(1, KeyCode.D);
