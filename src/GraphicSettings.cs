@@ -143,8 +143,8 @@ public class GraphicSettings
         }
         set
         {
-            // The quality level is applied only on change, and ApplyAllSettings does not call it,
-            // so a loaded value is not applied at start.
+            // The quality level is applied here only on change; ApplyAllSettings applies a loaded
+            // value at start.
             if (value != graphicsQuality)
             {
                 graphicsQuality = value;
@@ -376,6 +376,7 @@ public class GraphicSettings
     public void ApplyAllSettings()
     {
         ApplyResolution();
+        ApplyGraphicsQualityLevel();
         ApplyQualitySettings();
         ApplySceneSettings();
         SaveGraphicsFile();

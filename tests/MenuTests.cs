@@ -26,9 +26,10 @@ public class MenuTests : GameTest
 		Host.Run(2);
 	}
 
-	/// <summary>A new launch: the settings are read from their files again.</summary>
+	/// <summary>A new launch: the engine on its default quality level, the settings read from their files again.</summary>
 	static void Restart()
 	{
+		QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
 		typeof(GameSettings).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		typeof(GraphicSettings).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
@@ -183,6 +184,7 @@ public class MenuTests : GameTest
 
 		Restart();
 		Assert.Equal(0, GraphicSettings.Instance.ResolutionIndex);
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
 		Assert.Equal(50f, GraphicSettings.Instance.ShadowDistance);
 		Assert.False(GraphicSettings.Instance.UseSSAO);
 		Assert.Empty(Host.Exceptions);
