@@ -44,6 +44,14 @@ public static partial class GameScenes
 		Input.BindAxis("Horizontal", KeyCode.LeftArrow, KeyCode.RightArrow);
 		Input.BindAxis("Vertical", KeyCode.DownArrow, KeyCode.UpArrow);
 		Input.BindAxis("Submit", KeyCode.None, KeyCode.Return);
+		// A gamepad: buttons 0 A, 1 B, 2 X, 7 Start, 9 right stick click; axes 1/2 left stick, 4/5 right stick,
+		// 6/7 d-pad, 9/10 left and right trigger. The menus take the left stick, the d-pad and A as well.
+		foreach (var (axis, button) in new[] { ("x_A", KeyCode.JoystickButton0), ("x_B", KeyCode.JoystickButton1), ("x_X", KeyCode.JoystickButton2),
+			("x_Start", KeyCode.JoystickButton7), ("x_R3", KeyCode.JoystickButton9), ("Submit", KeyCode.JoystickButton0) })
+			Input.BindAxis(axis, KeyCode.None, button);
+		foreach (var (axis, stick) in new[] { ("x_LStick_X", 1), ("x_LStick_Y", 2), ("x_RStick_X", 4), ("x_RStick_Y", 5), ("x_Dpad_X", 6), ("x_Dpad_Y", 7),
+			("x_L2", 9), ("x_R2", 10), ("Horizontal", 1), ("Vertical", 2), ("Horizontal", 6), ("Vertical", 7) })
+			Input.BindAxis(axis, stick);
 	}
 
 	public static GameObject New(string name, Transform parent = null, Vector3 position = default(Vector3))

@@ -1,15 +1,24 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// Does Unity's part: registers the build list, starts the boot scene and runs the frame loop.
-/// Each line of standard input is one step: the keys held (KeyCode names, e.g. "W LeftShift"), optional
-/// "mouse=dx,dy", and the number of frames to hold them (default 1); "quit" stops. Without input the
-/// game runs for the frames given as the first argument (default 600). The log goes to the console.
+/// Each line of standard input is one step: the keys held (KeyCode names, e.g. "W LeftShift", the gamepad's
+/// buttons JoystickButton0-9), optional "mouse=dx,dy", the gamepad's "lstick=x,y", "rstick=x,y", "dpad=x,y"
+/// and "triggers=l,r", and the number of frames to hold them (default 1); "pad" connects a gamepad for the
+/// rest of the run; "quit" stops. Without input the game runs for the frames given as the first argument
+/// (default 600). The log goes to the console.
 /// </summary>
 public static class Program
 {
+	/// <summary>The gamepad's joystick axes that each pair of values drives.</summary>
+	static readonly Dictionary<string, int[]> padAxes = new Dictionary<string, int[]>
+	{
+		{ "lstick", new[] { 1, 2 } }, { "rstick", new[] { 4, 5 } }, { "dpad", new[] { 6, 7 } }, { "triggers", new[] { 9, 10 } }
+	};
+
 	public static int Main(string[] args)
 	{
 		Application.dataPath = args.Length > 1 ? args[1] : System.IO.Path.Combine(Environment.CurrentDirectory, "savedata");
@@ -35,6 +44,12 @@ public static class Program
 					Input.SetAxis("k_Mouse_X", d[0]);
 					Input.SetAxis("k_Mouse_Y", d.Length > 1 ? d[1] : 0f);
 				}
+				else if (word.Contains('=') && padAxes.TryGetValue(word.Split('=')[0], out int[] axes))
+				{
+					float[] v = word.Split('=')[1].Split(',').Select(float.Parse).ToArray();
+					for (int i = 0; i < v.Length; i++) Input.SetJoystickAxis(axes[i], v[i]);
+				}
+				else if (word == "pad") Input.SetJoystickNames("Gamepad");
 				else if (!int.TryParse(word, out _) && Enum.TryParse(word, true, out KeyCode key)) Input.SetKey(key, true);
 			}
 			Host.Run(frames);

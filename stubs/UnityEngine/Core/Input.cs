@@ -21,6 +21,8 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> fedKeys = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> fedAxes = new Dictionary<string, float>();
 		static readonly List<KeyValuePair<string, KeyValuePair<KeyCode, KeyCode>>> keyAxes = new List<KeyValuePair<string, KeyValuePair<KeyCode, KeyCode>>>();
+		static readonly Dictionary<int, float> fedJoystickAxes = new Dictionary<int, float>();
+		static readonly List<KeyValuePair<string, int>> joystickAxes = new List<KeyValuePair<string, int>>();
 		static HashSet<KeyCode> held = new HashSet<KeyCode>(), heldBefore = new HashSet<KeyCode>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>(), axesBefore = new Dictionary<string, float>();
 		static string[] joysticks = new string[0];
@@ -32,8 +34,12 @@ namespace UnityEngine
 		/// <summary>An axis that two keys drive, as the project's input settings bind them (negative key -1, positive +1);
 		/// an axis bound more than once takes the strongest binding.</summary>
 		public static void BindAxis(string axisName, KeyCode negative, KeyCode positive) { keyAxes.Add(new KeyValuePair<string, KeyValuePair<KeyCode, KeyCode>>(axisName, new KeyValuePair<KeyCode, KeyCode>(negative, positive))); }
+		/// <summary>A joystick axis (1 the X axis, 2 the Y axis, 3 the 3rd axis ...), up and right positive.</summary>
+		public static void SetJoystickAxis(int axis, float value) { fedJoystickAxes[axis] = value; }
+		/// <summary>An axis that a joystick axis drives, as the project's input settings bind it; it takes the strongest binding too.</summary>
+		public static void BindAxis(string axisName, int joystickAxis) { joystickAxes.Add(new KeyValuePair<string, int>(axisName, joystickAxis)); }
 		public static void SetJoystickNames(params string[] names) { joysticks = names; }
-		public static void ReleaseAll() { fedKeys.Clear(); fedAxes.Clear(); }
+		public static void ReleaseAll() { fedKeys.Clear(); fedAxes.Clear(); fedJoystickAxes.Clear(); }
 
 		internal static void NewFrame()
 		{
@@ -46,9 +52,14 @@ namespace UnityEngine
 				float v = (held.Contains(bound.Value.Value) ? 1f : 0f) - (held.Contains(bound.Value.Key) ? 1f : 0f);
 				if (!axes.TryGetValue(bound.Key, out float before) || Mathf.Abs(v) > Mathf.Abs(before)) axes[bound.Key] = v;
 			}
+			foreach (var bound in joystickAxes)
+			{
+				float v = fedJoystickAxes.TryGetValue(bound.Value, out float fed) ? fed : 0f;
+				if (!axes.TryGetValue(bound.Key, out float before) || Mathf.Abs(v) > Mathf.Abs(before)) axes[bound.Key] = v;
+			}
 		}
 
-		internal static void Reset() { ReleaseAll(); keyAxes.Clear(); held.Clear(); heldBefore.Clear(); axes.Clear(); joysticks = new string[0]; mousePosition = Vector3.zero; }
+		internal static void Reset() { ReleaseAll(); keyAxes.Clear(); joystickAxes.Clear(); held.Clear(); heldBefore.Clear(); axes.Clear(); joysticks = new string[0]; mousePosition = Vector3.zero; }
 
 		// ---- what scripts read ----
 		public static Vector3 mousePosition { get; set; }
