@@ -10,19 +10,20 @@ public class GraphicSettingsHandler : MenuHandlerBase
 	public GameObject resolutionButtonPrefab;
 
 	/// <summary>
-	/// Adds one button per available resolution each time the panel is enabled; buttons from
-	/// earlier openings stay under contentPanel.
+	/// Replaces the buttons of earlier openings with one button per available resolution each
+	/// time the panel is enabled.
 	/// </summary>
 	void OnEnable()
 	{
+		foreach (Transform child in contentPanel)
+			Destroy(child.gameObject);
 		for (int i = 0; i < GraphicSettings.Instance.AllResolutions.Length; i++)
 		{
 			GameObject buttonGo = Instantiate(resolutionButtonPrefab) as GameObject;
 			ResolutionButtonInfo buttonInfo = buttonGo.GetComponent<ResolutionButtonInfo>();
 			buttonInfo.index = i;
 			buttonInfo.resolution = GraphicSettings.Instance.AllResolutions[i];
-			// The label shows height before width.
-			buttonInfo.textField.text = (buttonInfo.resolution.height) + " x " + (buttonInfo.resolution.width);
+			buttonInfo.textField.text = (buttonInfo.resolution.width) + " x " + (buttonInfo.resolution.height);
 			// The handler reads the currently selected object rather than capturing i, so it
 			// depends on the clicked button also being selected.
 			buttonInfo.button.onClick.AddListener(() => { ResolutionSelect(); });

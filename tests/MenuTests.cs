@@ -49,17 +49,40 @@ public class MenuTests : GameTest
 		Assert.False(Active("SettingsPanel"));
 		Assert.Equal("Continue", Selected);
 
-		// The handler menus keep a selection only for a gamepad; closing one reopens its parent, selected.
-		Input.SetJoystickNames("pad");
+		// The handler menus keep a selection only for a gamepad, which drives them; closing one reopens its parent,
+		// selected. The display menu opened twice holds one set of resolution buttons, width x height.
+		Input.SetJoystickNames("Gamepad");
 		Click("Settings");
 		Click("Graphics");
 		Click("Display");
-		Assert.False(Active("GraphicsPanel"));
-		Assert.Equal("Back", Selected);
 		Click("Back");
+		Click("Display");
+		Assert.False(Active("GraphicsPanel"));
+		Assert.Equal(new[] { "1280 x 720", "1920 x 1080" }, Object.FindObjectsOfType<ResolutionButtonInfo>().Select(b => b.textField.text));
+		Assert.Equal("Back", Selected);
+		Pad(7, -1f);
+		Pad(2, -1f);
+		Assert.Equal("Medium", Selected);
+		Press(1, KeyCode.JoystickButton0);
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Pad(7, 1f);
+		Pad(7, 1f);
+		Press(1, KeyCode.JoystickButton0);
 		Assert.False(Active("DisplayMenu"));
 		Assert.Equal("Resolution", Selected);
+		Press(1, KeyCode.JoystickButton1);
+		Host.Step();
+		Assert.True(Active("SettingsPanel"));
 		Assert.Empty(Host.Exceptions);
+	}
+
+	/// <summary>Holds a gamepad axis (2 the left stick's Y, 7 the d-pad's Y) for a frame, then releases it.</summary>
+	static void Pad(int axis, float value)
+	{
+		Input.SetJoystickAxis(axis, value);
+		Host.Step();
+		Input.ReleaseAll();
+		Host.Step();
 	}
 
 	[Fact]
