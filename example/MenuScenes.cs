@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -33,6 +34,32 @@ public static partial class GameScenes
 		ButtonTo(main.transform, "Settings", () => main.OpenPanel(settings));
 		ButtonTo(pause.transform, "Collection", () => pause.OpenPanel(collection));
 		ButtonTo(pause.transform, "Settings", () => pause.OpenPanel(settings));
+		LanguageLabels(root);
+	}
+
+	/// <summary>The menu texts the language tables have, by the name of their button, toggle or slider.</summary>
+	static readonly Dictionary<string, TextLanguageSupport.TextLabel> menuLabels = new Dictionary<string, TextLanguageSupport.TextLabel>
+	{
+		{ "Continue", TextLanguageSupport.TextLabel.Continue }, { "Chapters", TextLanguageSupport.TextLabel.Chapters },
+		{ "Collection", TextLanguageSupport.TextLabel.Collection }, { "Settings", TextLanguageSupport.TextLabel.Settings },
+		{ "Quit", TextLanguageSupport.TextLabel.Quit }, { "Resume", TextLanguageSupport.TextLabel.Resume },
+		{ "Exit", TextLanguageSupport.TextLabel.Menu }, { "Back", TextLanguageSupport.TextLabel.Back },
+		{ "General", TextLanguageSupport.TextLabel.GeneralSettings }, { "Graphics", TextLanguageSupport.TextLabel.GraphicsSettings },
+		{ "Volume", TextLanguageSupport.TextLabel.Volume }, { "CameraSensitivity", TextLanguageSupport.TextLabel.Sensitivity },
+		{ "Brightness", TextLanguageSupport.TextLabel.Brightness }, { "Subtitles", TextLanguageSupport.TextLabel.Subtitles },
+		{ "InvertX", TextLanguageSupport.TextLabel.InvertHorizontalAxis }, { "InvertY", TextLanguageSupport.TextLabel.InvertVerticalAxis },
+		{ "Resolution", TextLanguageSupport.TextLabel.Resolution }, { "ResolutionSlider", TextLanguageSupport.TextLabel.Resolution },
+		{ "Windowed", TextLanguageSupport.TextLabel.WindowedMode }, { "Low", TextLanguageSupport.TextLabel.LowQuality },
+		{ "Medium", TextLanguageSupport.TextLabel.MedQuality }, { "High", TextLanguageSupport.TextLabel.HighQuality },
+		{ "VeryHigh", TextLanguageSupport.TextLabel.BestQuality }
+	};
+
+	/// <summary>Gives those texts their TextLanguageSupport, as the game's menus carry it, so they follow the subtitle language.</summary>
+	static void LanguageLabels(Transform root)
+	{
+		foreach (Text text in root.GetComponentsInChildren<Text>(true))
+			if (menuLabels.TryGetValue(text.transform.parent.name, out TextLanguageSupport.TextLabel label))
+				text.gameObject.AddComponent<TextLanguageSupport>().Label = label;
 	}
 
 	/// <summary>The back prompt, keyboard or gamepad as the last device was.</summary>

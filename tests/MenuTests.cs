@@ -182,6 +182,23 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void MenuLabelsFollowTheSubtitleLanguage()
+	{
+		MainMenu();
+		Click("Settings");
+		Click("General");
+		GeneralPanel panel = Object.FindObjectOfType<GeneralPanel>();
+		panel.subNor.isOn = true;
+		Assert.Equal("volum", panel.Volume.GetComponentInChildren<Text>().text);
+		Press(1, KeyCode.Escape);
+		Press(1, KeyCode.Escape);
+		Host.Step();
+		Assert.Equal(new[] { "fortsett", "avslutt", "kapitler", "samling", "instillinger" },
+			new[] { "Continue", "Quit", "Chapters", "Collection", "Settings" }.Select(n => GameObject.Find(n).GetComponentInChildren<Text>().text));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void GraphicsSettingsDriveQualityScreenAndPostProcessingAndAreSaved()
 	{
 		MainMenu();
