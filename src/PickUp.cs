@@ -122,15 +122,14 @@ public class CollectibleInfo
     public Collectible[] Collectibles;
 
     /// <summary>
-    /// A JSON file that carries SID replaces these defaults. They all share id 1, so lookups by id
-    /// 1 return the first.
+    /// A JSON file that carries SID replaces these defaults.
     /// </summary>
     public StoryID[] SID = new StoryID[]
     {
     new StoryID(){id = 1, title = "Eriks Journal", type = StoryID.StoryType.Journal},
-    new StoryID(){id = 1, title = "Villagers", type = StoryID.StoryType.Journal},
-    new StoryID(){id = 1, title = "Veslefrikk", type = StoryID.StoryType.Story},
-    new StoryID(){id = 1, title = "Troll eating contest", type = StoryID.StoryType.Story}
+    new StoryID(){id = 2, title = "Villagers", type = StoryID.StoryType.Journal},
+    new StoryID(){id = 3, title = "Veslefrikk", type = StoryID.StoryType.Story},
+    new StoryID(){id = 4, title = "Troll eating contest", type = StoryID.StoryType.Story}
     };
 }
 

@@ -128,9 +128,6 @@ public class MenuTests : GameTest
 	public void CollectionShowsTheTextOfUnlockedItemsOnly()
 	{
 		SaveManager.ReadSaveFile().UnlockItem(1);
-		Collectible page = PickUp.Collectibles.Collectibles.Single(c => c.id == 1);
-		page.name = "Eriks Journal";
-		page.description = "Day one";
 		MainMenu();
 		Click("Collection");
 		CollectionPanel panel = Object.FindObjectOfType<CollectionPanel>();
@@ -143,8 +140,8 @@ public class MenuTests : GameTest
 		Assert.Equal("", panel.ContentHeader.text);
 		Press(1, KeyCode.DownArrow);
 		Assert.Equal("Item1", Selected);
-		Assert.Equal("Eriks Journal", panel.ContentHeader.text);
-		Assert.Equal("Day one", panel.Contentfield.text);
+		Assert.Equal("[ENG] Collectible 1 name", panel.ContentHeader.text);
+		Assert.Equal("[ENG] Collectible 1 text", panel.Contentfield.text);
 		Press(1, KeyCode.DownArrow);
 		Assert.Equal("", panel.Contentfield.text);
 		Assert.Empty(Host.Exceptions);

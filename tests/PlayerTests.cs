@@ -94,16 +94,14 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void PickingUpAPageShowsItsTextAndEscapeUnlocksIt()
 	{
-		Collectible text = PickUp.Collectibles.Collectibles[0];
-		text.name = "Page";
-		text.description = "Dear diary";
 		Level(0);
+		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		MoveTo(0f, 2f);
 		Assert.NotNull(GameObject.Find("Chandelier/MainLight"));
 		Press(1, KeyCode.E);
 		PickUpManager manager = Find<PickUpManager>("PickUpManager");
 		RunUntil(() => manager.OverlayGameObject.activeSelf, 120);
-		Assert.Equal(new[] { "Page", "Eriks Journal", "Dear diary" }, new[] { manager.Title.text, manager.Subtitle.text, manager.OverlayText.text });
+		Assert.Equal(new[] { "[NOR] Collectible 0 name", "Eriks Journal", "[NOR] Collectible 0 text" }, new[] { manager.Title.text, manager.Subtitle.text, manager.OverlayText.text });
 		Assert.True(GameManager.Instance.PlayerOccupied);
 		Press(1, KeyCode.Escape);
 		RunUntil(() => !GameManager.Instance.PlayerOccupied, 120);
@@ -115,14 +113,15 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void EverySubtitleLanguageHasCollectibleTexts()
+	public void EverySubtitleLanguageHasCollectibleTextsAndEachStoryIsFound()
 	{
 		foreach (GameSettings.subtitleType language in System.Enum.GetValues(typeof(GameSettings.subtitleType)))
 		{
 			GameSettings.Instance.SubtitleLanguage = language;
 			Assert.Equal(8, PickUp.Collectibles.Collectibles.Length);
-			Assert.Equal("Eriks Journal", PickUp.StoryFromSID(PickUp.Collectibles.Collectibles[7].sid));
+			Assert.Equal("[" + language + "] Collectible 7 text", PickUp.Collectibles.Collectibles[7].description);
 		}
+		Assert.Equal(new[] { "Eriks Journal", "Villagers", "Veslefrikk", "Troll eating contest" }, System.Linq.Enumerable.Select(new[] { 1, 2, 3, 4 }, PickUp.StoryFromSID));
 	}
 
 	[Fact]
