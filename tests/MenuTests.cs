@@ -26,9 +26,10 @@ public class MenuTests : GameTest
 		Host.Run(2);
 	}
 
-	/// <summary>A new launch: the settings are read from their files again.</summary>
+	/// <summary>A new launch: the engine on its default quality level, the settings read from their files again.</summary>
 	static void Restart()
 	{
+		QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
 		typeof(GameSettings).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		typeof(GraphicSettings).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
@@ -48,17 +49,40 @@ public class MenuTests : GameTest
 		Assert.False(Active("SettingsPanel"));
 		Assert.Equal("Continue", Selected);
 
-		// The handler menus keep a selection only for a gamepad; closing one reopens its parent, selected.
-		Input.SetJoystickNames("pad");
+		// The handler menus keep a selection only for a gamepad, which drives them; closing one reopens its parent,
+		// selected. The display menu opened twice holds one set of resolution buttons, width x height.
+		Input.SetJoystickNames("Gamepad");
 		Click("Settings");
 		Click("Graphics");
 		Click("Display");
-		Assert.False(Active("GraphicsPanel"));
-		Assert.Equal("Back", Selected);
 		Click("Back");
+		Click("Display");
+		Assert.False(Active("GraphicsPanel"));
+		Assert.Equal(new[] { "1280 x 720", "1920 x 1080" }, Object.FindObjectsOfType<ResolutionButtonInfo>().Select(b => b.textField.text));
+		Assert.Equal("Back", Selected);
+		Pad(7, -1f);
+		Pad(2, -1f);
+		Assert.Equal("Medium", Selected);
+		Press(1, KeyCode.JoystickButton0);
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Pad(7, 1f);
+		Pad(7, 1f);
+		Press(1, KeyCode.JoystickButton0);
 		Assert.False(Active("DisplayMenu"));
 		Assert.Equal("Resolution", Selected);
+		Press(1, KeyCode.JoystickButton1);
+		Host.Step();
+		Assert.True(Active("SettingsPanel"));
 		Assert.Empty(Host.Exceptions);
+	}
+
+	/// <summary>Holds a gamepad axis (2 the left stick's Y, 7 the d-pad's Y) for a frame, then releases it.</summary>
+	static void Pad(int axis, float value)
+	{
+		Input.SetJoystickAxis(axis, value);
+		Host.Step();
+		Input.ReleaseAll();
+		Host.Step();
 	}
 
 	[Fact]
@@ -73,11 +97,14 @@ public class MenuTests : GameTest
 		Press(1, KeyCode.A);
 		Assert.Equal("Chapter: 5", panel.textfield.text);
 		Assert.All(Names(), n => Assert.Equal("???", n));
+		Press(1, KeyCode.Return);
 		Click("Next");
 		Assert.Equal("Chapter: 0", panel.textfield.text);
 
+		// A locked checkpoint loaded nothing, so back leaves the panel for the main menu, not the pause menu.
 		// After a subtitle language change the panel is reopened in that language and paging still selects.
 		Press(1, KeyCode.Escape);
+		Assert.False(GameManager.Instance.GamePaused);
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		Click("Chapters");
 		Press(1, KeyCode.D);
@@ -101,9 +128,6 @@ public class MenuTests : GameTest
 	public void CollectionShowsTheTextOfUnlockedItemsOnly()
 	{
 		SaveManager.ReadSaveFile().UnlockItem(1);
-		Collectible page = PickUp.Collectibles.Collectibles.Single(c => c.id == 1);
-		page.name = "Eriks Journal";
-		page.description = "Day one";
 		MainMenu();
 		Click("Collection");
 		CollectionPanel panel = Object.FindObjectOfType<CollectionPanel>();
@@ -116,8 +140,8 @@ public class MenuTests : GameTest
 		Assert.Equal("", panel.ContentHeader.text);
 		Press(1, KeyCode.DownArrow);
 		Assert.Equal("Item1", Selected);
-		Assert.Equal("Eriks Journal", panel.ContentHeader.text);
-		Assert.Equal("Day one", panel.Contentfield.text);
+		Assert.Equal("[ENG] Collectible 1 name", panel.ContentHeader.text);
+		Assert.Equal("[ENG] Collectible 1 text", panel.Contentfield.text);
 		Press(1, KeyCode.DownArrow);
 		Assert.Equal("", panel.Contentfield.text);
 		Assert.Empty(Host.Exceptions);
@@ -155,6 +179,23 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void MenuLabelsFollowTheSubtitleLanguage()
+	{
+		MainMenu();
+		Click("Settings");
+		Click("General");
+		GeneralPanel panel = Object.FindObjectOfType<GeneralPanel>();
+		panel.subNor.isOn = true;
+		Assert.Equal("volum", panel.Volume.GetComponentInChildren<Text>().text);
+		Press(1, KeyCode.Escape);
+		Press(1, KeyCode.Escape);
+		Host.Step();
+		Assert.Equal(new[] { "fortsett", "avslutt", "kapitler", "samling", "instillinger" },
+			new[] { "Continue", "Quit", "Chapters", "Collection", "Settings" }.Select(n => GameObject.Find(n).GetComponentInChildren<Text>().text));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void GraphicsSettingsDriveQualityScreenAndPostProcessingAndAreSaved()
 	{
 		MainMenu();
@@ -180,6 +221,7 @@ public class MenuTests : GameTest
 
 		Restart();
 		Assert.Equal(0, GraphicSettings.Instance.ResolutionIndex);
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
 		Assert.Equal(50f, GraphicSettings.Instance.ShadowDistance);
 		Assert.False(GraphicSettings.Instance.UseSSAO);
 		Assert.Empty(Host.Exceptions);

@@ -94,16 +94,14 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void PickingUpAPageShowsItsTextAndEscapeUnlocksIt()
 	{
-		Collectible text = PickUp.Collectibles.Collectibles[0];
-		text.name = "Page";
-		text.description = "Dear diary";
 		Level(0);
+		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		MoveTo(0f, 2f);
 		Assert.NotNull(GameObject.Find("Chandelier/MainLight"));
 		Press(1, KeyCode.E);
 		PickUpManager manager = Find<PickUpManager>("PickUpManager");
 		RunUntil(() => manager.OverlayGameObject.activeSelf, 120);
-		Assert.Equal(new[] { "Page", "Eriks Journal", "Dear diary" }, new[] { manager.Title.text, manager.Subtitle.text, manager.OverlayText.text });
+		Assert.Equal(new[] { "[NOR] Collectible 0 name", "Eriks Journal", "[NOR] Collectible 0 text" }, new[] { manager.Title.text, manager.Subtitle.text, manager.OverlayText.text });
 		Assert.True(GameManager.Instance.PlayerOccupied);
 		Press(1, KeyCode.Escape);
 		RunUntil(() => !GameManager.Instance.PlayerOccupied, 120);
@@ -112,6 +110,12 @@ public class PlayerTests : GameTest
 		Assert.Contains("\"unlocks\":[1,", System.IO.File.ReadAllText(System.IO.Path.Combine(dataPath, "Savefile.json")));
 		Assert.Null(GameObject.Find("Chandelier/MainLight") ?? GameObject.Find("Page/PageMesh"));
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void EachStoryIdNamesItsOwnStory()
+	{
+		Assert.Equal(new[] { "Eriks Journal", "Villagers", "Veslefrikk", "Troll eating contest" }, System.Linq.Enumerable.Select(new[] { 1, 2, 3, 4 }, PickUp.StoryFromSID));
 	}
 
 	[Fact]
