@@ -51,7 +51,7 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear(); buildList.Clear(); Exceptions.Clear();
 			pendingLoad = null; pendingAsync = null; fixedClock = 0; QuitRequested = false; activeScene = default(Scene);
-			Time.Reset(); Input.Reset(); Resources.Reset(); AudioListener.Reset();
+			Time.Reset(); Input.Reset(); Resources.Reset(); AudioListener.Reset(); Random.Reset();
 		}
 
 		/// <summary>Starts the game as the player would: loads the build list's scene (0, the first scene) now.</summary>

@@ -58,7 +58,10 @@ namespace UnityEngine
     /// <summary>Shared random source.</summary>
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+
+        /// <summary>A host reset starts the same sequence each time, so a run can be repeated.</summary>
+        internal static void Reset() { rng = new System.Random(1); }
 
         /// <summary>Float in 0..1.</summary>
         public static float value => (float)rng.NextDouble();
