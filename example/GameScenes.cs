@@ -146,7 +146,7 @@ public static partial class GameScenes
 		flashlight.MeshHolder = New("FlashlightMesh", go.transform, new Vector3(0.2f, 1.3f, 0.2f));
 		flashlight.glassRenderer = Solid(flashlight.MeshHolder);
 		flashlight.armOptions.flashlightIK = go.AddComponent<AimIK>();
-		flashlight.armOptions.flashlightIK.solver.target = New("FlashlightAim", go.transform, new Vector3(0.2f, 1.3f, 3f)).transform;
+		flashlight.armOptions.flashlightIK.solver.target = New("FlashlightTarget", go.transform, new Vector3(0.2f, 1.3f, 3f)).transform;
 		flashlight.armOptions.animator = go.GetComponent<Animator>();
 		Player player = go.AddComponent<Player>();
 		go.AddComponent<Torch>().animator = go.GetComponent<Animator>();
@@ -159,10 +159,13 @@ public static partial class GameScenes
 	public static CameraControl BuildCamera(Player player)
 	{
 		GameObject go = New("Main Camera", null, player.transform.position + new Vector3(-0.5f, 1.6f, -1.2f));
-		go.tag = "MainCamera";
-		go.AddComponent<Camera>();
-		go.AddComponent<AudioListener>();
-		go.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		// The view is the nested camera that the shake moves.
+		GameObject view = New("ShakeCamera", go.transform);
+		view.tag = "MainCamera";
+		view.AddComponent<Camera>();
+		view.AddComponent<AudioListener>();
+		view.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<UnityEngine.PostProcessing.PostProcessingProfile>();
+		go.AddComponent<CameraShake>().nestedMainCamera = view.transform;
 		go.AddComponent<LookAtTarget>();
 		CameraControl control = go.AddComponent<CameraControl>();
 		control.actors.Add(player);

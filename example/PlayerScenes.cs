@@ -20,7 +20,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>What a level holds for the player's jobs (shared/JOBS.md 13-16). Every level: the player's
-	/// fear, foliage, grass, touch and look-limit parts, the torch's art, the camera shake, the terrain and the
+	/// fear, foliage, grass, touch and look-limit parts, the torch's art, the terrain and the
 	/// reading overlay. Group 0: a collectible page, a chandelier, a flame wall, water, a bush, a map and a dark
 	/// cave mouth along the path. Group 1: the torch lit, and a rail that walks the player from the start.</summary>
 	static void PlayerJobs(int group, Player player)
@@ -42,7 +42,6 @@ public static partial class GameScenes
 		torch.torchObject.AddComponent<FN_LivingLight>();
 		torch.torchParticleSystems = new[] { New("Embers", torch.torchObject.transform).AddComponent<ParticleSystem>() };
 		go.AddComponent<TorchWaveState>().animator = go.GetComponent<Animator>();
-		camera.gameObject.AddComponent<CameraShake>().nestedMainCamera = New("ShakeCamera", camera.transform).transform;
 		Terrain terrain = New("Terrain", null, new Vector3(-200f, -0.5f, -200f)).AddComponent<Terrain>();
 		terrain.terrainData = new TerrainData { size = new Vector3(400f, 100f, 400f), detailWidth = 256, detailHeight = 256 };
 		BuildPickUpManager(camera);

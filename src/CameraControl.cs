@@ -342,8 +342,8 @@ public class CameraControl : MonoBehaviour {
         float pitchMod = (angleFromFlat/lookmax) * pitchAdjustmentOptions.adjustFromPitch;
         pitchMod *= pitchMod; // Curve the response
         float newDistUnadjusted = smoothMaxDistance * (pointingUp ? smoothPitchTop : smoothPitchBottom);
-        // newFOV is worked out here but never applied to the camera.
         float newFOV = pointingUp ? pitchAdjustmentOptions.topFOV : pitchAdjustmentOptions.bottomFOV;
+        mainCamera.fieldOfView = Mathf.Lerp(pitchAdjustmentOptions.middleFOV, newFOV, pitchMod);
         
         float distDiff = Mathf.Lerp(smoothMaxDistance, newDistUnadjusted, pitchMod) - smoothMaxDistance;
 

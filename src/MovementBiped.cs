@@ -84,6 +84,15 @@ public class MovementBiped : MonoBehaviour
 		body = GetComponent<Rigidbody>();
 	}
 
+	// Switched off (reading, the map, a lock), the body stops instead of sliding on.
+	void OnDisable()
+	{
+		if (body != null)
+		{
+			body.velocity = Vector3.zero;
+		}
+	}
+
 	/// <summary>
 	/// Limited movement is slower and allows no sprint.
 	/// </summary>

@@ -43,9 +43,9 @@ public class PlayerTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(3f, 50f)]
-	[InlineData(-3f, 65f)]
-	public void TheMouseOrbitsTheCameraWithinItsPitchLimits(float mouseY, float limit)
+	[InlineData(3f, 50f, 70f)]
+	[InlineData(-3f, 65f, 55f)]
+	public void TheMouseOrbitsTheCameraWithinItsPitchLimitsAndTheFlashlightFollows(float mouseY, float limit, float fieldOfView)
 	{
 		Level(0);
 		Vector3 before = Flat(Camera.main.transform.forward);
@@ -57,6 +57,9 @@ public class PlayerTests : GameTest
 		Vector3 forward = Camera.main.transform.forward;
 		Assert.InRange(Vector3.Angle(forward, Flat(forward)), limit - 2f, limit + 0.1f);
 		Assert.Equal(mouseY > 0, forward.y > 0);
+		Assert.Equal(fieldOfView, Camera.main.fieldOfView, 1f);
+		Vector3 aim = player.Flashlight.armOptions.flashlightIK.solver.target.position - Camera.main.transform.position;
+		Assert.InRange(Vector3.Angle(forward, aim), 0f, 8f);
 	}
 
 	[Theory]
@@ -92,7 +95,7 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void PickingUpAPageShowsItsTextAndEscapeUnlocksIt()
+	public void PickingUpAPageWhileWalkingShowsItsTextAndEscapeUnlocksIt()
 	{
 		Collectible text = PickUp.Collectibles.Collectibles[0];
 		text.name = "Page";
@@ -100,9 +103,14 @@ public class PlayerTests : GameTest
 		Level(0);
 		MoveTo(0f, 2f);
 		Assert.NotNull(GameObject.Find("Chandelier/MainLight"));
+		Input.SetKey(KeyCode.W, true);
+		Host.Run(10);
 		Press(1, KeyCode.E);
 		PickUpManager manager = Find<PickUpManager>("PickUpManager");
 		RunUntil(() => manager.OverlayGameObject.activeSelf, 120);
+		Vector3 reading = player.transform.position;
+		Host.Run(30);
+		Assert.Equal(reading, player.transform.position);
 		Assert.Equal(new[] { "Page", "Eriks Journal", "Dear diary" }, new[] { manager.Title.text, manager.Subtitle.text, manager.OverlayText.text });
 		Assert.True(GameManager.Instance.PlayerOccupied);
 		Press(1, KeyCode.Escape);
@@ -197,7 +205,7 @@ public class PlayerTests : GameTest
 		player.SendMessage("Die", 5f);
 		Host.Step();
 		FN_DeathFlashlightControl thrown = Object.FindObjectOfType<FN_DeathFlashlightControl>();
-		Assert.False(Camera.main.GetComponent<CameraControl>().enabled);
+		Assert.False(Object.FindObjectOfType<CameraControl>().enabled);
 		Host.Run(60);
 		Assert.True((Camera.main.transform.position - thrown.transform.position).magnitude < 2.5f);
 		Assert.Empty(Host.Exceptions);
@@ -207,7 +215,7 @@ public class PlayerTests : GameTest
 	public void AnImpactShakesTheCameraNearItOnly()
 	{
 		Level(0);
-		Transform shake = GameObject.Find("Main Camera/ShakeCamera").transform;
+		Transform shake = Camera.main.transform;
 		CameraShake.AddImpactShake(2f, 10f, new Vector3(30f, 0f, 0f));
 		Host.Run(5);
 		Assert.Equal(Vector3.zero, shake.localPosition);
