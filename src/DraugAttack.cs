@@ -73,6 +73,7 @@ public class DraugAttack : FSMState
 		
 		playerAnim.SetInteger("index", randomAnimation);
 		enemyAnim.SetInteger("index", randomAnimation);
+		draug.PlayerCharacter.SendMessage("Die", 5f);
 		playerTransform.gameObject.SetActive(false);
 		npcTransform.gameObject.SetActive(false);
 		triggered = true;

@@ -76,10 +76,10 @@ public class DraugController : MonoBehaviour
 		foreach (var swapper in swappers)
 		{
 			// Vision on swaps in SwapMaterial and fades in; BeingWatched is true only while vision
-			// is off.
+			// is on.
 			swapper.Renderer.material = !on ? swapper.Material : SwapMaterial;
 			swapper.Draug.EnableEtheral(on);
-			swapper.Draug.BeingWatched = !on;
+			swapper.Draug.BeingWatched = on;
 
 			foreach (var pSystem in swapper.Draug.ParticleSystems)
 			{

@@ -37,7 +37,7 @@ public class DraugFollow : FSMState
 		}
 		else if (dif < draug.ObserveRange) 
 		{
-			if (!moving)
+			if (moving)
 			{
 				StopMove();
 			}

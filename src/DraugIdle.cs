@@ -12,7 +12,7 @@ public class DraugIdle : FSMState
 
 	public DraugIdle(FSMMachine fsm, Draug character) : base( fsm )
 	{
-		stateName = "DraugFollow";
+		stateName = "DraugIdle";
 		draug = character;
 	}
 	

@@ -121,22 +121,27 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void DraugFollowsQTogglesItsVisionAndItAttacksWhenWatched()
+	public void DraugKeepsItsDistanceUntilQWatchesItThenKills()
 	{
 		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 55f));
 		DraugController vision = Object.FindObjectOfType<DraugController>();
-		RunUntil(() => State(draug) == "DraugFollow" && Vector3.Distance(draug.transform.position, player.transform.position) < 9f, 1800);
+		RunUntil(() => State(draug) == "DraugFollow" && draug.transform.position.z < 72f, 1800);
+		// The player steps up to where it is heading: unwatched, it stops short.
+		player.transform.position = new Vector3(-30f, 0f, 61f);
+		Host.RunSeconds(3);
+		Assert.True(Vector3.Distance(draug.transform.position, player.transform.position) > 6f);
 		Press(1, KeyCode.Q);
-		Assert.True(vision.SwapCamera.activeSelf);
+		Assert.True(vision.SwapCamera.activeSelf && draug.BeingWatched && draug.ParticleSystems[0].isPlaying);
 		Assert.Same(vision.SkyboxMaterial, RenderSettings.skybox);
-		Assert.True(draug.ParticleSystems[0].isPlaying);
 		Press(1, KeyCode.Q);
-		Assert.False(vision.SwapCamera.activeSelf);
-		Assert.True(draug.BeingWatched);
+		Assert.False(vision.SwapCamera.activeSelf || draug.BeingWatched || draug.ParticleSystems[0].isPlaying);
+		Press(1, KeyCode.Q);
+		SceneHandler level = SceneHandler.Instance;
 		RunUntil(() => !player.gameObject.activeSelf, 600);
 		Assert.False(draug.gameObject.activeSelf);
 		Assert.NotNull(GameObject.Find("KarenClean(Clone)"));
-		Assert.Empty(Host.Exceptions);
+		AssertKilled(1);
+		RunUntil(() => SceneHandler.Instance != null && SceneHandler.Instance != level);
 	}
 
 	[Fact]
@@ -227,7 +232,7 @@ public class CreatureTests : GameTest
 		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugFollow, 600);
 		RunUntil(() => draug.transform.position.z < 72f, 900);
 		player.transform.position = new Vector3(-30f, 0f, 20f);
-		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugIdle, 60);
+		RunUntil(() => State(draug) == "DraugIdle", 60);
 		RunUntil(() => Vector3.Distance(draug.transform.position, draug.SpawnLocation) < 1f, 900);
 	}
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         void SetPlaying(bool on, bool withChildren)
         {
-            foreach (ParticleSystem ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) ps.isPlaying = on;
+            foreach (ParticleSystem ps in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }) ps.isPlaying = on;
         }
 
         public void Play(bool withChildren = true) { SetPlaying(true, withChildren); }
