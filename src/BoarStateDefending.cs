@@ -102,6 +102,7 @@ public class BoarStateDefending : FSMState
 
     protected override IEnumerator ExitStateCoroutine()
     {
+        boar.StopWalking();
         yield break;
     }
 

@@ -32,8 +32,8 @@ public class Fairy : MonoBehaviour
 
     void Update()
     {
-        // Time keeps building up while lit, so a wisp that has passed the threshold keeps fleeing
-        // every frame until the light leaves it.
+        // Time builds up while lit and resets when the light leaves, so a wisp that has passed the
+        // threshold keeps fleeing every frame until then.
         if (Illuminated())
         {
             illuminatedTime += Time.deltaTime;
@@ -53,6 +53,7 @@ public class Fairy : MonoBehaviour
 
         else
         {
+            illuminatedTime = 0f;
             if (posessedTreant == null)
             {
                 if (guidingPoints.Any())

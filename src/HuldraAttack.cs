@@ -53,8 +53,8 @@ public class HuldraAttack : FSMState
         }
 
         // Walks straight at the player and stops pathing when charging has been possible for 0.5 s
-        // or when no kill has happened yet; as written, path updates resume only after a kill.
-        if (huldra.playerChargable.TimeTrueFor > 0.5f || !kill)
+        // or after a kill; otherwise path updates run.
+        if (huldra.playerChargable.TimeTrueFor > 0.5f || kill)
         {
             if (pathingRunning)
             {

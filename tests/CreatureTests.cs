@@ -79,15 +79,18 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void BoarSleepsWakesWhenThePlayerComesNearDefendsAndCharges()
+	public void BoarSleepsWakesWhenThePlayerComesNearDefendsAndChargesFromItsGuardPath()
 	{
 		Boar boar = Level<Boar>(6, new Vector3(-36f, 0f, 60f));
 		Host.RunSeconds(3);
 		Assert.Equal("Idle", State(boar));
 		player.transform.position = new Vector3(-36f, 0f, 68f);
 		RunUntil(() => State(boar) == "BoarDefending", 180);
-		RunUntil(() => State(boar) == "Attack", 600);
-		AssertKilled(10);
+		Host.RunSeconds(0.5f);
+		// On its way to the guard point, the player steps into its home behind it.
+		player.transform.position = new Vector3(-30f, 0f, 90f);
+		RunUntil(() => State(boar) == "Attack", 120);
+		AssertKilled(4);
 	}
 
 	[Fact]
@@ -98,6 +101,13 @@ public class CreatureTests : GameTest
 		RunUntil(() => Vector3.Distance(huldra.transform.position, player.transform.position) < 18f, 900);
 		Assert.Equal("Play", State(huldra));
 		RunUntil(() => State(huldra) == "Attack", 900);
+		// Behind a wall, she follows a path to the player.
+		Vector3 between = player.transform.position - huldra.transform.position;
+		GameObject wall = GameScenes.New("Wall", null, huldra.transform.position + between * 0.5f + Vector3.up);
+		wall.transform.rotation = Quaternion.LookRotation(between);
+		wall.AddComponent<BoxCollider>().size = new Vector3(10f, 4f, 0.5f);
+		Host.RunSeconds(0.5f);
+		Assert.True(huldra.IsWalking.IsTrue);
 		AssertKilled(15);
 	}
 
@@ -164,14 +174,21 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void FairyGoesToItsNearestPointAndFliesOffFromTheFlashlight()
+	public void FairyGoesToItsNearestPointAndFliesOffAfterTwoSecondsInTheFlashlight()
 	{
 		Fairy fairy = Level<Fairy>(6, new Vector3(36f, 0f, 64f));
 		Vector3 point = GameObject.Find("FairyPoint0").transform.position;
-		RunUntil(() => fairy.transform.position == point, 600);
-		Press(1, KeyCode.Mouse0);
-		Host.RunSeconds(3);
-		Assert.True(fairy.transform.position.z > point.z + 1f);
+		// Lit again once back, it waits its two seconds again.
+		for (int i = 0; i < 2; i++)
+		{
+			RunUntil(() => fairy.transform.position == point, 600);
+			Press(1, KeyCode.Mouse0);
+			Host.RunSeconds(1.5f);
+			Assert.True(fairy.transform.position == point);
+			Host.RunSeconds(1.5f);
+			Assert.True(fairy.transform.position.z > point.z + 1f);
+			Press(1, KeyCode.Mouse0);
+		}
 		Assert.Empty(Host.Exceptions);
 	}
 
