@@ -42,9 +42,9 @@ public class PestaGoAway : MonoBehaviour
                     if (useRaycast)
                     {
                         LayerMask useMask = LayersAndTags.Terrain_Mask | LayersAndTags.GraphicsCollider_Mask;
-                        // With useRaycast set, it only leaves if the ray toward it hits terrain or
-                        // a graphics collider before the full distance.
-                        if (!Physics.Raycast(camT.position, toPoint_norm, distance, useMask))
+                        // With useRaycast set, it stays if the ray toward it hits terrain or a
+                        // graphics collider before the full distance.
+                        if (Physics.Raycast(camT.position, toPoint_norm, distance, useMask))
                         {
                             doGoAway = false;
                         }

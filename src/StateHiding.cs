@@ -65,10 +65,9 @@ public class StateHiding : CharacterBaseState
                 LayerMask raycastLayerMask = LayersAndTags.GraphicsCollider_Mask | LayersAndTags.Terrain_Mask |
                                                    LayersAndTags.Default_Mask | LayersAndTags.Enemy_Mask;
 
-                // The ray starts at the point but points along the player-minus-character
-                // direction, and is limited to SpawnDistance; any hit on these layers counts as a
-                // blocked view.
-                if (Physics.Raycast(point.transform.position, character.PlayerCharacter.transform.position - character.transform.position, SpawnDistance, raycastLayerMask))
+                // The ray starts at the point and aims at the player, and is limited to
+                // SpawnDistance; any hit on these layers counts as a blocked view.
+                if (Physics.Raycast(point.transform.position, character.PlayerCharacter.transform.position - point.transform.position, SpawnDistance, raycastLayerMask))
                 {
                     Debug.Log("Found a hiding spot");
                     exitpoints.Add(point);

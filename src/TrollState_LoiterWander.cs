@@ -52,13 +52,13 @@ public class TrollState_LoiterWander : FSMState {
     }
 
     void PathfindToRandomClosePos() {
-        // This value is always overwritten by the wander point below.
+        // The wander point below is picked around home.
         Vector3 target = troll.HomePosition;
         
         float wanderRange = troll.wanderRange;
-        // The offset is a square of side 2 × wanderRange centred on the feet. With a range of 4, x
+        // The offset is a square of side 2 × wanderRange centred on home. With a range of 4, x
         // and z each fall within ±4.
-        Vector3 randPos = troll.positionOfFeet + new Vector3(Random.Range(-wanderRange, wanderRange), 0, Random.Range(-wanderRange, wanderRange));
+        Vector3 randPos = target + new Vector3(Random.Range(-wanderRange, wanderRange), 0, Random.Range(-wanderRange, wanderRange));
         RaycastHit hit;
         // Casts from 5 above the point down 10 units, which covers ground within 5 units up or
         // down. If nothing walkable is hit, the unsnapped point is used as is.

@@ -51,6 +51,18 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
+	public void TrollWandersAroundItsHome()
+	{
+		CH_TrollAI troll = Level<CH_TrollAI>(3, Vector3.zero);
+		// Taken off home and with no range to wander, the next point it picks is home.
+		troll.wanderRange = 0f;
+		troll.transform.position = troll.HomePosition + Vector3.right * 10f;
+		troll.StopWalking();
+		Host.RunSeconds(8);
+		Assert.True(Vector3.Distance(troll.transform.position, troll.HomePosition) < 0.5f);
+	}
+
+	[Fact]
 	public void WolfWaitsStalksAndKills()
 	{
 		Wolf wolf = Level<Wolf>(4, new Vector3(0f, 0f, 50f));
@@ -203,6 +215,8 @@ public class CreatureTests : GameTest
 		RunUntil(() => State(goblin) == "Hiding", 900);
 		Assert.True(goblin.transform.position.z > 110f);
 		Assert.Equal(Color.blue, goblin.GetComponent<Light>().color);
+		// It comes out once a rock hides one of its exit points from the player.
+		player.transform.position = new Vector3(25f, 0f, 110f);
 		RunUntil(() => goblin.GetComponent<FSMMachine>().currentState is StateIdle, 900);
 		// Seen again, it flees and hides again for the whole hiding time.
 		player.transform.position = goblin.transform.position - Vector3.forward * 20f;

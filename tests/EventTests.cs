@@ -168,6 +168,25 @@ public class EventTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Theory]
+	[InlineData(false, true)]
+	[InlineData(true, false)]
+	public void PestaTurnsToLeaveWhenSeenButNotBehindAWall(bool wall, bool leaves)
+	{
+		Level(1);
+		GameObject pesta = GameObject.Find("Pesta");
+		pesta.GetComponent<PestaGoAway>().useRaycast = true;
+		if (wall)
+		{
+			GameObject blocker = GameScenes.New("Wall", null, new Vector3(3f, 1f, 32f));
+			blocker.layer = 11; // GraphicsCollider
+			blocker.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 0.5f);
+		}
+		Player.position = new Vector3(3f, 0f, 28f);
+		Host.RunSeconds(1.5f);
+		Assert.Equal(leaves, pesta.transform.forward.z > -0.9f);
+	}
+
 	[Fact]
 	public void TheGdcEndingGlidesTheCameraAndLoadsCheckpoint20()
 	{
