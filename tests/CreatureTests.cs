@@ -51,6 +51,18 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
+	public void TrollWandersAroundItsHome()
+	{
+		CH_TrollAI troll = Level<CH_TrollAI>(3, Vector3.zero);
+		// Taken off home and with no range to wander, the next point it picks is home.
+		troll.wanderRange = 0f;
+		troll.transform.position = troll.HomePosition + Vector3.right * 10f;
+		troll.StopWalking();
+		Host.RunSeconds(8);
+		Assert.True(Vector3.Distance(troll.transform.position, troll.HomePosition) < 0.5f);
+	}
+
+	[Fact]
 	public void WolfWaitsStalksAndKills()
 	{
 		Wolf wolf = Level<Wolf>(4, new Vector3(0f, 0f, 50f));
@@ -79,15 +91,18 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void BoarSleepsWakesWhenThePlayerComesNearDefendsAndCharges()
+	public void BoarSleepsWakesWhenThePlayerComesNearDefendsAndChargesFromItsGuardPath()
 	{
 		Boar boar = Level<Boar>(6, new Vector3(-36f, 0f, 60f));
 		Host.RunSeconds(3);
 		Assert.Equal("Idle", State(boar));
 		player.transform.position = new Vector3(-36f, 0f, 68f);
 		RunUntil(() => State(boar) == "BoarDefending", 180);
-		RunUntil(() => State(boar) == "Attack", 600);
-		AssertKilled(10);
+		Host.RunSeconds(0.5f);
+		// On its way to the guard point, the player steps into its home behind it.
+		player.transform.position = new Vector3(-30f, 0f, 90f);
+		RunUntil(() => State(boar) == "Attack", 120);
+		AssertKilled(4);
 	}
 
 	[Fact]
@@ -98,6 +113,13 @@ public class CreatureTests : GameTest
 		RunUntil(() => Vector3.Distance(huldra.transform.position, player.transform.position) < 18f, 900);
 		Assert.Equal("Play", State(huldra));
 		RunUntil(() => State(huldra) == "Attack", 900);
+		// Behind a wall, she follows a path to the player.
+		Vector3 between = player.transform.position - huldra.transform.position;
+		GameObject wall = GameScenes.New("Wall", null, huldra.transform.position + between * 0.5f + Vector3.up);
+		wall.transform.rotation = Quaternion.LookRotation(between);
+		wall.AddComponent<BoxCollider>().size = new Vector3(10f, 4f, 0.5f);
+		Host.RunSeconds(0.5f);
+		Assert.True(huldra.IsWalking.IsTrue);
 		AssertKilled(15);
 	}
 
@@ -121,22 +143,27 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void DraugFollowsQTogglesItsVisionAndItAttacksWhenWatched()
+	public void DraugKeepsItsDistanceUntilQWatchesItThenKills()
 	{
 		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 55f));
 		DraugController vision = Object.FindObjectOfType<DraugController>();
-		RunUntil(() => State(draug) == "DraugFollow" && Vector3.Distance(draug.transform.position, player.transform.position) < 9f, 1800);
+		RunUntil(() => State(draug) == "DraugFollow" && draug.transform.position.z < 72f, 1800);
+		// The player steps up to where it is heading: unwatched, it stops short.
+		player.transform.position = new Vector3(-30f, 0f, 61f);
+		Host.RunSeconds(3);
+		Assert.True(Vector3.Distance(draug.transform.position, player.transform.position) > 6f);
 		Press(1, KeyCode.Q);
-		Assert.True(vision.SwapCamera.activeSelf);
+		Assert.True(vision.SwapCamera.activeSelf && draug.BeingWatched && draug.ParticleSystems[0].isPlaying);
 		Assert.Same(vision.SkyboxMaterial, RenderSettings.skybox);
-		Assert.True(draug.ParticleSystems[0].isPlaying);
 		Press(1, KeyCode.Q);
-		Assert.False(vision.SwapCamera.activeSelf);
-		Assert.True(draug.BeingWatched);
+		Assert.False(vision.SwapCamera.activeSelf || draug.BeingWatched || draug.ParticleSystems[0].isPlaying);
+		Press(1, KeyCode.Q);
+		SceneHandler level = SceneHandler.Instance;
 		RunUntil(() => !player.gameObject.activeSelf, 600);
 		Assert.False(draug.gameObject.activeSelf);
 		Assert.NotNull(GameObject.Find("KarenClean(Clone)"));
-		Assert.Empty(Host.Exceptions);
+		AssertKilled(1);
+		RunUntil(() => SceneHandler.Instance != null && SceneHandler.Instance != level);
 	}
 
 	[Fact]
@@ -159,14 +186,21 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
-	public void FairyGoesToItsNearestPointAndFliesOffFromTheFlashlight()
+	public void FairyGoesToItsNearestPointAndFliesOffAfterTwoSecondsInTheFlashlight()
 	{
 		Fairy fairy = Level<Fairy>(6, new Vector3(36f, 0f, 64f));
 		Vector3 point = GameObject.Find("FairyPoint0").transform.position;
-		RunUntil(() => fairy.transform.position == point, 600);
-		Press(1, KeyCode.Mouse0);
-		Host.RunSeconds(3);
-		Assert.True(fairy.transform.position.z > point.z + 1f);
+		// Lit again once back, it waits its two seconds again.
+		for (int i = 0; i < 2; i++)
+		{
+			RunUntil(() => fairy.transform.position == point, 600);
+			Press(1, KeyCode.Mouse0);
+			Host.RunSeconds(1.5f);
+			Assert.True(fairy.transform.position == point);
+			Host.RunSeconds(1.5f);
+			Assert.True(fairy.transform.position.z > point.z + 1f);
+			Press(1, KeyCode.Mouse0);
+		}
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -181,6 +215,8 @@ public class CreatureTests : GameTest
 		RunUntil(() => State(goblin) == "Hiding", 900);
 		Assert.True(goblin.transform.position.z > 110f);
 		Assert.Equal(Color.blue, goblin.GetComponent<Light>().color);
+		// It comes out once a rock hides one of its exit points from the player.
+		player.transform.position = new Vector3(25f, 0f, 110f);
 		RunUntil(() => goblin.GetComponent<FSMMachine>().currentState is StateIdle, 900);
 		// Seen again, it flees and hides again for the whole hiding time.
 		player.transform.position = goblin.transform.position - Vector3.forward * 20f;
@@ -227,7 +263,7 @@ public class CreatureTests : GameTest
 		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugFollow, 600);
 		RunUntil(() => draug.transform.position.z < 72f, 900);
 		player.transform.position = new Vector3(-30f, 0f, 20f);
-		RunUntil(() => draug.GetComponent<FSMMachine>().currentState is DraugIdle, 60);
+		RunUntil(() => State(draug) == "DraugIdle", 60);
 		RunUntil(() => Vector3.Distance(draug.transform.position, draug.SpawnLocation) < 1f, 900);
 	}
 }
