@@ -20,9 +20,10 @@ public class Puzzle : MonoBehaviour {
 		}
 		if(Solved()) {
 			Unlock();
+			return;
 		}
 
-		// Once as many entries as buttons exist, the puzzle resets, even right after a success.
+		// Once as many entries as buttons exist without a solution, the puzzle resets.
 		if(pushedButtons.Count >= puzzleButtons.Length) {
 			ResetPuzzle();
 		}

@@ -114,7 +114,7 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
-	public void TheLetterPuzzleOpensInTheRightOrderAndResetsAfterAWrongRound()
+	public void TheLetterPuzzleOpensTheGateInTheRightOrderOnlyAndStaysSolved()
 	{
 		Level(2);
 		Puzzle puzzle = Find<Puzzle>("LetterPuzzle");
@@ -127,6 +127,7 @@ public class EventTests : GameTest
 		}
 		Assert.False(gate.isKinematic);
 		Assert.True(SaveManager.ReadSaveFile().IsDoorOpened(3));
+		Assert.All(puzzle.puzzleButtons, b => Assert.True(b.trigger.triggered));
 	}
 
 	[Fact]
