@@ -13,8 +13,9 @@ public class TriggerDissolveOnClick : MonoBehaviour {
 		if (Input.GetMouseButton(0)) {
 			RaycastHit hit;
 			if(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit)) {
-				targetEffect = hit.collider.gameObject.GetComponent<DissolveEffect>();
-				if(targetEffect != null) {
+				DissolveEffect effect = hit.collider.gameObject.GetComponent<DissolveEffect>();
+				if(effect != null) {
+					targetEffect = effect;
 					didHit = true;
 					point = hit.point;
 					targetEffect.Reset();
@@ -22,9 +23,9 @@ public class TriggerDissolveOnClick : MonoBehaviour {
 			}
 		}
 
-		// didHit is never cleared, so a release over empty space still dissolves the last target.
 		if (didHit && Input.GetMouseButtonUp(0)) {
 			targetEffect.TriggerDissolve(point, 1.0f, false);
+			didHit = false;
 		}
 	}
 

@@ -170,6 +170,25 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
+	public void ReleasingTheMouseOffTheBoatDoesNothing()
+	{
+		Level(2);
+		GameObject boat = GameObject.Find("OdinBoat");
+		Player.position = new Vector3(6f, 0f, 25f);
+		Host.RunSeconds(0.5f);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(boat.transform.position);
+		Press(1, KeyCode.Mouse0);
+		Host.RunSeconds(1.2f);
+		Assert.False(boat.GetComponent<Renderer>().enabled);
+		boat.GetComponent<DissolveEffect>().Reset();
+		Input.mousePosition = Camera.main.WorldToScreenPoint(boat.transform.position - Vector3.right * 3f);
+		Press(1, KeyCode.Mouse0);
+		Host.RunSeconds(1.2f);
+		Assert.True(boat.GetComponent<Renderer>().enabled);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void TheGdcEndingGlidesTheCameraAndLoadsCheckpoint20()
 	{
 		Level(1);
