@@ -172,16 +172,16 @@ public class UnfabricManager : MonoBehaviour
                    if (location == instance.playProcesses[i].location || location == null)
                    {
                        // Fade times under 0.01s stop at once; otherwise the fade is restarted from
-                       // the current volume down to zero, and DoPlayAudio stops the process when
-                       // the volume reaches zero.
+                       // the current multiplier (where the fade-in has got to) down to zero, and
+                       // DoPlayAudio stops the process when the volume reaches zero.
                        if(instance.playProcesses[i].eventType.GetPlaySettings().fadeOutTime < 0.01f)
                        {
                            instance.StopPlayProcess(instance.playProcesses[i]);
                        }
                        else if(instance.playProcesses[i].volumeMltpFadeTo > 0.0f)
                        {
+                           instance.playProcesses[i].volumeFadeFrom = Mathf.Lerp(instance.playProcesses[i].volumeFadeFrom, instance.playProcesses[i].volumeMltpFadeTo, (Time.time - instance.playProcesses[i].startFadeTime) / Mathf.Max(instance.playProcesses[i].eventType.GetPlaySettings().fadeInTime, 0.01f));
                            instance.playProcesses[i].startFadeTime = Time.time;
-                           instance.playProcesses[i].volumeFadeFrom = instance.playProcesses[i].audioSource.volume;
                            instance.playProcesses[i].volumeMltpFadeTo = 0.0f;
                        }
                    }

@@ -28,7 +28,7 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
-	public void LevelEventPlaysAtItsLocationUntilItsClipEndsOrAStopFadesItOut()
+	public void LevelEventPlaysAtItsLocationUntilItsClipEndsOrAStopFadesItOutFromItsVolume()
 	{
 		StartLevel();
 		GameObject spot = Spot(3f);
@@ -41,10 +41,14 @@ public class SoundTests : GameTest
 		Host.RunSeconds(1.6f);
 		Assert.False(UnfabricManager.IsEventActive("StepOnBranch"));
 
-		UnfabricManager.PlayEvent("TrollRunBreathe", spot);
+		spot.transform.position = Spot(30f).transform.position;
+		UnfabricPlayProcess troll = UnfabricManager.PlayEvent("TrollRunBreathe", spot);
 		Host.RunSeconds(4f);
 		Assert.True(UnfabricManager.IsEventActive("TrollRunBreathe", spot));
+		float volume = troll.audioSource.volume;
 		UnfabricManager.StopEvent("TrollRunBreathe", spot);
+		Host.Step();
+		Assert.InRange(troll.audioSource.volume, volume * 0.9f, volume);
 		Host.RunSeconds(0.3f);
 		Assert.True(UnfabricManager.IsEventActive("TrollRunBreathe", spot));
 		Host.RunSeconds(0.3f);
