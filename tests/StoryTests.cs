@@ -35,7 +35,7 @@ public class StoryTests : GameTest, System.IDisposable
 		DialogueSystem.PlayRequest other = DialogueSystem.PlayDialogue(Espen);
 		Host.RunSeconds(1.5f);
 		Assert.True(line.started && !line.finished && UnfabricManager.IsEventActive(Mother, mother));
-		Assert.Equal(new[] { "...", "..." }, Shown(ds));
+		Assert.Equal(new[] { "[ENG] " + Mother + " subtitle", "[ENG] " + Espen + " subtitle" }, Shown(ds));
 		RunUntil(() => line.finished, 60);
 		Assert.True(called && other.finished);
 		Assert.Empty(Shown(ds));
@@ -92,7 +92,7 @@ public class StoryTests : GameTest, System.IDisposable
 		Assert.Same(english, ds.database);
 		DialogueSystem.PlayDialogue(Mother);
 		Assert.NotSame(english, ds.database);
-		Assert.Equal(new[] { "..." }, Shown(ds));
+		Assert.Equal(new[] { "[NOR] " + Mother + " subtitle" }, Shown(ds));
 	}
 
 	[Fact]
