@@ -40,11 +40,14 @@ public class GDCEndGame : MonoBehaviour {
         yield return new WaitForSeconds(7f);
         TBCOverlay.Fade(1f, 2f);
 
-        // This loop never exits, so the coroutine keeps running until the object is destroyed.
+        // Waits for any key, then goes back to the main menu of the saved checkpoint.
         while (true)
         {
             if (Input.anyKeyDown)
             {
+                Menu.MenuType = Menu.MenuTypes.Main;
+                SceneHandler.LoadSplashscreen(SaveManager.ReadSaveFile().Current);
+                yield break;
             }
 
             yield return null;

@@ -212,6 +212,17 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
+	public void AKeyOnTheEndScreenReturnsToTheMainMenu()
+	{
+		Level(5);
+		Walk(44f, 23f);
+		Press(1, KeyCode.Space);
+		RunUntil(() => ActiveScene == "Splash5", 300);
+		Host.Step();
+		Assert.True(Object.FindObjectOfType<Menu>().MainMenuPanel.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void TheDawnTriggerMovesTheSunLightsAndFogForwardOnly()
 	{
 		Level(0);
