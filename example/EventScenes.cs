@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using CinemaDirector;
 using UnityEngine;
+using UnityEngine.UI;
 using static EventStep.EventActionType;
 using static EventTriggerRequirement.RequirementType;
 
@@ -16,6 +17,7 @@ public static partial class GameScenes
 			case 1: Events.Hillside(p); break;
 			case 2: Events.Puzzles(p); Events.Boat(p); break;
 			case 5: Events.Revival(p); break;
+			case 9: Events.Credits(p); break;
 		}
 	}
 
@@ -234,6 +236,21 @@ public static partial class GameScenes
 			endGame.TBCTex = new Texture2D(4, 4) { name = "ToBeContinued" };
 			Spot("EndGameZone", new Vector3(0f, 1.5f, 44f), new Vector3(20f, 3f, 2f), Zone(player)).eventsToPlay
 				.Add(new EventStep { typeOfEvent = SEND_MESSAGE, objectToManipulate = endGame.gameObject, magicWord = "EndGame" });
+		}
+
+		/// <summary>Level 9, the game's end: past the last checkpoint the screen goes black and the credits roll with their music.</summary>
+		internal static void Credits(GameObject player)
+		{
+			GameObject credits = New("Credits");
+			credits.SetActive(false);
+			MusicAutoScroll scroll = credits.AddComponent<MusicAutoScroll>();
+			ScrollRect rect = credits.GetComponent<ScrollRect>();
+			rect.content = (RectTransform)StoryUI("Content", credits.transform).transform;
+			StoryUI("Text", rect.content).AddComponent<Text>().text = "[Credits text placeholder]";
+			scroll.backgroundMusic = SoundSource(New("CreditsMusic", credits.transform), SoundClip("credits_music", 90f), false, 0f);
+			Spot("CreditsZone", new Vector3(0f, 1.5f, 46f), new Vector3(20f, 3f, 2f), Zone(player)).eventsToPlay.AddRange(new[] {
+				new EventStep { typeOfEvent = BLACK_SCREEN, blackness = 1f, durationWhereApplicable = 1f },
+				new EventStep { typeOfEvent = OBJECT_ENABLE, objectToManipulate = credits, timedWaitBeforeStep = 1f } });
 		}
 
 		/// <summary>An event spot; with a zone size it gets a box collider that EventPlay makes its trigger zone.</summary>

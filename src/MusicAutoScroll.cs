@@ -94,14 +94,12 @@ public class MusicAutoScroll : MonoBehaviour
                 break;
         }
 
-        elapsed = 0;
-
         while (true)
         {
-            // The second phase reaches the bottom endDelay seconds before the clip length, e.g. a
-            // 180 s clip with endDelay 5 bottoms out at 175 s. It is timed from the end of the
-            // first phase, not from the music start.
-            float normal = elapsed / (backgroundMusic.clip.length - endDelay);
+            // The second phase runs on from the end of the first and reaches the bottom endDelay
+            // seconds before the clip length, e.g. a 180 s clip with endDelay 5 bottoms out at
+            // 175 s. It is timed from the music start, as the first phase is.
+            float normal = (elapsed - mainCreditsDuration) / (backgroundMusic.clip.length - endDelay - mainCreditsDuration);
             // Clamped so the view holds at the bottom during the last endDelay seconds.
             if(normal > 1)
                 normal = 1;
@@ -112,8 +110,7 @@ public class MusicAutoScroll : MonoBehaviour
 
             elapsed += Time.deltaTime;
 
-            // Leaves once elapsed passes the full clip length, which is counted from the end of
-            // the first phase.
+            // Leaves once elapsed passes the full clip length, when the music ends.
             if (elapsed > backgroundMusic.clip.length)
                 break;
         }

@@ -223,6 +223,22 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
+	public void TheCreditsScrollToTheEndWithTheirMusicThenHandOverToTheSplash()
+	{
+		Level(9);
+		Walk(46f);
+		MusicAutoScroll credits = null;
+		RunUntil(() => (credits = Object.FindObjectOfType<MusicAutoScroll>()) != null, 180);
+		Assert.True(SaveManager.ReadSaveFile().IsItemUnlocked(39) && SaveManager.ReadSaveFile().IsItemUnlocked(42));
+		AudioSource music = credits.backgroundMusic;
+		Host.RunSeconds(music.clip.length - credits.endDelay + 0.1f);
+		Assert.Equal(0f, credits.scrollRect.verticalNormalizedPosition);
+		Assert.True(music.isPlaying);
+		RunUntil(() => ActiveScene == "Splash9", (int)(credits.endDelay * 60f) + 60);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void TheDawnTriggerMovesTheSunLightsAndFogForwardOnly()
 	{
 		Level(0);
