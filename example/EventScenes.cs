@@ -39,8 +39,7 @@ public static partial class GameScenes
 			GameObject child = New("GhostChild", null, new Vector3(3f, 0f, 17f));
 			child.AddComponent<Animator>();
 			child.SetActive(false);
-			GameObject door = New("OuthouseDoor", outhouse.transform, new Vector3(0.6f, 1f, -0.8f));
-			door.AddComponent<Rigidbody>().useGravity = false;
+			GameObject door = Door("OuthouseDoor", outhouse.transform, new Vector3(0.6f, 1f, -0.8f), 1f);
 			OuthouseHelper helper = New("OuthouseHelper").AddComponent<OuthouseHelper>();
 			helper.FirstChild = espen;
 			helper.Child = child;
@@ -135,8 +134,7 @@ public static partial class GameScenes
 		/// <summary>Level 2: the code lock, the letter puzzle and the runestone.</summary>
 		internal static void Puzzles(GameObject player)
 		{
-			GameObject lockDoor = New("CellarDoor", null, new Vector3(3f, 1f, 7f));
-			lockDoor.AddComponent<Rigidbody>().useGravity = false;
+			GameObject lockDoor = Door("CellarDoor", null, new Vector3(3f, 1f, 7f), 1.2f);
 			CodeLock codeLock = New("CodeLock", null, new Vector3(0f, 1.2f, 6.3f)).AddComponent<CodeLock>();
 			codeLock.unlockCode = 316;
 			codeLock.wheels = new CodeWheel[3];
@@ -161,8 +159,7 @@ public static partial class GameScenes
 			codeLock.trigger.eventsToPlay.Add(new EventStep { typeOfEvent = SEND_MESSAGE, objectToManipulate = codeLock.gameObject, magicWord = "Activate" });
 			codeLock.unlockEvent = OpenDoor("CellarOpened", 2, lockDoor);
 
-			GameObject gateDoor = New("StableGate", null, new Vector3(0f, 1f, 14f));
-			gateDoor.AddComponent<Rigidbody>().useGravity = false;
+			GameObject gateDoor = Door("StableGate", null, new Vector3(0f, 1f, 14f), 4f);
 			Puzzle puzzle = New("LetterPuzzle", null, new Vector3(0f, 1.2f, 12f)).AddComponent<Puzzle>();
 			puzzle.success = OpenDoor("StableOpened", 3, gateDoor);
 			puzzle.puzzleButtons = new PuzzleButton[3];
@@ -184,7 +181,11 @@ public static partial class GameScenes
 			stone.gameObject.AddComponent<BoxCollider>().size = new Vector3(20f, 3f, 2f);
 			stone.GetComponent<BoxCollider>().isTrigger = true;
 			ParticleSystem[] runes = new ParticleSystem[4];
-			for (int i = 0; i < 4; i++) runes[i] = New("Rune" + i, stone.transform, new Vector3(i - 1.5f, 1f, 1f)).AddComponent<ParticleSystem>();
+			for (int i = 0; i < 4; i++)
+			{
+				runes[i] = New("Rune" + i, stone.transform, new Vector3(i - 1.5f, 1f, 1f)).AddComponent<ParticleSystem>();
+				runes[i].playOnAwake = false;
+			}
 			stone.one = runes[0]; stone.two = runes[1]; stone.three = runes[2]; stone.four = runes[3];
 		}
 
@@ -198,8 +199,8 @@ public static partial class GameScenes
 			boat.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 5f);
 			odin.fireHolder = New("Fire", boat.transform);
 			odin.smokeHolder = New("Smoke", boat.transform);
-			odin.fireHolder.AddComponent<ParticleSystem>();
-			odin.smokeHolder.AddComponent<ParticleSystem>();
+			odin.fireHolder.AddComponent<ParticleSystem>().playOnAwake = false;
+			odin.smokeHolder.AddComponent<ParticleSystem>().playOnAwake = false;
 			Spot("BoatShore", new Vector3(0f, 1.5f, 28f), new Vector3(20f, 3f, 2f), Zone(player)).eventsToPlay
 				.Add(new EventStep { typeOfEvent = SEND_MESSAGE, objectToManipulate = boat, magicWord = "Activate" });
 			New("DissolveOnClick").AddComponent<TriggerDissolveOnClick>();
@@ -253,6 +254,15 @@ public static partial class GameScenes
 				new EventStep { typeOfEvent = OBJECT_ENABLE, objectToManipulate = credits, timedWaitBeforeStep = 1f } });
 		}
 
+		/// <summary>A door as the scenes hold it: a solid panel on a body that stays kinematic until its event frees it.</summary>
+		static GameObject Door(string name, Transform parent, Vector3 position, float width)
+		{
+			GameObject door = New(name, parent, position);
+			door.AddComponent<Rigidbody>().useGravity = false;
+			door.AddComponent<BoxCollider>().size = new Vector3(width, 2f, 0.1f);
+			return door;
+		}
+
 		/// <summary>An event spot; with a zone size it gets a box collider that EventPlay makes its trigger zone.</summary>
 		static EventPlay Spot(string name, Vector3 position, Vector3 zone, params EventTriggerRequirement[] requirements)
 		{
@@ -270,13 +280,17 @@ public static partial class GameScenes
 			return new EventTriggerRequirement { requirementType = GLOBAL_VARIABLE, variableName = name, evaluationMethod = how, variableValue = value };
 		}
 
-		/// <summary>An event fired by the game's code (no requirements) that frees a door and records it opened.</summary>
+		/// <summary>An event fired by the game's code (no requirements) that frees a door, records it opened and swings it
+		/// aside from its hinge side (here, with no hinge joint, a push away from the spot), where it comes to rest.</summary>
 		static EventPlay OpenDoor(string name, int doorId, GameObject door)
 		{
-			EventPlay e = Spot(name, door.transform.position, Vector3.zero);
+			EventPlay e = Spot(name, door.transform.position - door.transform.right, Vector3.zero);
+			Rigidbody body = door.GetComponent<Rigidbody>();
 			e.gameObject.AddComponent<DoorID>().ID = doorId;
-			e.eventsToPlay.Add(new EventStep { typeOfEvent = SET_KINEMATIC, rigidbody = door.GetComponent<Rigidbody>(), xableOnAwake = true });
+			e.eventsToPlay.Add(new EventStep { typeOfEvent = SET_KINEMATIC, rigidbody = body, xableOnAwake = true });
 			e.eventsToPlay.Add(new EventStep { typeOfEvent = AUDIO_PLAY_FABRIC, audioEventName = "DoorCreakOpen", objectToManipulate = door });
+			e.eventsToPlay.Add(new EventStep { typeOfEvent = APPLY_FORCE, rigidbody = body, objectToManipulate = e.gameObject, forceStrength = 2.5f });
+			e.eventsToPlay.Add(new EventStep { typeOfEvent = SET_KINEMATIC, rigidbody = body, setKinematic = true, timedWaitBeforeStep = 1.2f });
 			return e;
 		}
 

@@ -53,7 +53,7 @@ public static partial class GameScenes
 			GameObject wall = New("FlameWall", null, new Vector3(0f, 0f, 26f));
 			GameObject fire = New("BlackFire", wall.transform);
 			fire.AddComponent<ParticleSystem>();
-			Box(fire, new Vector3(8f, 3f, 0.5f));
+			fire.AddComponent<BoxCollider>().size = new Vector3(8f, 3f, 0.5f);
 			wall.AddComponent<FlameWall>();
 
 			EventPlay pageRead = New("PageRead").AddComponent<EventPlay>();
@@ -75,6 +75,8 @@ public static partial class GameScenes
 			GameObject surface = New("WaterSurface", water.transform, new Vector3(0f, 0.45f, 0f));
 			surface.layer = LayersAndTags.Water_Layer;
 			surface.AddComponent<BoxCollider>().size = new Vector3(8f, 0.1f, 4f);
+			// The player wades through it: the surface is solid here only so that the casts (which skip triggers) find it.
+			Physics.IgnoreCollision(go.GetComponent<CapsuleCollider>(), surface.GetComponent<BoxCollider>());
 			GameObject bush = New("Bush", null, new Vector3(0f, 0.5f, 16f));
 			bush.layer = LayersAndTags.DenseFoliage_Layer;
 			Box(bush, new Vector3(4f, 2f, 3f));

@@ -119,6 +119,9 @@ public class EventTests : GameTest
 		Level(2);
 		Puzzle puzzle = Find<Puzzle>("LetterPuzzle");
 		Rigidbody gate = puzzle.success.eventsToPlay[0].rigidbody;
+		Walk(12.5f);
+		Press(120, KeyCode.W);
+		Assert.InRange(Player.position.z, 13.5f, 13.7f);
 		for (int i = 0; i < 6; i++)
 		{
 			Assert.True(gate.isKinematic);
@@ -128,6 +131,24 @@ public class EventTests : GameTest
 		Assert.False(gate.isKinematic);
 		Assert.True(SaveManager.ReadSaveFile().IsDoorOpened(3));
 		Assert.All(puzzle.puzzleButtons, b => Assert.True(b.trigger.triggered));
+		Press(120, KeyCode.W);
+		Assert.True(Player.position.z > 16f);
+	}
+
+	[Fact]
+	public void TheLitFlameWallStopsThePlayerUntilThePageIsRead()
+	{
+		Level(0);
+		ParticleSystem fire = GameObject.Find("FlameWall/BlackFire").GetComponent<ParticleSystem>();
+		Assert.True(fire.isPlaying);
+		Walk(24f);
+		Press(120, KeyCode.W);
+		Assert.InRange(Player.position.z, 25.3f, 25.5f);
+		Find<EventPlay>("PageRead").TriggerEvent();
+		Press(120, KeyCode.W);
+		Assert.True(Player.position.z > 27f);
+		Assert.False(fire.isPlaying);
+		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]

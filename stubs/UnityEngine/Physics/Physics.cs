@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity is not rebuilt here): ray/sphere casts against collider bounds, and trigger/contact messages.
+// Stand-in for UnityEngine (Unity is not rebuilt here): ray/sphere casts against collider bounds, moving bodies kept out of solid colliders, and trigger/contact messages.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -65,11 +65,16 @@ namespace UnityEngine
             return any;
         }
 
-        // One fixed step: move bodies, then message overlapping pairs of colliders that do not
-        // share a body (a pair needs a body on at least one side).
+        // One fixed step: move bodies, keeping each moving one out of solid colliders, then message
+        // overlapping pairs of colliders that do not share a body (a pair needs a body on at least one side).
         static partial void StepImpl()
         {
-            foreach (var body in Object.FindObjectsOfType<Rigidbody>()) body.Step(Time.fixedDeltaTime);
+            var solids = Live(~0, false);
+            foreach (var body in Object.FindObjectsOfType<Rigidbody>())
+            {
+                body.Step(Time.fixedDeltaTime);
+                if (!body.isKinematic) Separate(body, solids);
+            }
             var cols = Live(~0, true);
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Length; i++)
@@ -85,6 +90,26 @@ namespace UnityEngine
             foreach (var k in touching)
                 if (!now.Contains(k) && (k.Item1.isTrigger || k.Item2.isTrigger)) Send(k, "OnTriggerExit");
             touching = now;
+        }
+
+        // Pushes the body out of each solid (non-trigger) collider that its own solid colliders overlap,
+        // by the shortest move along one axis that parts the bounds; bounds that only touch are left as they are.
+        static void Separate(Rigidbody body, Collider[] solids)
+        {
+            foreach (var c in solids.Where(c => c.Body == body))
+                foreach (var o in solids)
+                {
+                    if (o.Body == body || ignored.Contains(Key(c, o))) continue;
+                    Bounds a = c.bounds, b = o.bounds;
+                    var push = Vector3.zero; float least = float.PositiveInfinity;
+                    for (int i = 0; i < 3 && least > 0f; i++)
+                    {
+                        float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
+                        if (Mathf.Min(up, down) >= least) continue;
+                        least = Mathf.Min(up, down); push = Vector3.zero; push[i] = up < down ? up : -down;
+                    }
+                    if (least > 0f) body.transform.position += push;
+                }
         }
 
         static void Send((Collider, Collider) k, string message) { Tell(k.Item1, message, k.Item2); Tell(k.Item2, message, k.Item1); }

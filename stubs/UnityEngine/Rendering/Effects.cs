@@ -17,7 +17,9 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public float time;
         public int particleCount;
-        public bool isPlaying { get; private set; }
+        // Until played or stopped, a system plays from its awake (once its object is active) when playOnAwake is set.
+        bool? playing;
+        public bool isPlaying { get { return playing ?? (playOnAwake && gameObject.activeInHierarchy); } private set { playing = value; } }
 
         void SetPlaying(bool on, bool withChildren)
         {
