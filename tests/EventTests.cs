@@ -114,11 +114,14 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
-	public void TheLetterPuzzleOpensInTheRightOrderAndResetsAfterAWrongRound()
+	public void TheLetterPuzzleOpensTheGateInTheRightOrderOnlyAndStaysSolved()
 	{
 		Level(2);
 		Puzzle puzzle = Find<Puzzle>("LetterPuzzle");
 		Rigidbody gate = puzzle.success.eventsToPlay[0].rigidbody;
+		Walk(12.5f);
+		Press(120, KeyCode.W);
+		Assert.InRange(Player.position.z, 13.5f, 13.7f);
 		for (int i = 0; i < 6; i++)
 		{
 			Assert.True(gate.isKinematic);
@@ -127,6 +130,25 @@ public class EventTests : GameTest
 		}
 		Assert.False(gate.isKinematic);
 		Assert.True(SaveManager.ReadSaveFile().IsDoorOpened(3));
+		Assert.All(puzzle.puzzleButtons, b => Assert.True(b.trigger.triggered));
+		Press(120, KeyCode.W);
+		Assert.True(Player.position.z > 16f);
+	}
+
+	[Fact]
+	public void TheLitFlameWallStopsThePlayerUntilThePageIsRead()
+	{
+		Level(0);
+		ParticleSystem fire = GameObject.Find("FlameWall/BlackFire").GetComponent<ParticleSystem>();
+		Assert.True(fire.isPlaying);
+		Walk(24f);
+		Press(120, KeyCode.W);
+		Assert.InRange(Player.position.z, 25.3f, 25.5f);
+		Find<EventPlay>("PageRead").TriggerEvent();
+		Press(120, KeyCode.W);
+		Assert.True(Player.position.z > 27f);
+		Assert.False(fire.isPlaying);
+		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
@@ -188,6 +210,25 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
+	public void ReleasingTheMouseOffTheBoatDoesNothing()
+	{
+		Level(2);
+		GameObject boat = GameObject.Find("OdinBoat");
+		Player.position = new Vector3(6f, 0f, 25f);
+		Host.RunSeconds(0.5f);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(boat.transform.position);
+		Press(1, KeyCode.Mouse0);
+		Host.RunSeconds(1.2f);
+		Assert.False(boat.GetComponent<Renderer>().enabled);
+		boat.GetComponent<DissolveEffect>().Reset();
+		Input.mousePosition = Camera.main.WorldToScreenPoint(boat.transform.position - Vector3.right * 3f);
+		Press(1, KeyCode.Mouse0);
+		Host.RunSeconds(1.2f);
+		Assert.True(boat.GetComponent<Renderer>().enabled);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void TheGdcEndingGlidesTheCameraAndLoadsCheckpoint20()
 	{
 		Level(1);
@@ -207,6 +248,33 @@ public class EventTests : GameTest
 		Press(1, KeyCode.Space);
 		RunUntil(() => ActiveScene == "Level3", 300);
 		Assert.Equal(30, SceneHandler.CurrentProgress);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AKeyOnTheEndScreenReturnsToTheMainMenu()
+	{
+		Level(5);
+		Walk(44f, 23f);
+		Press(1, KeyCode.Space);
+		RunUntil(() => ActiveScene == "Splash5", 300);
+		Host.Step();
+		Assert.True(Object.FindObjectOfType<Menu>().MainMenuPanel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheCreditsScrollToTheEndWithTheirMusicThenHandOverToTheSplash()
+	{
+		Level(9);
+		Walk(46f);
+		MusicAutoScroll credits = null;
+		RunUntil(() => (credits = Object.FindObjectOfType<MusicAutoScroll>()) != null, 180);
+		Assert.True(SaveManager.ReadSaveFile().IsItemUnlocked(39) && SaveManager.ReadSaveFile().IsItemUnlocked(42));
+		AudioSource music = credits.backgroundMusic;
+		Host.RunSeconds(music.clip.length - credits.endDelay + 0.1f);
+		Assert.Equal(0f, credits.scrollRect.verticalNormalizedPosition);
+		Assert.True(music.isPlaying);
+		RunUntil(() => ActiveScene == "Splash9", (int)(credits.endDelay * 60f) + 60);
 		Assert.Empty(Host.Exceptions);
 	}
 
