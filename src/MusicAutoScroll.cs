@@ -115,6 +115,7 @@ public class MusicAutoScroll : MonoBehaviour
                 break;
         }
 
+        Menu.MenuType = Menu.MenuTypes.Main;
         SceneHandler.LoadSplashscreen(SaveManager.ReadSaveFile().Current);
     }
 

@@ -275,6 +275,8 @@ public class EventTests : GameTest
 		Assert.Equal(0f, credits.scrollRect.verticalNormalizedPosition);
 		Assert.True(music.isPlaying);
 		RunUntil(() => ActiveScene == "Splash9", (int)(credits.endDelay * 60f) + 60);
+		Host.Step();
+		Assert.True(Object.FindObjectOfType<Menu>().MainMenuPanel.gameObject.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
 
