@@ -29,7 +29,6 @@ namespace UnityEngine
 
 		// ---- what the host feeds; it takes effect at the next frame ----
 		public static void SetKey(KeyCode key, bool down) { if (down) fedKeys.Add(key); else fedKeys.Remove(key); }
-		public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
 		public static void SetAxis(string axisName, float value) { fedAxes[axisName] = value; }
 		/// <summary>An axis that two keys drive, as the project's input settings bind them (negative key -1, positive +1);
 		/// an axis bound more than once takes the strongest binding.</summary>
@@ -71,9 +70,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldBefore.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && heldBefore.Contains(key); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return held.Any(k => !heldBefore.Contains(k)); } }
 		public static string[] GetJoystickNames() { return joysticks; }
 	}

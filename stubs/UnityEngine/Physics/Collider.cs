@@ -34,14 +34,6 @@ namespace UnityEngine
         internal override Vector3 LocalSize => size;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalSize => Vector3.one * (radius * 2f);
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center;

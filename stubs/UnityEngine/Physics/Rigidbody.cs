@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine (Unity is not rebuilt here): a body moved by its velocities (unit mass, no gravity).
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { VelocityChange = 2 }
 
     [System.Flags]
     public enum RigidbodyConstraints
@@ -20,8 +20,7 @@ namespace UnityEngine
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
-        public void AddForce(Vector3 force, ForceMode mode) =>
-            velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime;
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
 
         public void AddTorque(Vector3 torque) => angularVelocity += torque * Time.fixedDeltaTime;
 
