@@ -47,15 +47,15 @@ namespace UnityEngine
 			axesBefore = axes;
 			axes = new Dictionary<string, float>(fedAxes);
 			foreach (var bound in keyAxes)
-			{
-				float v = (held.Contains(bound.Value.Value) ? 1f : 0f) - (held.Contains(bound.Value.Key) ? 1f : 0f);
-				if (!axes.TryGetValue(bound.Key, out float before) || Mathf.Abs(v) > Mathf.Abs(before)) axes[bound.Key] = v;
-			}
+				Bind(bound.Key, (held.Contains(bound.Value.Value) ? 1f : 0f) - (held.Contains(bound.Value.Key) ? 1f : 0f));
 			foreach (var bound in joystickAxes)
-			{
-				float v = fedJoystickAxes.TryGetValue(bound.Value, out float fed) ? fed : 0f;
-				if (!axes.TryGetValue(bound.Key, out float before) || Mathf.Abs(v) > Mathf.Abs(before)) axes[bound.Key] = v;
-			}
+				Bind(bound.Key, fedJoystickAxes.TryGetValue(bound.Value, out float fed) ? fed : 0f);
+		}
+
+		// An axis bound more than once takes the strongest binding.
+		static void Bind(string axisName, float v)
+		{
+			if (!axes.TryGetValue(axisName, out float before) || Mathf.Abs(v) > Mathf.Abs(before)) axes[axisName] = v;
 		}
 
 		internal static void Reset() { ReleaseAll(); keyAxes.Clear(); joystickAxes.Clear(); held.Clear(); heldBefore.Clear(); axes.Clear(); joysticks = new string[0]; mousePosition = Vector3.zero; }
