@@ -21,8 +21,8 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		Application.dataPath = args.Length > 1 ? args[1] : System.IO.Path.Combine(Environment.CurrentDirectory, "savedata");
-		System.IO.Directory.CreateDirectory(Application.dataPath);
+		Application.persistentDataPath = args.Length > 1 ? args[1] : System.IO.Path.Combine(Environment.CurrentDirectory, "savedata");
+		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
 		GameScenes.Register();
 		Host.Start(0);
 		if (!Console.IsInputRedirected)

@@ -15,7 +15,7 @@ public class GameSettings {
 
   private static GameSettings _instance;
   private static string DataPath {
-    get { return Path.Combine(Application.dataPath, "GameSettings.json"); }
+    get { return Path.Combine(Application.persistentDataPath, "GameSettings.json"); }
   }
 
   /// <summary>

@@ -92,7 +92,7 @@ public class GraphicSettings
     {
         get
         {
-            return Path.Combine(Application.dataPath, _datapath);
+            return Path.Combine(Application.persistentDataPath, _datapath);
         }
     }
 

@@ -114,9 +114,9 @@ public class SaveManager
 	{
 		get
 		{
-			// The file sits under Application.dataPath, whose location depends on the platform the
-			// game is built for.
-			string datapath = Path.Combine(Application.dataPath, _datapath);
+			// The file sits under Application.persistentDataPath, the folder the platform keeps writable for
+			// the game.
+			string datapath = Path.Combine(Application.persistentDataPath, _datapath);
 			return datapath;
 		}
 	}

@@ -17,7 +17,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Host.Reset();
-		Application.dataPath = dataPath;
+		Application.persistentDataPath = dataPath;
 		foreach (var (type, field) in new[] { (typeof(SaveManager), "_saveFileInMemory"), (typeof(GameSettings), "_instance"),
 			(typeof(GraphicSettings), "_instance"), (typeof(GameManager), "instance"), (typeof(AudioManager), "instance"), (typeof(PickUp), "_collectibles") })
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);

@@ -123,8 +123,11 @@ public class SessionTests : GameTest
 	[Fact]
 	public void EscapePausesAndUnpausesAndSavesBothSettingsFiles()
 	{
+		// The install's data folder is packed (a file here): the save and both settings files go to the writable folder.
+		File.WriteAllText(Application.dataPath = Path.Combine(dataPath, "packed"), "");
 		StartLevel(0);
 		Host.Step();
+		Assert.Equal(0, SavedFile().Current);
 		File.Delete(Path.Combine(dataPath, "GameSettings.json"));
 		File.Delete(Path.Combine(dataPath, "GraphicSettings.json"));
 		Press(1, KeyCode.Escape);

@@ -36,8 +36,10 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		/// <summary>A writable folder where the game keeps its files; the host sets it.</summary>
+		/// <summary>The game's install data folder.</summary>
 		public static string dataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
+		/// <summary>A writable folder where the game keeps its files; the host sets it.</summary>
+		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
 		public static void Quit() { Host.QuitRequested = true; Debug.Log("Application.Quit"); }
 		public static void CaptureScreenshot(string filename, int superSize = 1) { Debug.Log("No renderer: no screenshot for " + filename); }
 	}
