@@ -56,10 +56,13 @@ public class ScrollRectHelper : MonoBehaviour
 	private IEnumerator SetScrollPositionAnimation(float targetpos, float time)
 	{
 		velocityref = 0.0f;
+		float lastpos = float.NaN;
 		// Stops within 0.01 of the target, because SmoothDamp approaches it without reaching it
-		// exactly.
-		while (Math.Abs(scrollrect.verticalNormalizedPosition - targetpos) > 0.01f)
+		// exactly, or when the position stayed put since the last frame (content shorter than the
+		// view, or clamped short of the target).
+		while (Math.Abs(scrollrect.verticalNormalizedPosition - targetpos) > 0.01f && scrollrect.verticalNormalizedPosition != lastpos)
 		{
+			lastpos = scrollrect.verticalNormalizedPosition;
 			var newpos = Mathf.SmoothDamp(scrollrect.verticalNormalizedPosition, targetpos, ref velocityref, time);
 			scrollrect.verticalNormalizedPosition = newpos;
 			yield return new WaitForEndOfFrame();
