@@ -470,10 +470,9 @@ public class GraphicSettings
         {
             if (resolutions[i].width <= 1920 && resolutions[i].height <= 1080)
             {
-                // Any one larger field replaces the pick, so a later entry with higher refresh but
-                // smaller size can win. With no entry at or below 1920x1080 the result stays all
-                // zero.
-                if (resolutions[i].width > TargetRes.width || resolutions[i].height > TargetRes.height || resolutions[i].refreshRate > TargetRes.refreshRate)
+                // A larger area replaces the pick, and the same size with a higher refresh rate. With
+                // no entry at or below 1920x1080 the result stays all zero.
+                if (resolutions[i].width * resolutions[i].height > TargetRes.width * TargetRes.height || (resolutions[i].width == TargetRes.width && resolutions[i].height == TargetRes.height && resolutions[i].refreshRate > TargetRes.refreshRate))
                     TargetRes = resolutions[i];
             }
         }

@@ -8,14 +8,15 @@ public class MenuHandlerBase : MonoBehaviour
 
 	/// <summary>
 	/// Closes this menu without reopening its parent, then opens the target. A menu opened without
-	/// a parent takes this one as its parent for the back action.
+	/// a parent takes this one as its parent for the back action, unless it is this menu or this
+	/// menu's parent (backing out), so a root menu stays without a parent.
 	/// </summary>
 	public void OpenMenu(MenuHandlerBase menu)
 	{
 		CloseThisMenu(false);
 		menu.gameObject.SetActive(true);
 		//if no Parent select One
-		if (menu.parent == null)
+		if (menu.parent == null && menu != this && menu != parent)
 		{
 			menu.parent = this;
 		}

@@ -14,6 +14,7 @@ public class PauseMenuHandler : MenuHandlerBase
 
 	public void ExitButton()
 	{
+        GameManager.Instance.GamePaused = false;
         SaveManager.SaveFile save = SaveManager.ReadSaveFile();
         SceneHandler.LoadSplashscreen(save.Current);
 	}

@@ -103,8 +103,10 @@ public class PlayerInput
 
         public void SetCurrentValue(float newValue)
         {
-            // Clamped to -1..1 so a negative stick or key axis keeps its sign and reads as pressed.
-            currentValue = Mathf.Clamp(newValue, -1f, 1f);
+            // Clamped to -1..1 so a negative stick or key axis keeps its sign and reads as pressed;
+            // a timed press from SetPress holds its value until its frame.
+            if (pressTimeOut <= Time.frameCount)
+                currentValue = Mathf.Clamp(newValue, -1f, 1f);
             UpdateState();
         }
 

@@ -12,7 +12,8 @@ public class SliderForScrollbar : MonoBehaviour {
     }
 
     void Reset() {
-        slider.value = 0f;
+        if (slider != null)
+            slider.value = 0f;
     }
 
 }

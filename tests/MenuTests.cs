@@ -76,6 +76,48 @@ public class MenuTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Fact]
+	public void BackingOutOfARootMenuClosesIt()
+	{
+		MainMenu();
+		Click("Settings");
+		Click("Graphics");
+		Click("Display");
+		Click("Back");
+		SettingsMenuHandler root = Object.FindObjectOfType<SettingsMenuHandler>();
+		root.CloseThisMenu(true);
+		Assert.False(Active("DisplayMenu"));
+		Assert.False(Active("GraphicsPanel"));
+		root.OpenThisMenu();
+		root.CloseThisMenu(true);
+		Assert.False(Active("GraphicsPanel"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ExitFromAPauseMenuHandlerUnpausesBeforeTheSplash()
+	{
+		StartLevel(0);
+		Press(1, KeyCode.Escape);
+		Assert.True(GameManager.Instance.GamePaused);
+		new GameObject("PauseMenu").AddComponent<PauseMenuHandler>().ExitButton();
+		Assert.False(GameManager.Instance.GamePaused);
+		RunUntil(() => ActiveScene == "Splash0");
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void ATimedPressHoldsTheButtonUntilItsFrame()
+	{
+		Host.Step();
+		PlayerInput.GetButton(PlayerInput.Buttons.MENU_SELECT);
+		PlayerInput.playerButtonData[(int)PlayerInput.Buttons.MENU_SELECT].SetPress(3);
+		Host.Step();
+		Assert.True(PlayerInput.GetButton(PlayerInput.Buttons.MENU_SELECT));
+		Host.Run(2);
+		Assert.False(PlayerInput.GetButton(PlayerInput.Buttons.MENU_SELECT));
+	}
+
 	/// <summary>Holds a gamepad axis (2 the left stick's Y, 7 the d-pad's Y) for a frame, then releases it.</summary>
 	static void Pad(int axis, float value)
 	{
@@ -252,6 +294,15 @@ public class MenuTests : GameTest
 		File.WriteAllText(Path.Combine(dataPath, "GraphicSettings.json"), "{ not json");
 		Assert.Equal(1f, GameSettings.Instance.CameraSensitivity);
 		Assert.Equal(100f, GraphicSettings.Instance.ShadowDistance);
+	}
+
+	[Fact]
+	public void TheDefaultResolutionIsTheLargestThatFits()
+	{
+		Resolution[] modes = Screen.resolutions;
+		Screen.resolutions = new[] { new Resolution { width = 1920, height = 1080, refreshRate = 60 }, new Resolution { width = 1280, height = 720, refreshRate = 144 } };
+		try { Assert.Equal(1920, GraphicSettings.Instance.CurrentResolution.width); }
+		finally { Screen.resolutions = modes; }
 	}
 
 	[Theory]
