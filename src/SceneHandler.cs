@@ -199,10 +199,9 @@ public class SceneHandler : MonoBehaviour
 
     private void Start()
     {
-        if (player != null)
+        if (player != null && checkpoints.Count > 0)
         {
-            // Start repeats the clamp from Awake because Awake only does it when checkpoints
-            // exist; with none and a player set, this indexing throws.
+            // Start repeats the clamp from Awake, which also does it only when checkpoints exist.
             int checkPIndex = Mathf.Clamp(CheckpointIndex(CurrentProgress), 0, checkpoints.Count - 1);
             CurrentProgress = checkpoints[checkPIndex].ID;
             checkpoints[checkPIndex].SpawnPlayer(player.gameObject);

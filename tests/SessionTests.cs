@@ -121,6 +121,16 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
+	public void ASceneWithAPlayerButNoCheckpointsStartsWhereThePlayerStands()
+	{
+		Host.RegisterScene(2, "Level0", () => { GameScenes.Level(0); foreach (Checkpoint c in Object.FindObjectsOfType<Checkpoint>()) c.gameObject.SetActive(false); });
+		StartLevel(0);
+		Host.RunSeconds(1f);
+		Assert.Equal(Vector3.zero, Object.FindObjectOfType<Player>().transform.position);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void EscapePausesAndUnpausesAndSavesBothSettingsFiles()
 	{
 		StartLevel(0);
