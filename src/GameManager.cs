@@ -12,6 +12,7 @@ public class GameManager {
   public delegate void GamePause(bool pause);
   public static event GamePause OnGamePaused;
   private bool _gamePaused;
+  private State _stateBeforePause;
   /// <summary>
   /// Each assignment moves the occupied count by one, and timeScale 0 freezes Time.time, which
   /// subtitle timing and slot movement depend on.
@@ -19,18 +20,23 @@ public class GameManager {
   public bool GamePaused {
     set {
       _gamePaused = value;
+      State before = GameState;
       if (_gamePaused) {
         PlayerOccupied = true;
+        _stateBeforePause = before;
         GameState = State.Paused;
         UnityEngine.Time.timeScale = 0.0f;
       } else {
         PlayerOccupied = false;
-        GameState = State.Running;
+        GameState = (before == State.Paused) ? _stateBeforePause : State.Running;
         UnityEngine.Time.timeScale = 1.0f;
       }
 
       if (OnGamePaused != null) {
         OnGamePaused(value);
+      }
+      if (GameState != before && OnGameStateChange != null) {
+        OnGameStateChange(GameState);
       }
 
     }

@@ -131,17 +131,23 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
-	public void EscapePausesAndUnpausesAndSavesBothSettingsFiles()
+	public void EscapePausesAndUnpausesToTheStateBeforeRaisingEachChangeAndSavesBothSettingsFiles()
 	{
 		StartLevel(0);
 		Host.Step();
 		File.Delete(Path.Combine(dataPath, "GameSettings.json"));
 		File.Delete(Path.Combine(dataPath, "GraphicSettings.json"));
+		GameManager.Instance.GameState = GameManager.State.Cutscene;
+		var entered = new System.Collections.Generic.List<GameManager.State>();
+		GameManager.GameStateChange record = entered.Add;
+		GameManager.OnGameStateChange += record;
 		Press(1, KeyCode.Escape);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(Object.FindObjectOfType<PausePanel>().gameObject.activeInHierarchy);
 		Assert.True(AudioListener.pause);
 		Press(1, KeyCode.Escape);
+		GameManager.OnGameStateChange -= record;
+		Assert.Equal(new[] { GameManager.State.Paused, GameManager.State.Cutscene }, entered);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(AudioListener.pause);
 		Assert.True(File.Exists(Path.Combine(dataPath, "GameSettings.json")));
