@@ -221,9 +221,9 @@ public class CameraControl : MonoBehaviour {
         y = PlayerInput.ProcessCameraInput().y * (IgnoreInput ? 0 : inputSensitivity);
         x *= invertXMovement ? -1 : 1;
         y *= invertYMovement ? -1 : 1;
-        // Mouse deltas scale with frame time, so the value is turned into a per-frame rate. 100
-        // makes a 0.01 s frame count as 1. Gamepad axes are already rates.
-        if(PlayerInput.lastInputDevice != PlayerInput.Devices.GAMEPAD) {
+        // Gamepad axes are rates, so the value is turned into a per-frame amount. 100 makes a
+        // 0.01 s frame count as 1. Mouse deltas are already per frame.
+        if(PlayerInput.lastInputDevice == PlayerInput.Devices.GAMEPAD) {
             x *= Time.smoothDeltaTime * 100;
             y *= Time.smoothDeltaTime * 100;
         }

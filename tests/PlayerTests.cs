@@ -49,7 +49,7 @@ public class PlayerTests : GameTest
 	{
 		Level(0);
 		Vector3 before = Flat(Camera.main.transform.forward);
-		Input.SetAxis("k_Mouse_X", 1f);
+		Input.SetAxis("k_Mouse_X", 2f);
 		Host.Run(10);
 		Assert.InRange(Vector3.Angle(before, Flat(Camera.main.transform.forward)), 5f, 30f);
 		Input.SetAxis("k_Mouse_Y", mouseY);
@@ -60,6 +60,21 @@ public class PlayerTests : GameTest
 		Assert.Equal(fieldOfView, Camera.main.fieldOfView, 1f);
 		Vector3 aim = player.Flashlight.armOptions.flashlightIK.solver.target.position - Camera.main.transform.position;
 		Assert.InRange(Vector3.Angle(forward, aim), 0f, 8f);
+	}
+
+	[Theory]
+	[InlineData(false, 1f / 60f)]
+	[InlineData(false, 1f / 30f)]
+	[InlineData(true, 1f / 60f)]
+	[InlineData(true, 1f / 30f)]
+	public void TheMouseAndTheStickTurnTheCameraAsFastAtAnyFrameRate(bool stick, float deltaTime)
+	{
+		Level(0);
+		Vector3 before = Flat(Camera.main.transform.forward);
+		// The mouse moves 60 units a second, as deltas per frame; the stick is held half way.
+		if (stick) Input.SetAxis("x_RStick_X", 0.5f); else Input.SetAxis("k_Mouse_X", 60f * deltaTime);
+		Host.RunSeconds(0.5f, deltaTime);
+		Assert.InRange(Vector3.Angle(before, Flat(Camera.main.transform.forward)), 19f, 26f);
 	}
 
 	[Theory]
