@@ -554,13 +554,13 @@ public class CameraControl : MonoBehaviour {
     }
     
     public void SetLookDirection(Vector3 direction) {
-        // Positioned twice: first so SetOrbitPoint reads transform.right from the new orientation,
-        // then again from the updated orbit point.
+        // Turned first so SetOrbitPoint reads transform.right from the new orientation, and
+        // positioned twice, the second time from the updated orbit point.
+        transform.rotation = Quaternion.LookRotation(direction);
         transform.position = orbitPoint - (direction * maxDistance);
         lastTargetDirection = -direction;
         SetOrbitPoint(10f);
         transform.position = orbitPoint - (direction * maxDistance);
-        transform.rotation = Quaternion.LookRotation(direction);
     }
 
     void OnDrawGizmos() {

@@ -77,6 +77,15 @@ public class PlayerTests : GameTest
 		Assert.InRange(Vector3.Angle(before, Flat(Camera.main.transform.forward)), 19f, 26f);
 	}
 
+	[Fact]
+	public void ALookDirectionPutsTheOrbitPointOnTheLeftOfTheNewView()
+	{
+		Level(0);
+		CameraControl control = Object.FindObjectOfType<CameraControl>();
+		control.SetLookDirection(Vector3.right);
+		Assert.Equal(-0.5f, Vector3.Dot(control.transform.position - player.CameraHook.transform.position, control.transform.right), 2);
+	}
+
 	[Theory]
 	[InlineData("", true)]
 	[InlineData("paused", false)]
