@@ -411,7 +411,7 @@ public class CameraControl : MonoBehaviour {
             smoothOffsetSetting = offsetOptions.horizontalOffset;
         }
         // Near-zero offsets are nudged to y -0.01 so wantedDir never normalizes a zero vector.
-        if(smoothOffsetSetting.sqrMagnitude < 0.1) { smoothOffsetSetting.y = -0.01f; } // for rotating around player. If any values of smoothOffsetSetting are exactly 0 it will dampen towards 0 weird   
+        if(smoothOffsetSetting.sqrMagnitude < 0.0001f) { smoothOffsetSetting.y = -0.01f; } // for rotating around player. If any values of smoothOffsetSetting are exactly 0 it will dampen towards 0 weird   
 
         // ANCHOR Offset orbitting point
         RaycastHit hit = new RaycastHit();

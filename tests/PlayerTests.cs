@@ -77,13 +77,18 @@ public class PlayerTests : GameTest
 		Assert.InRange(Vector3.Angle(before, Flat(Camera.main.transform.forward)), 19f, 26f);
 	}
 
-	[Fact]
-	public void ALookDirectionPutsTheOrbitPointOnTheLeftOfTheNewView()
+	[Theory]
+	[InlineData(-0.5f, 0f)]
+	[InlineData(0.2f, 0.1f)]
+	public void ALookDirectionPutsTheOrbitPointAtTheHorizontalOffsetFromTheNewView(float right, float forward)
 	{
 		Level(0);
 		CameraControl control = Object.FindObjectOfType<CameraControl>();
+		control.offsetOptions.horizontalOffset = new Vector2(right, forward);
 		control.SetLookDirection(Vector3.right);
-		Assert.Equal(-0.5f, Vector3.Dot(control.transform.position - player.CameraHook.transform.position, control.transform.right), 2);
+		Vector3 offset = control.transform.position + Vector3.right * control.maxDistance - player.CameraHook.transform.position;
+		Assert.Equal(right, Vector3.Dot(offset, control.transform.right), 2);
+		Assert.Equal(forward, Vector3.Dot(offset, control.transform.forward), 2);
 	}
 
 	[Theory]
