@@ -386,6 +386,7 @@ public class Flashlight : MonoBehaviour
 		probeCookie.SetPixels(colorArray, CubemapFace.PositiveX,0);
 		probeCookie.SetPixels(colorArray, CubemapFace.PositiveY,0);
 		probeCookie.SetPixels(colorArray, CubemapFace.PositiveZ,0);
+		probeCookie.Apply();
     }
 
     private void ManageGIProbes()

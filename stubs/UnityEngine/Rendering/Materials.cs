@@ -80,6 +80,7 @@ namespace UnityEngine
 
         public Cubemap(int size, TextureFormat format, bool mipmap) { width = height = size; }
         public void SetPixels(Color[] colors, CubemapFace face, int miplevel) { pixels[(face, miplevel)] = (Color[])colors.Clone(); }
+        public void Apply() { }
     }
 
     public class RenderTexture : Texture
