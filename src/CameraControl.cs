@@ -221,9 +221,9 @@ public class CameraControl : MonoBehaviour {
         y = PlayerInput.ProcessCameraInput().y * (IgnoreInput ? 0 : inputSensitivity);
         x *= invertXMovement ? -1 : 1;
         y *= invertYMovement ? -1 : 1;
-        // Mouse deltas scale with frame time, so the value is turned into a per-frame rate. 100
-        // makes a 0.01 s frame count as 1. Gamepad axes are already rates.
-        if(PlayerInput.lastInputDevice != PlayerInput.Devices.GAMEPAD) {
+        // Gamepad axes are rates, so the value is turned into a per-frame amount. 100 makes a
+        // 0.01 s frame count as 1. Mouse deltas are already per frame.
+        if(PlayerInput.lastInputDevice == PlayerInput.Devices.GAMEPAD) {
             x *= Time.smoothDeltaTime * 100;
             y *= Time.smoothDeltaTime * 100;
         }
@@ -411,7 +411,7 @@ public class CameraControl : MonoBehaviour {
             smoothOffsetSetting = offsetOptions.horizontalOffset;
         }
         // Near-zero offsets are nudged to y -0.01 so wantedDir never normalizes a zero vector.
-        if(smoothOffsetSetting.sqrMagnitude < 0.1) { smoothOffsetSetting.y = -0.01f; } // for rotating around player. If any values of smoothOffsetSetting are exactly 0 it will dampen towards 0 weird   
+        if(smoothOffsetSetting.sqrMagnitude < 0.0001f) { smoothOffsetSetting.y = -0.01f; } // for rotating around player. If any values of smoothOffsetSetting are exactly 0 it will dampen towards 0 weird   
 
         // ANCHOR Offset orbitting point
         RaycastHit hit = new RaycastHit();
@@ -554,13 +554,13 @@ public class CameraControl : MonoBehaviour {
     }
     
     public void SetLookDirection(Vector3 direction) {
-        // Positioned twice: first so SetOrbitPoint reads transform.right from the new orientation,
-        // then again from the updated orbit point.
+        // Turned first so SetOrbitPoint reads transform.right from the new orientation, and
+        // positioned twice, the second time from the updated orbit point.
+        transform.rotation = Quaternion.LookRotation(direction);
         transform.position = orbitPoint - (direction * maxDistance);
         lastTargetDirection = -direction;
         SetOrbitPoint(10f);
         transform.position = orbitPoint - (direction * maxDistance);
-        transform.rotation = Quaternion.LookRotation(direction);
     }
 
     void OnDrawGizmos() {

@@ -121,7 +121,17 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
-	public void EscapePausesAndUnpausesAndSavesBothSettingsFiles()
+	public void ASceneWithAPlayerButNoCheckpointsStartsWhereThePlayerStands()
+	{
+		Host.RegisterScene(2, "Level0", () => { GameScenes.Level(0); foreach (Checkpoint c in Object.FindObjectsOfType<Checkpoint>()) c.gameObject.SetActive(false); });
+		StartLevel(0);
+		Host.RunSeconds(1f);
+		Assert.Equal(Vector3.zero, Object.FindObjectOfType<Player>().transform.position);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void EscapePausesAndUnpausesToTheStateBeforeRaisingEachChangeAndSavesBothSettingsFiles()
 	{
 		// The install's data folder is packed (a file here): the save and both settings files go to the writable folder.
 		File.WriteAllText(Application.dataPath = Path.Combine(dataPath, "packed"), "");
@@ -130,11 +140,17 @@ public class SessionTests : GameTest
 		Assert.Equal(0, SavedFile().Current);
 		File.Delete(Path.Combine(dataPath, "GameSettings.json"));
 		File.Delete(Path.Combine(dataPath, "GraphicSettings.json"));
+		GameManager.Instance.GameState = GameManager.State.Cutscene;
+		var entered = new System.Collections.Generic.List<GameManager.State>();
+		GameManager.GameStateChange record = entered.Add;
+		GameManager.OnGameStateChange += record;
 		Press(1, KeyCode.Escape);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(Object.FindObjectOfType<PausePanel>().gameObject.activeInHierarchy);
 		Assert.True(AudioListener.pause);
 		Press(1, KeyCode.Escape);
+		GameManager.OnGameStateChange -= record;
+		Assert.Equal(new[] { GameManager.State.Paused, GameManager.State.Cutscene }, entered);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(AudioListener.pause);
 		Assert.True(File.Exists(Path.Combine(dataPath, "GameSettings.json")));
