@@ -367,6 +367,8 @@ public class EventPlay : MonoBehaviour
     {
         if (activeEventCoroutine != null)
             StopCoroutine(activeEventCoroutine);
+        activeEventCoroutine = null;
+        isPlaying = false;
     }
     private void StartEventCoroutine()
     {

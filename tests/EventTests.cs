@@ -72,6 +72,21 @@ public class EventTests : GameTest
 		Assert.Equal(2, GlobalVariables.Instance.GetValue("floor_creaks"));
 	}
 
+	[Fact]
+	public void AnAbortedEventReportsDoneAndRunsAgainWhenTriggered()
+	{
+		EventPlay e = null;
+		Host.Build(() => e = new GameObject("E").AddComponent<EventPlay>());
+		e.repeatable = true;
+		e.eventsToPlay.Add(new EventStep { typeOfEvent = EventStep.EventActionType.VARIABLE_ADD, variableName = "count", variableValue = 1, timedWaitBeforeStep = 1f });
+		e.TriggerEvent();
+		e.AbortEvent();
+		Assert.True(e.IsDonePlaying());
+		e.TriggerEvent();
+		Host.RunSeconds(1.5f);
+		Assert.Equal(1, GlobalVariables.Instance.GetValue("count"));
+	}
+
 	[Theory]
 	[InlineData(EventTriggerRequirement.GVEvaluate.EQUALS, 2, false)]
 	[InlineData(EventTriggerRequirement.GVEvaluate.EQUALS, 3, true)]
