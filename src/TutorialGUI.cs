@@ -18,8 +18,8 @@ public class TutorialGUI : MonoBehaviour {
 	private Coroutine mainRoutine;
 
 	/// <summary>
-	/// Shared by every hint, so only the one at index 0 is shown; destroyed hints are purged in
-	/// Activate.
+	/// Shared by every hint, so only the one at index 0 is shown; a hint leaves it when disabled or
+	/// destroyed.
 	/// </summary>
 	private static List<TutorialGUI> tutorialQueue = new List<TutorialGUI>();
 
@@ -31,6 +31,10 @@ public class TutorialGUI : MonoBehaviour {
 		}
 		RectTransform trans = this.transform as RectTransform;
 		trans.anchoredPosition = new Vector3(0.0f, trans.anchoredPosition.y);
+	}
+
+	void OnDisable() {
+		tutorialQueue.Remove(this);
 	}
 
 	public void Activate() {

@@ -111,6 +111,16 @@ public class StoryTests : GameTest, System.IDisposable
 	}
 
 	[Fact]
+	public void AHintDisabledOnScreenLetsTheNextOneShow()
+	{
+		Level(0);
+		RectTransform walk = Hint(Label.WalkTutorialKeyboard), sneak = Hint(Label.SneakTutorialKeyboard);
+		RunUntil(() => walk.anchoredPosition.x == 400f, 120);
+		walk.gameObject.SetActive(false);
+		RunUntil(() => sneak.anchoredPosition.x == 400f, 120);
+	}
+
+	[Fact]
 	public void ALabelShowsItsOwnTextInTheChosenLanguage()
 	{
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
