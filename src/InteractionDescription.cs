@@ -26,16 +26,16 @@ public class InteractionDescription
 	static string[] descriptionsENG=
 	{
 		string.Empty,
-		"ler",
-		"pegar",
-		"abrir",
-		"usar",
-		"abrir prota",
-		"ir para dentro",
-		"ir para fora",
-		"vestir-se",
-		"salvar Espen",
-		"aceitar"
+		"read",
+		"pick up",
+		"open",
+		"use",
+		"open door",
+		"go inside",
+		"go outside",
+		"get dressed",
+		"save Espen",
+		"accept"
 	};
 
 	static string[] descriptionsNOR=

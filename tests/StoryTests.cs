@@ -85,7 +85,8 @@ public class StoryTests : GameTest, System.IDisposable
 		DialogueSystem ds = Level(0);
 		DialogueDatabase english = ds.database;
 		Text walk = Hint(Label.WalkTutorialKeyboard).GetComponentInChildren<Text>();
-		Assert.Equal("segure WASD para andar", walk.text);
+		Assert.Equal("hold WASD to walk", walk.text);
+		Assert.Equal("read", InteractionDescription.GetDescription(InteractionDescription.DescriptionTypes.READ));
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		Assert.Equal("trykk WASD for å gå", walk.text);
 		Assert.Equal("les", InteractionDescription.GetDescription(InteractionDescription.DescriptionTypes.READ));
