@@ -167,6 +167,7 @@ public class Skydome : MonoBehaviour {
 			  ) 
 			{
 				GenerateSkyPlaneTexture();
+				skyboxCam.targetTexture = skyRenderTex;
 			}
 		}
 

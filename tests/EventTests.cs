@@ -313,6 +313,23 @@ public class EventTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Fact]
+	public void ASkyEnabledBeforeTheMainCameraRendersIntoItsTextureOnceOneComes()
+	{
+		Resources.Register("SkyRenderTexture/SkyRTMaterial", () => new Material(Shader.Find("Unlit/Texture")));
+		Skydome sky = null;
+		Host.Build(() =>
+		{
+			sky = GameScenes.New("Skydome").AddComponent<Skydome>();
+			for (int i = 0; i < 5; i++) GameScenes.Solid(GameScenes.New("Dome" + i, sky.transform));
+		});
+		Host.Build(() => { GameObject view = GameScenes.New("View"); view.tag = "MainCamera"; view.AddComponent<Camera>(); });
+		Host.Step();
+		RenderTexture target = GameObject.Find("SkyCam").GetComponent<Camera>().targetTexture;
+		Assert.NotNull(target);
+		Assert.Same(target, sky.skyRTMaterial.mainTexture);
+	}
+
 	[Theory]
 	[InlineData(0.2f, LightShadows.Soft, LightShadows.None)]
 	[InlineData(0.5f, LightShadows.None, LightShadows.Soft)]
