@@ -72,6 +72,21 @@ public class EventTests : GameTest
 		Assert.Equal(2, GlobalVariables.Instance.GetValue("floor_creaks"));
 	}
 
+	[Fact]
+	public void AnAbortedEventReportsDoneAndRunsAgainWhenTriggered()
+	{
+		EventPlay e = null;
+		Host.Build(() => e = new GameObject("E").AddComponent<EventPlay>());
+		e.repeatable = true;
+		e.eventsToPlay.Add(new EventStep { typeOfEvent = EventStep.EventActionType.VARIABLE_ADD, variableName = "count", variableValue = 1, timedWaitBeforeStep = 1f });
+		e.TriggerEvent();
+		e.AbortEvent();
+		Assert.True(e.IsDonePlaying());
+		e.TriggerEvent();
+		Host.RunSeconds(1.5f);
+		Assert.Equal(1, GlobalVariables.Instance.GetValue("count"));
+	}
+
 	[Theory]
 	[InlineData(EventTriggerRequirement.GVEvaluate.EQUALS, 2, false)]
 	[InlineData(EventTriggerRequirement.GVEvaluate.EQUALS, 3, true)]
@@ -296,6 +311,23 @@ public class EventTests : GameTest
 		Host.RunSeconds(1.2f);
 		Assert.Equal(0.5f, sky.skyProgress);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void ASkyEnabledBeforeTheMainCameraRendersIntoItsTextureOnceOneComes()
+	{
+		Resources.Register("SkyRenderTexture/SkyRTMaterial", () => new Material(Shader.Find("Unlit/Texture")));
+		Skydome sky = null;
+		Host.Build(() =>
+		{
+			sky = GameScenes.New("Skydome").AddComponent<Skydome>();
+			for (int i = 0; i < 5; i++) GameScenes.Solid(GameScenes.New("Dome" + i, sky.transform));
+		});
+		Host.Build(() => { GameObject view = GameScenes.New("View"); view.tag = "MainCamera"; view.AddComponent<Camera>(); });
+		Host.Step();
+		RenderTexture target = GameObject.Find("SkyCam").GetComponent<Camera>().targetTexture;
+		Assert.NotNull(target);
+		Assert.Same(target, sky.skyRTMaterial.mainTexture);
 	}
 
 	[Theory]
