@@ -29,7 +29,7 @@ public static partial class GameScenes
 
 	/// <summary>A character's body as the creature prefabs hold it: capsule, animator, seeker, gamepad and biped
 	/// movement, facing down the path.</summary>
-	static T Creature<T>(string name, Vector3 position, float radius = 0.4f, float height = 1.8f) where T : Character
+	public static T Creature<T>(string name, Vector3 position, float radius = 0.4f, float height = 1.8f) where T : Character
 	{
 		GameObject go = New(name, null, position);
 		go.layer = 9; // Enemy
@@ -54,7 +54,7 @@ public static partial class GameScenes
 		return points;
 	}
 
-	static LookAtIK Head(Character c, float height)
+	public static LookAtIK Head(Character c, float height)
 	{
 		LookAtIK ik = c.gameObject.AddComponent<LookAtIK>();
 		ik.solver.head.transform = New("Head", c.transform, Vector3.up * height).transform;

@@ -188,7 +188,8 @@ public class Character : MonoBehaviour
 				speed = 360;
 			}
 			
-	        // Moves the target toward the goal by at most `speed` degrees per frame.
+	        // Moves the target toward the goal by at most `speed` degrees per frame; the goal itself stays.
+			Vector3 targetPosition = lookAtGoal;
 	        if (Vector3.Angle(targetDir, newGoalDir) >= speed) 
 	        {
 				Vector3 distanceDirection = lookAtGoal - headPos;
@@ -201,7 +202,7 @@ public class Character : MonoBehaviour
 				newGoalDir = newGoalDir.normalized;
 				goalAngle = Vector3.Angle(forwardDir, newGoalDir);
 				
-				lookAtGoal = headPos + newGoalDir * distanceMagnitude;
+				targetPosition = headPos + newGoalDir * distanceMagnitude;
 			}
 
 			// Weight is 1 when in first permanent seconds or if in front of NPC, 0 when out of FOV, linear scale between
@@ -221,7 +222,7 @@ public class Character : MonoBehaviour
 			float	headLookAtWeight = lookAtIK.solver.IKPositionWeight + Mathf.Clamp( destinationWeight - lookAtIK.solver.IKPositionWeight, -Time.deltaTime * 5.0f, Time.deltaTime * 0.75f);
 			
 			// Update destination
-			lookAtIK.solver.target.position = lookAtGoal;
+			lookAtIK.solver.target.position = targetPosition;
 			// How much weighting for neck movement
 			lookAtIK.solver.IKPositionWeight = Mathf.Clamp01(headLookAtWeight);
 		}
@@ -385,11 +386,12 @@ public class Character : MonoBehaviour
 		// On different behaviours, ensure that current behaviour can no longer continue:
 		// We need to reset the callbacks for move tasks (that depend on character actually moving to end point/reaching timeout) and the path following co-routine.
 
-		// Properly end the active path coroutine
+		// Properly end the active path coroutine; the callback is cleared before it runs, so a MoveTo from it can't call it again
 		if (traversePathCallback != null)
 		{
-			traversePathCallback(MoveCompleteStatus.Interrupted, 0, 0, 0f, Vector3.zero);
+			TraversePathEndDelegate callback = traversePathCallback;
 			traversePathCallback = null;
+			callback(MoveCompleteStatus.Interrupted, 0, 0, 0f, Vector3.zero);
 		}
 
 		if (pathTraveler != null)
@@ -492,6 +494,12 @@ public class Character : MonoBehaviour
 				}
 			}
 
+			// The last point only counts once the character has passed it along the last segment
+			if (closestIndex == points.Count - 1 && closestIndex > 0 && Vector3.Dot(points[closestIndex] - transform.position, points[closestIndex] - points[closestIndex - 1]) > 0f)
+			{
+				closestIndex--;
+			}
+
 			// Progress counts the nearest point as reached. For example, nearest index 2 of 5
 			// points gives 0.6.
 			PathProgress = (closestIndex + 1 * 1.0f) / (points.Count * 1.0f);
@@ -537,7 +545,7 @@ public class Character : MonoBehaviour
 			
 			SetMovement(directionToPoint * InputWeight, SprintWeight, SneakWeight);
 			
-			// End the path early when we're close to the next point - improves performance and reduces jitter
+			// End the path once the last point is reached
 			if (closestIndex == (points.Count - 1))
 			{
 				break;
@@ -566,18 +574,18 @@ public class Character : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 
-		if (traversePathCallback != null)
-		{
-			// Callback with time and status
-			traversePathCallback(timedOut ? MoveCompleteStatus.Timeout : MoveCompleteStatus.Finished, closestIndex, points.Count, Time.time - startTime, points[points.Count - 1]);
-		}
-
-		// Callback should always be null by now, this resets condition if no callback was provided
+		TraversePathEndDelegate callback = traversePathCallback;
 		traversePathCallback = null;
 
-		// The callback was already cleared, so this only stops input and coroutines without a
-		// second Interrupted call.
+		// The callback was already cleared, so this only stops input and coroutines without an
+		// Interrupted call, and before the callback, so a move it starts goes on.
 		StopWalking();
+
+		if (callback != null)
+		{
+			// Callback with time and status
+			callback(timedOut ? MoveCompleteStatus.Timeout : MoveCompleteStatus.Finished, closestIndex, points.Count, Time.time - startTime, points[points.Count - 1]);
+		}
 	}
 	#endregion
 
@@ -596,6 +604,15 @@ public class Character : MonoBehaviour
 		dummyPointTransform.position = point;
 		
 		pointTraveler = StartCoroutine(DirectToPoint( dummyPointTransform, true ) );
+	}
+	
+	// The helper object of GoToPoint is not a child, so it goes with the character.
+	protected virtual void OnDestroy()
+	{
+		if (dummyPointTransform != null)
+		{
+			Destroy(dummyPointTransform.gameObject);
+		}
 	}
 	
 	public void GoToTransform(Transform t, bool stopwhenclose = true)

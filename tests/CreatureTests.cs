@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -265,5 +266,73 @@ public class CreatureTests : GameTest
 		player.transform.position = new Vector3(-30f, 0f, 20f);
 		RunUntil(() => State(draug) == "DraugIdle", 60);
 		RunUntil(() => Vector3.Distance(draug.transform.position, draug.SpawnLocation) < 1f, 900);
+	}
+
+	/// <summary>A bare character in a level without creatures, built as the creatures are, with a head when asked.</summary>
+	Character Walker(bool head = false)
+	{
+		Level<Player>(5, Vector3.zero);
+		Character c = null;
+		Host.Build(() =>
+		{
+			c = GameScenes.Creature<Character>("Walker", new Vector3(10f, 0f, 0f));
+			if (head) GameScenes.Head(c, 1f);
+		});
+		return c;
+	}
+
+	[Fact]
+	public void AWalkerReachesTheEndOfItsPathAndItsCallbackCanStartTheNextMove()
+	{
+		Character c = Walker();
+		Vector3 a = new Vector3(10f, 0f, 3f), b = new Vector3(13f, 0f, 3f);
+		var ends = new List<Character.MoveCompleteStatus>();
+		float left = 0f;
+		c.MoveTo(a, 1f, 0f, (status, n, total, time, target) =>
+		{
+			ends.Add(status);
+			left = Vector3.Distance(c.transform.position, a);
+			if (ends.Count == 1) c.MoveTo(b);
+		});
+		RunUntil(() => ends.Count > 0, 600);
+		Assert.True(left < 0.1f);
+		RunUntil(() => Vector3.Distance(c.transform.position, b) < 0.1f, 600);
+		Assert.Equal(new[] { Character.MoveCompleteStatus.Finished }, ends);
+	}
+
+	[Fact]
+	public void AMoveThatRestartsWhenInterruptedHearsOfOneStop()
+	{
+		Character c = Walker();
+		int interrupted = 0;
+		Character.TraversePathEndDelegate again = null;
+		again = (status, n, total, time, target) =>
+		{
+			if (status == Character.MoveCompleteStatus.Interrupted && ++interrupted < 3) c.MoveTo(Vector3.zero, 1f, 0f, again);
+		};
+		c.MoveTo(Vector3.zero, 1f, 0f, again);
+		c.StopWalking();
+		Assert.Equal(1, interrupted);
+	}
+
+	[Fact]
+	public void AHeadTurnsAllTheWayToAPointSetOnce()
+	{
+		Character c = Walker(true);
+		Vector3 head = c.transform.position + Vector3.up;
+		Vector3 goal = head + c.transform.right * 5f;
+		c.SetLookAtTarget(goal);
+		Host.RunSeconds(1);
+		Assert.True(Vector3.Angle(c.GetComponent<RootMotion.FinalIK.LookAtIK>().solver.target.position - head, goal - head) < 2f);
+	}
+
+	[Fact]
+	public void GoToPointsHelperGoesWithTheCharacter()
+	{
+		Character c = Walker();
+		c.GoToPoint(new Vector3(10f, 0f, 5f));
+		Object.Destroy(c.gameObject);
+		Host.Run(2);
+		Assert.Null(GameObject.Find("HelperTransform (Walker)"));
 	}
 }
