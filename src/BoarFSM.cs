@@ -9,7 +9,8 @@ public class BoarFSM
     public static FSMMachine CreateBoarMachine(Boar boar)
     {
         // Reuses an existing FSMMachine on the boar rather than adding a second one.
-        FSMMachine fsm = boar.GetComponent<FSMMachine>() ?? boar.gameObject.AddComponent<FSMMachine>();
+        FSMMachine fsm = boar.GetComponent<FSMMachine>();
+        if (fsm == null) fsm = boar.gameObject.AddComponent<FSMMachine>();
 
         BoarIdle sleep = new BoarIdle(fsm, boar);
         BoarStateDefending defend = new BoarStateDefending(fsm, boar);

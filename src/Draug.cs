@@ -77,7 +77,7 @@ public class Draug : Character
     {
 	    float start = Time.time;
 	    // The condition reduces to duration < fadeDuration, a 1 s fade; the final value (exactly 1
-	    // or 0) is never written.
+	    // or 0) is written after it.
 	    for (float duration = 0; start + duration < start + fadeDuration; duration += Time.deltaTime)
 	    {
 		    float t = duration / fadeDuration;
@@ -85,5 +85,6 @@ public class Draug : Character
 		    Renderer.material.SetFloat("Opacity", value);
 		    yield return new WaitForEndOfFrame();
 	    }
+	    Renderer.material.SetFloat("Opacity", enable ? 1f : 0f);
     }
 }

@@ -5,7 +5,8 @@ public class DraugFSM
 {
 		public static FSMMachine CreateMachine(Draug draug)
 		{
-				FSMMachine machine = draug.GetComponent<FSMMachine>() ?? draug.gameObject.AddComponent<FSMMachine>();
+				FSMMachine machine = draug.GetComponent<FSMMachine>();
+				if (machine == null) machine = draug.gameObject.AddComponent<FSMMachine>();
 				
 				DraugIdle 				idleState 	= new DraugIdle(machine, draug);
 				DraugFollow 			followState = new DraugFollow ( machine, draug );
@@ -21,9 +22,9 @@ public class DraugFSM
 				
 				// Follow state to Idle state.
 				CharacterTransition t1 = new CharacterTransition ( machine , followState , idleState , false, draug );
-				// Gives up at a fixed 30 units rather than FollowRange; with the default
-				// FollowRange of 30 the two thresholds meet.
-				t1.SetDelegates ( null , () => Vector3.Distance( draug.transform.position, draug.PlayerCharacter.transform.position ) > 30f );
+				// Gives up beyond 30 units, or beyond FollowRange when that is longer, so it never gives up
+				// where Idle would follow again; with the default FollowRange of 30 the two thresholds meet.
+				t1.SetDelegates ( null , () => Vector3.Distance( draug.transform.position, draug.PlayerCharacter.transform.position ) > Mathf.Max(30f, draug.FollowRange) );
 				
 				// Idle state to Follow state.
 				CharacterTransition t2 = new CharacterTransition ( machine , idleState , followState , false, draug);

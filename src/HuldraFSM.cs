@@ -9,7 +9,8 @@ public class HuldraFSM
     {
         FSMMachine fsm;
 
-        fsm = huldra.GetComponent<FSMMachine>() ?? huldra.gameObject.AddComponent<FSMMachine>();
+        fsm = huldra.GetComponent<FSMMachine>();
+        if (fsm == null) fsm = huldra.gameObject.AddComponent<FSMMachine>();
 
         var play = new HuldraPlay(fsm, huldra);
         var attack = new HuldraAttack(fsm, huldra);

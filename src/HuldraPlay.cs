@@ -88,10 +88,10 @@ public class HuldraPlay : FSMState
 				if (Physics.Raycast(vector, Vector3.down, out rayHit, 60f, (int)LayersAndTags.AllWalkableLayers_Mask))
 				{
 					playPosition = rayHit.point;
-				}
-				if (huldra.IsPointAccessible(playPosition))
-				{
-					break;
+					if (huldra.IsPointAccessible(playPosition))
+					{
+						break;
+					}
 				}
 				// If no candidate is accessible, the creature heads straight for the player.
 				if (i == 0)

@@ -46,7 +46,7 @@ public class Wolf : Character {
         AlwaysStayOnGrid = true;
 
         // The emission keyword is enabled once here so the per frame _EmissionColor writes take
-        // effect. This changes the shared material, so every wolf using it is affected.
+        // effect. This changes the shared material; each wolf's own copy, made at its first write, keeps it.
         wolfRenderer.sharedMaterial.EnableKeyword("_EMISSION");
 
         Animator = GetComponentInChildren<Animator>();
@@ -107,7 +107,7 @@ public class Wolf : Character {
 		
 		//Handle the fire visuals
 		Color emissionColor = Color.white * (onFireness * onFireness * 1.2f);
-		wolfRenderer.sharedMaterial.SetColor("_EmissionColor", emissionColor);
+		wolfRenderer.material.SetColor("_EmissionColor", emissionColor);
 		DynamicGI.SetEmissive(wolfRenderer, emissionColor);
 
 		foreach (ParticleSystem ps in particles) {

@@ -12,7 +12,8 @@ public class WolfFSM {
     public static FSMMachine CreateWolfMachine(Wolf wolf) {
 
         // Reuses an FSMMachine that is already on the object, so the wolf never gets a second one.
-        FSMMachine newFSM = wolf.GetComponent<FSMMachine>() ?? wolf.gameObject.AddComponent<FSMMachine>();
+        FSMMachine newFSM = wolf.GetComponent<FSMMachine>();
+        if (newFSM == null) newFSM = wolf.gameObject.AddComponent<FSMMachine>();
 
         //Wait
         WolfWait wait = new WolfWait(newFSM, wolf);

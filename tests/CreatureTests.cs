@@ -335,4 +335,57 @@ public class CreatureTests : GameTest
 		Host.Run(2);
 		Assert.Null(GameObject.Find("HelperTransform (Walker)"));
 	}
+
+	[Fact]
+	public void WolvesSharingAMaterialGlowEachByItsOwnFire()
+	{
+		Wolf wolf = Level<Wolf>(4, new Vector3(0f, 0f, 40f));
+		Wolf brother = null;
+		Host.Build(() =>
+		{
+			brother = GameScenes.Creature<Wolf>("Brother", new Vector3(10f, 0f, 80f), 0.4f, 1f);
+			brother.wolfRenderer = brother.gameObject.AddComponent<MeshRenderer>();
+			brother.wolfRenderer.sharedMaterial = wolf.wolfRenderer.sharedMaterial;
+			brother.particles = new List<ParticleSystem>();
+			brother.waitingSpots = wolf.waitingSpots;
+			brother.hidingSpots = wolf.hidingSpots;
+		});
+		wolf.SetOnFire();
+		Host.RunSeconds(0.5f);
+		Assert.True(wolf.wolfRenderer.material.GetColor("_EmissionColor").r > 0.5f);
+		Assert.Equal(0f, brother.wolfRenderer.material.GetColor("_EmissionColor").r);
+	}
+
+	[Fact]
+	public void HuldraPlaysOnTheGroundNearAPlayerByItsEdge()
+	{
+		// Seen from the player, she stands by the ground's edge (z 200): her farthest play spots lie beyond it.
+		Huldra huldra = Level<Huldra>(7, new Vector3(0f, 0f, 188f));
+		huldra.transform.position = new Vector3(0f, 0f, 199f);
+		Host.RunSeconds(3);
+		Assert.True(huldra.transform.position.z > 195f);
+	}
+
+	[Fact]
+	public void DraugFollowsSteadilyWithinALongerFollowRange()
+	{
+		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 45f));
+		draug.FollowRange = 40f;
+		RunUntil(() => State(draug) == "DraugFollow", 600);
+		for (int i = 0; i < 60; i++, Host.Step())
+			Assert.Equal("DraugFollow", State(draug));
+	}
+
+	[Fact]
+	public void DraugFadesFullyInAndOutWithTheVision()
+	{
+		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 20f));
+		var opacity = typeof(Material).GetField("properties", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		foreach (float shown in new[] { 1f, 0f })
+		{
+			Press(1, KeyCode.Q);
+			Host.RunSeconds(1.5f);
+			Assert.Equal(shown, ((Dictionary<string, object>)opacity.GetValue(draug.Renderer.material))["Opacity"]);
+		}
+	}
 }
