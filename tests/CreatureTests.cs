@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -265,5 +266,126 @@ public class CreatureTests : GameTest
 		player.transform.position = new Vector3(-30f, 0f, 20f);
 		RunUntil(() => State(draug) == "DraugIdle", 60);
 		RunUntil(() => Vector3.Distance(draug.transform.position, draug.SpawnLocation) < 1f, 900);
+	}
+
+	/// <summary>A bare character in a level without creatures, built as the creatures are, with a head when asked.</summary>
+	Character Walker(bool head = false)
+	{
+		Level<Player>(5, Vector3.zero);
+		Character c = null;
+		Host.Build(() =>
+		{
+			c = GameScenes.Creature<Character>("Walker", new Vector3(10f, 0f, 0f));
+			if (head) GameScenes.Head(c, 1f);
+		});
+		return c;
+	}
+
+	[Fact]
+	public void AWalkerReachesTheEndOfItsPathAndItsCallbackCanStartTheNextMove()
+	{
+		Character c = Walker();
+		Vector3 a = new Vector3(10f, 0f, 3f), b = new Vector3(13f, 0f, 3f);
+		var ends = new List<Character.MoveCompleteStatus>();
+		float left = 0f;
+		c.MoveTo(a, 1f, 0f, (status, n, total, time, target) =>
+		{
+			ends.Add(status);
+			left = Vector3.Distance(c.transform.position, a);
+			if (ends.Count == 1) c.MoveTo(b);
+		});
+		RunUntil(() => ends.Count > 0, 600);
+		Assert.True(left < 0.1f);
+		RunUntil(() => Vector3.Distance(c.transform.position, b) < 0.1f, 600);
+		Assert.Equal(new[] { Character.MoveCompleteStatus.Finished }, ends);
+	}
+
+	[Fact]
+	public void AMoveThatRestartsWhenInterruptedHearsOfOneStop()
+	{
+		Character c = Walker();
+		int interrupted = 0;
+		Character.TraversePathEndDelegate again = null;
+		again = (status, n, total, time, target) =>
+		{
+			if (status == Character.MoveCompleteStatus.Interrupted && ++interrupted < 3) c.MoveTo(Vector3.zero, 1f, 0f, again);
+		};
+		c.MoveTo(Vector3.zero, 1f, 0f, again);
+		c.StopWalking();
+		Assert.Equal(1, interrupted);
+	}
+
+	[Fact]
+	public void AHeadTurnsAllTheWayToAPointSetOnce()
+	{
+		Character c = Walker(true);
+		Vector3 head = c.transform.position + Vector3.up;
+		Vector3 goal = head + c.transform.right * 5f;
+		c.SetLookAtTarget(goal);
+		Host.RunSeconds(1);
+		Assert.True(Vector3.Angle(c.GetComponent<RootMotion.FinalIK.LookAtIK>().solver.target.position - head, goal - head) < 2f);
+	}
+
+	[Fact]
+	public void GoToPointsHelperGoesWithTheCharacter()
+	{
+		Character c = Walker();
+		c.GoToPoint(new Vector3(10f, 0f, 5f));
+		Object.Destroy(c.gameObject);
+		Host.Run(2);
+		Assert.Null(GameObject.Find("HelperTransform (Walker)"));
+	}
+
+	[Fact]
+	public void WolvesSharingAMaterialGlowEachByItsOwnFire()
+	{
+		Wolf wolf = Level<Wolf>(4, new Vector3(0f, 0f, 40f));
+		Wolf brother = null;
+		Host.Build(() =>
+		{
+			brother = GameScenes.Creature<Wolf>("Brother", new Vector3(10f, 0f, 80f), 0.4f, 1f);
+			brother.wolfRenderer = brother.gameObject.AddComponent<MeshRenderer>();
+			brother.wolfRenderer.sharedMaterial = wolf.wolfRenderer.sharedMaterial;
+			brother.particles = new List<ParticleSystem>();
+			brother.waitingSpots = wolf.waitingSpots;
+			brother.hidingSpots = wolf.hidingSpots;
+		});
+		wolf.SetOnFire();
+		Host.RunSeconds(0.5f);
+		Assert.True(wolf.wolfRenderer.material.GetColor("_EmissionColor").r > 0.5f);
+		Assert.Equal(0f, brother.wolfRenderer.material.GetColor("_EmissionColor").r);
+	}
+
+	[Fact]
+	public void HuldraPlaysOnTheGroundNearAPlayerByItsEdge()
+	{
+		// Seen from the player, she stands by the ground's edge (z 200): her farthest play spots lie beyond it.
+		Huldra huldra = Level<Huldra>(7, new Vector3(0f, 0f, 188f));
+		huldra.transform.position = new Vector3(0f, 0f, 199f);
+		Host.RunSeconds(3);
+		Assert.True(huldra.transform.position.z > 195f);
+	}
+
+	[Fact]
+	public void DraugFollowsSteadilyWithinALongerFollowRange()
+	{
+		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 45f));
+		draug.FollowRange = 40f;
+		RunUntil(() => State(draug) == "DraugFollow", 600);
+		for (int i = 0; i < 60; i++, Host.Step())
+			Assert.Equal("DraugFollow", State(draug));
+	}
+
+	[Fact]
+	public void DraugFadesFullyInAndOutWithTheVision()
+	{
+		Draug draug = Level<Draug>(8, new Vector3(-30f, 0f, 20f));
+		var opacity = typeof(Material).GetField("properties", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		foreach (float shown in new[] { 1f, 0f })
+		{
+			Press(1, KeyCode.Q);
+			Host.RunSeconds(1.5f);
+			Assert.Equal(shown, ((Dictionary<string, object>)opacity.GetValue(draug.Renderer.material))["Opacity"]);
+		}
 	}
 }
