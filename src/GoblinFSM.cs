@@ -8,7 +8,8 @@ public class GoblinFSM
     {
         FSMMachine fsm;
 
-        fsm = goblin.GetComponent<FSMMachine>() ?? goblin.gameObject.AddComponent<FSMMachine>();
+        fsm = goblin.GetComponent<FSMMachine>();
+        if (fsm == null) fsm = goblin.gameObject.AddComponent<FSMMachine>();
 
         var idle = new StateIdle(fsm, goblin);
         var hiding = new StateHiding(fsm, goblin);
