@@ -399,8 +399,9 @@ public class UnfabricManager : MonoBehaviour
        process.location = null;
        process.active = false;
 
-       // Only resource clips are unloaded, since scene events keep their clips for reuse.
-       if (process.eventType.GetType() == typeof(UnfabricResourceEvent))
+       // Only resource clips are unloaded, since scene events keep their clips for reuse, and only
+       // once no other process still plays the same clip.
+       if (process.eventType.GetType() == typeof(UnfabricResourceEvent) && !System.Array.Exists(playProcesses, p => p.active && p.audioSource.clip == clip))
        {
            clip.UnloadAudioData();
        }
@@ -425,10 +426,11 @@ public class UnfabricManager : MonoBehaviour
        }
 
        float playStartTime = Time.time;
+       float playStartOffset = playProcesses[pIndex].audioSource.time;
        // Real playback length scales with pitch. For example, a 4s clip at pitch 2 lasts 2s.
        float audioDuration = (playProcesses[pIndex].audioSource.clip.length / playProcesses[pIndex].audioSource.pitch);
-       // Subtracts the start offset, so a randomized start ends the event sooner.
-       float endTime = playStartTime + (audioDuration - playProcesses[pIndex].audioSource.time);
+       // Subtracts the start offset, scaled by pitch as well, so a randomized start ends the event sooner.
+       float endTime = playStartTime + (audioDuration - playStartOffset / playProcesses[pIndex].audioSource.pitch);
 
        bool audioEnabled = true;
 
@@ -478,7 +480,7 @@ public class UnfabricManager : MonoBehaviour
                playProcesses[pIndex].audioSource.gameObject.SetActive(true);
                playProcesses[pIndex].audioSource.Play();
                // Adjust with delay to better synch this sample with the others for the event
-               playProcesses[pIndex].audioSource.time = (Time.time - playStartTime) % audioDuration; // <- Important!
+               playProcesses[pIndex].audioSource.time = (playStartOffset + (Time.time - playStartTime) * playProcesses[pIndex].audioSource.pitch) % playProcesses[pIndex].audioSource.clip.length; // <- Important!
                audioEnabled = true;
            }
 

@@ -77,6 +77,48 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
+	public void ResourcePlayedTwiceKeepsItsClipLoadedUntilTheSecondEnds()
+	{
+		StartLevel();
+		AudioSource template = GameScenes.New("Voice").AddComponent<AudioSource>();
+		UnfabricPlayProcess first = UnfabricManager.PlayResource("Dialogue/ENG/stage001_mother_in_game_012", template);
+		AudioClip clip = first.audioSource.clip;
+		Host.RunSeconds(1f);
+		UnfabricManager.PlayResource("Dialogue/ENG/stage001_mother_in_game_012", template);
+		Host.RunSeconds(clip.length - 0.5f);
+		Assert.True(UnfabricManager.IsEventActive(clip.name));
+		Assert.Equal(AudioDataLoadState.Loaded, clip.loadState);
+	}
+
+	[Fact]
+	public void ARandomStartAtAnotherPitchEndsWithItsClipAndResumesWhereItWouldBe()
+	{
+		StartLevel();
+		foreach (string name in new[] { "StepOnBranch", "TrollRunBreathe" })
+		{
+			UnfabricManager.GetEvent(name).randomizeFileStart = true;
+			UnfabricManager.GetEvent(name).AudioSource.pitch = 0.5f;
+		}
+		UnfabricPlayProcess branch = UnfabricManager.PlayEvent("StepOnBranch", Spot(3f));
+		float left = (branch.audioSource.clip.length - branch.audioSource.time) / 0.5f;
+		Host.RunSeconds(left - 0.1f);
+		Assert.True(UnfabricManager.IsEventActive("StepOnBranch"));
+		Host.RunSeconds(0.2f);
+		Assert.False(UnfabricManager.IsEventActive("StepOnBranch"));
+
+		GameObject spot = Spot(30f);
+		UnfabricPlayProcess troll = UnfabricManager.PlayEvent("TrollRunBreathe", spot);
+		float start = troll.audioSource.time, at = Time.time;
+		spot.transform.position += Vector3.right * 30f;
+		Host.RunSeconds(0.5f);
+		Assert.False(troll.audioSource.isPlaying);
+		spot.transform.position -= Vector3.right * 30f;
+		Host.Step();
+		Assert.True(troll.audioSource.isPlaying);
+		Assert.Equal((start + (Time.time - at) * 0.5f) % troll.audioSource.clip.length, troll.audioSource.time, 1);
+	}
+
+	[Fact]
 	public void PooledSoundIsMutedBeyondItsDistanceFadesPastHalfOfItAndStopsWhilePaused()
 	{
 		StartLevel();
