@@ -62,7 +62,8 @@ public class MusicTrigger : MonoBehaviour
 		float startTime = Time.time;
 		float startVolume = audioSource.volume;
 
-		if( toVolume > 0 )
+		// A source still playing (mid fade-out, or playing on awake) fades back in from where it is.
+		if( toVolume > 0 && !audioSource.isPlaying )
 		{
 			audioSource.Play();
 		}

@@ -208,6 +208,24 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
+	public void LeavingTheMusicZoneForwardsMidFadeOutFadesTheRunningMusicBackIn()
+	{
+		StartLevel();
+		MusicTrigger zone = Object.FindObjectOfType<MusicTrigger>();
+		AudioSource music = zone.audioSource;
+		Vector3 at = zone.transform.position - Vector3.up;
+		foreach (float side in new[] { 1f, -1f, 1f })
+		{
+			player.transform.position = at;
+			Host.Run(3);
+			player.transform.position = at + Vector3.forward * 2f * side;
+			Host.RunSeconds(2f);
+		}
+		Assert.True(music.isPlaying);
+		Assert.InRange(music.time, 5.5f, 7f);
+	}
+
+	[Fact]
 	public void FootstepPlaysTheSurfaceUnderfootAndIsHeardWithinItsRange()
 	{
 		StartLevel();
