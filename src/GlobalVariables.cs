@@ -29,7 +29,8 @@ public class GlobalVariables : MonoBehaviour
 
     public static void Reset()
     {
-        instance = new GlobalVariables();
+        if (instance != null) Destroy(instance.gameObject);
+        instance = null;
     }
     
     public int GetValue(string name)

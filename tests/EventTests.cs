@@ -86,6 +86,16 @@ public class EventTests : GameTest
 		Assert.Equal(holds, e.RequirementsFulfilled());
 	}
 
+	[Fact]
+	public void ResettingTheVariablesLeavesOneObjectWithNoneSet()
+	{
+		GlobalVariables.Instance.SetValue("rune", 3);
+		GlobalVariables.Reset();
+		Assert.Equal(0, GlobalVariables.Instance.GetValue("rune"));
+		Host.Step();
+		Assert.Same(GlobalVariables.Instance, Object.FindObjectsOfType<GlobalVariables>().Single());
+	}
+
 	static void Turn(string keys)
 	{
 		foreach (char k in keys)
