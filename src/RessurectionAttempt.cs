@@ -138,9 +138,9 @@ public class RessurectionAttempt : MonoBehaviour {
 	void Update () {
 		if(ended) return;
 
-		// Quitting unlocks after more than five presses once over ten seconds have passed since
+		// Quitting unlocks after minAttempts presses once over idleToEnd seconds have passed since
 		// the last variation.
-		if(buttonPress > 5 && elapsed > 10f) {
+		if(buttonPress >= minAttempts && elapsed > idleToEnd) {
 			canEnd = true;
 		}
 

@@ -167,12 +167,19 @@ public class EventTests : GameTest
 		Level(5);
 		RessurectionAttempt revival = Find<RessurectionAttempt>("Revival");
 		Walk(4f);
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < 10; i++)
 		{
+			if (i == 9)
+			{
+				Host.RunSeconds(10f);
+				Press(1, KeyCode.Q);
+				Host.RunSeconds(2f);
+				Assert.Equal(0f, revival.actors[0].GetFloat("Grief"));
+			}
 			Press(1, KeyCode.E);
 			Host.RunSeconds(1.3f);
 		}
-		Assert.Equal(6, revival.buttonPress);
+		Assert.Equal(10, revival.buttonPress);
 		Host.RunSeconds(10f);
 		Press(1, KeyCode.Q);
 		Host.RunSeconds(2f);
