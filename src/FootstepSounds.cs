@@ -182,9 +182,9 @@ public class FootstepSounds : MonoBehaviour
                 {
                     var renderer = hit.collider.GetComponent<Renderer>();
                     if (renderer != null
-                        && renderer.material != null
-                        && renderer.material.mainTexture != null)
-                        surfaceName = renderer.material.mainTexture.name;
+                        && renderer.sharedMaterial != null
+                        && renderer.sharedMaterial.mainTexture != null)
+                        surfaceName = renderer.sharedMaterial.mainTexture.name;
                 }
             }
         }

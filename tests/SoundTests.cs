@@ -246,6 +246,19 @@ public class SoundTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Fact]
+	public void FootstepOnATexturedFloorPlaysItsTextureWithoutCopyingTheMaterial()
+	{
+		StartLevel();
+		GameObject floor = GameScenes.New("Floor", null, player.transform.position - Vector3.up * 0.03f);
+		floor.AddComponent<BoxCollider>().size = new Vector3(4f, 0.1f, 6f);
+		Material material = GameScenes.Solid(floor).sharedMaterial;
+		material.mainTexture = new Texture2D(4, 4) { name = "wood_floor" };
+		Input.SetKey(KeyCode.W, true);
+		RunUntil(() => UnfabricManager.IsEventActive("PlayerFootstepWood", player.gameObject), 120);
+		Assert.Same(material, floor.GetComponent<Renderer>().sharedMaterial);
+	}
+
 	[Theory]
 	[InlineData("wood_floor", "Wood")]
 	[InlineData("puddlewater", "Puddle")]
