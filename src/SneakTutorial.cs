@@ -34,7 +34,7 @@ public class SneakTutorial : MonoBehaviour
 
         // The dot product is turned into degrees by the constant, then capped at the field of
         // view; a player straight ahead gives 0, and one at 150 degrees or more gives 150.
-        float angletoplayer = Mathf.Clamp(Mathf.Acos(Vector3.Dot(dir, transform.forward)) * 57.2957795f,0,fov);
+        float angletoplayer = Mathf.Clamp(Mathf.Acos(Mathf.Clamp(Vector3.Dot(dir, transform.forward), -1f, 1f)) * 57.2957795f,0,fov);
 
         // Angle weight runs from 1 straight ahead to 0 at the edge of view; squaring it makes it
         // drop fast off-centre, e.g. 75 degrees gives 0.5, squared 0.25.

@@ -151,6 +151,20 @@ public class StoryTests : GameTest, System.IDisposable
 	}
 
 	[Fact]
+	public void TheSneakWatcherSeesAPlayerStraightAheadAtAnyHeading()
+	{
+		Level(0);
+		Player player = Object.FindObjectOfType<Player>();
+		SneakTutorial watcher = new GameObject("Watcher").AddComponent<SneakTutorial>();
+		watcher.Player = player;
+		watcher.failure = new GameObject("Failure").AddComponent<Cutscene>();
+		watcher.failure.Duration = 2f;
+		watcher.transform.rotation = Quaternion.Euler(0f, 4f, 0f);
+		watcher.transform.position = player.transform.position - watcher.transform.forward * 3f;
+		RunUntil(() => watcher.failure.RunningTime > 0f, 60);
+	}
+
+	[Fact]
 	public void WithoutASubtitleFileTheDatabaseIsEmpty()
 	{
 		Resources.root = dataPath;
