@@ -167,6 +167,14 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
+	public void ShadowPeopleWithoutATrackerYetThrowNothing()
+	{
+		Host.Build(() => new GameObject("ShadowPeople").AddComponent<ShadowPeopleController>());
+		Host.Step();
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void NokkenRisesAndChasesInItsWaterZone()
 	{
 		Nokken nokken = Level<Nokken>(8, new Vector3(30f, 0f, 50f));
