@@ -77,6 +77,48 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
+	public void ResourcePlayedTwiceKeepsItsClipLoadedUntilTheSecondEnds()
+	{
+		StartLevel();
+		AudioSource template = GameScenes.New("Voice").AddComponent<AudioSource>();
+		UnfabricPlayProcess first = UnfabricManager.PlayResource("Dialogue/ENG/stage001_mother_in_game_012", template);
+		AudioClip clip = first.audioSource.clip;
+		Host.RunSeconds(1f);
+		UnfabricManager.PlayResource("Dialogue/ENG/stage001_mother_in_game_012", template);
+		Host.RunSeconds(clip.length - 0.5f);
+		Assert.True(UnfabricManager.IsEventActive(clip.name));
+		Assert.Equal(AudioDataLoadState.Loaded, clip.loadState);
+	}
+
+	[Fact]
+	public void ARandomStartAtAnotherPitchEndsWithItsClipAndResumesWhereItWouldBe()
+	{
+		StartLevel();
+		foreach (string name in new[] { "StepOnBranch", "TrollRunBreathe" })
+		{
+			UnfabricManager.GetEvent(name).randomizeFileStart = true;
+			UnfabricManager.GetEvent(name).AudioSource.pitch = 0.5f;
+		}
+		UnfabricPlayProcess branch = UnfabricManager.PlayEvent("StepOnBranch", Spot(3f));
+		float left = (branch.audioSource.clip.length - branch.audioSource.time) / 0.5f;
+		Host.RunSeconds(left - 0.1f);
+		Assert.True(UnfabricManager.IsEventActive("StepOnBranch"));
+		Host.RunSeconds(0.2f);
+		Assert.False(UnfabricManager.IsEventActive("StepOnBranch"));
+
+		GameObject spot = Spot(30f);
+		UnfabricPlayProcess troll = UnfabricManager.PlayEvent("TrollRunBreathe", spot);
+		float start = troll.audioSource.time, at = Time.time;
+		spot.transform.position += Vector3.right * 30f;
+		Host.RunSeconds(0.5f);
+		Assert.False(troll.audioSource.isPlaying);
+		spot.transform.position -= Vector3.right * 30f;
+		Host.Step();
+		Assert.True(troll.audioSource.isPlaying);
+		Assert.Equal((start + (Time.time - at) * 0.5f) % troll.audioSource.clip.length, troll.audioSource.time, 1);
+	}
+
+	[Fact]
 	public void PooledSoundIsMutedBeyondItsDistanceFadesPastHalfOfItAndStopsWhilePaused()
 	{
 		StartLevel();
@@ -166,6 +208,24 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
+	public void LeavingTheMusicZoneForwardsMidFadeOutFadesTheRunningMusicBackIn()
+	{
+		StartLevel();
+		MusicTrigger zone = Object.FindObjectOfType<MusicTrigger>();
+		AudioSource music = zone.audioSource;
+		Vector3 at = zone.transform.position - Vector3.up;
+		foreach (float side in new[] { 1f, -1f, 1f })
+		{
+			player.transform.position = at;
+			Host.Run(3);
+			player.transform.position = at + Vector3.forward * 2f * side;
+			Host.RunSeconds(2f);
+		}
+		Assert.True(music.isPlaying);
+		Assert.InRange(music.time, 5.5f, 7f);
+	}
+
+	[Fact]
 	public void FootstepPlaysTheSurfaceUnderfootAndIsHeardWithinItsRange()
 	{
 		StartLevel();
@@ -184,6 +244,19 @@ public class SoundTests : GameTest
 		player.transform.position = GameObject.Find("Water").transform.position;
 		RunUntil(() => UnfabricManager.IsEventActive("PlayerFootstepWater", player.gameObject), 120);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void FootstepOnATexturedFloorPlaysItsTextureWithoutCopyingTheMaterial()
+	{
+		StartLevel();
+		GameObject floor = GameScenes.New("Floor", null, player.transform.position - Vector3.up * 0.03f);
+		floor.AddComponent<BoxCollider>().size = new Vector3(4f, 0.1f, 6f);
+		Material material = GameScenes.Solid(floor).sharedMaterial;
+		material.mainTexture = new Texture2D(4, 4) { name = "wood_floor" };
+		Input.SetKey(KeyCode.W, true);
+		RunUntil(() => UnfabricManager.IsEventActive("PlayerFootstepWood", player.gameObject), 120);
+		Assert.Same(material, floor.GetComponent<Renderer>().sharedMaterial);
 	}
 
 	[Theory]
