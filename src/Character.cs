@@ -348,7 +348,7 @@ public class Character : MonoBehaviour
 		int sightDistance = 20;
 		Vector3 towardsEnemy = target.transform.position - gameObject.transform.position; // A vector from target to our transform, the angle between this vector and transform.forward must be less than FOV/2
 		float dot = Vector3.Dot(towardsEnemy.normalized, gameObject.transform.forward);
-		float angle = Mathf.Acos(dot) * Mathf.Rad2Deg;
+		float angle = Mathf.Acos(Mathf.Clamp(dot, -1f, 1f)) * Mathf.Rad2Deg;
 
 		LayerMask mask = LayersAndTags.Default_Mask | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.Terrain_Mask;
 		

@@ -158,7 +158,7 @@ public class Player : Character
         var posTargetOb = targetOb.transform;
         var agentToTarget = posTargetOb.position - posHeadForward.position;
         var cosine = Vector3.Dot(agentToTarget.normalized, posHeadForward.forward);
-        var angle = Mathf.Acos(cosine) * Mathf.Rad2Deg;
+        var angle = Mathf.Acos(Mathf.Clamp(cosine, -1f, 1f)) * Mathf.Rad2Deg;
 
         //draw the raycast for debug
         LayerMask layerMask = LayersAndTags.Default_Mask | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.PhysicsAndGraphicsCollider_Mask | LayersAndTags.Terrain_Mask;

@@ -290,6 +290,16 @@ public class CreatureTests : GameTest
 	}
 
 	[Fact]
+	public void AWalkerSeesATargetStraightAheadAtAnyHeading()
+	{
+		Character c = Walker();
+		c.transform.rotation = Quaternion.Euler(0f, 4f, 0f);
+		GameObject target = new GameObject("Target");
+		target.transform.position = c.transform.position + c.transform.forward * 3f;
+		Assert.True(c.CanSeeObject(target));
+	}
+
+	[Fact]
 	public void AWalkerReachesTheEndOfItsPathAndItsCallbackCanStartTheNextMove()
 	{
 		Character c = Walker();
