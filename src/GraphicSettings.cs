@@ -58,7 +58,7 @@ public class GraphicSettings
     private float lodMultiplier = 1;
 
     [SerializeField]
-    private int shadowResolution = (int)3;
+    private int shadowResolution = 3;
 
     [SerializeField]
     private int shadowCascades = 2;
