@@ -19,7 +19,7 @@ public class GraphicSettingsHandler : MenuHandlerBase
 			Destroy(child.gameObject);
 		for (int i = 0; i < GraphicSettings.Instance.AllResolutions.Length; i++)
 		{
-			GameObject buttonGo = Instantiate(resolutionButtonPrefab) as GameObject;
+			GameObject buttonGo = Instantiate(resolutionButtonPrefab);
 			ResolutionButtonInfo buttonInfo = buttonGo.GetComponent<ResolutionButtonInfo>();
 			buttonInfo.index = i;
 			buttonInfo.resolution = GraphicSettings.Instance.AllResolutions[i];
@@ -45,13 +45,13 @@ public class GraphicSettingsHandler : MenuHandlerBase
 
 	public void ResolutionSlider(float val)
 	{
-		int count = GraphicSettings.Instance.AllResolutions.Length - 1;
-		// Maps a 0 to 1 value onto indices 0 to count, truncating. With 5 resolutions, 0.6 maps to
+		int lastIndex = GraphicSettings.Instance.AllResolutions.Length - 1;
+		// Maps a 0 to 1 value onto indices 0 to lastIndex, truncating. With 5 resolutions, 0.6 maps to
 		// 2.4 and becomes 2.
-		int IDX = (int)TUtilities.MapValue(val, 0, 1, 0, count);
-		GraphicSettings.Instance.ResolutionIndex = IDX;
+		int index = (int)TUtilities.MapValue(val, 0, 1, 0, lastIndex);
+		GraphicSettings.Instance.ResolutionIndex = index;
 		if (resolutionDynamicField != null)
-			resolutionDynamicField.text = GraphicSettings.Instance.AllResolutions[IDX].ToString();
+			resolutionDynamicField.text = GraphicSettings.Instance.AllResolutions[index].ToString();
 	}
 
     public void SetGraphicsQualityLow()
