@@ -71,30 +71,30 @@ public class CollectionPanel : BasePanel
 			var group = groups[index];
 
 			//to header
-			var navigation = new Navigation();
-			navigation.mode = Navigation.Mode.Explicit;
+			var headerNavigation = new Navigation();
+			headerNavigation.mode = Navigation.Mode.Explicit;
 			// Up from a header lands on the last item of the previous group when that group is
 			// open, otherwise on its header; the first header goes up to the reset button.
-			navigation.selectOnUp = (index != 0) ? (groups[index - 1].Open ? groups[index - 1].items[groups[index - 1].items.Count - 1].Selectable : groups[index - 1].selector) : this.headerRestButton;
+			headerNavigation.selectOnUp = (index != 0) ? (groups[index - 1].Open ? groups[index - 1].items[groups[index - 1].items.Count - 1].Selectable : groups[index - 1].selector) : this.headerRestButton;
 			// An open group must have at least one item, or items[0] throws.
-			navigation.selectOnDown = (group.Open) ? group.items[0].Selectable : (index >= groups.Count - 1) ? null : groups[index + 1].selector;
+			headerNavigation.selectOnDown = (group.Open) ? group.items[0].Selectable : (index >= groups.Count - 1) ? null : groups[index + 1].selector;
 
-			navigation.selectOnLeft = scrollSlider;
-			group.selector.navigation = navigation;
+			headerNavigation.selectOnLeft = scrollSlider;
+			group.selector.navigation = headerNavigation;
 
 			//to group items
-			for (var ardex = 0; ardex < group.items.Count; ardex++)
+			for (var itemIndex = 0; itemIndex < group.items.Count; itemIndex++)
 			{
-				var item = group.items[ardex];
-				var navigation2 = new Navigation();
-				navigation2.mode = Navigation.Mode.Explicit;
-				navigation2.selectOnUp = (ardex != 0) ? group.items[ardex - 1].Selectable : group.selector;
+				var item = group.items[itemIndex];
+				var itemNavigation = new Navigation();
+				itemNavigation.mode = Navigation.Mode.Explicit;
+				itemNavigation.selectOnUp = (itemIndex != 0) ? group.items[itemIndex - 1].Selectable : group.selector;
 				// The last item of a group moves down to the next header; the last item of the
 				// last group has no down link.
-				navigation2.selectOnDown = (ardex >= group.items.Count - 1) ? (index >= groups.Count - 1) ? null : groups[index + 1].selector : group.items[ardex + 1].Selectable;
-				navigation2.selectOnLeft = scrollSlider;
-				navigation2.selectOnRight = null;
-				item.Selectable.navigation = navigation2;
+				itemNavigation.selectOnDown = (itemIndex >= group.items.Count - 1) ? (index >= groups.Count - 1) ? null : groups[index + 1].selector : group.items[itemIndex + 1].Selectable;
+				itemNavigation.selectOnLeft = scrollSlider;
+				itemNavigation.selectOnRight = null;
+				item.Selectable.navigation = itemNavigation;
 
 			}
 
