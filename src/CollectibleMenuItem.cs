@@ -25,8 +25,8 @@ public class CollectibleMenuItem
             panel.Contentfield.text = String.Empty;
             return;
         }
-        var col = PickUp.Collectibles.Collectibles.FirstOrDefault(p => p.id == ID);
-        panel.ContentHeader.text = col.name;
-        panel.Contentfield.text = panel.panelType == StoryID.StoryType.Journal ? col.description : col.itemdescription;
+        var collectible = PickUp.Collectibles.Collectibles.FirstOrDefault(p => p.id == ID);
+        panel.ContentHeader.text = collectible.name;
+        panel.Contentfield.text = panel.panelType == StoryID.StoryType.Journal ? collectible.description : collectible.itemdescription;
     }
 }
