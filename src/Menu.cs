@@ -37,10 +37,10 @@ public class Menu : MonoBehaviour
 
 	void Start()
 	{
-		foreach (var audioSources in PauseAudioSources)
+		foreach (var audioSource in PauseAudioSources)
 		{
 			// Lets menu sounds play while the audio listener is paused.
-			audioSources.ignoreListenerPause = true;
+			audioSource.ignoreListenerPause = true;
 		}
 
 		foreach (var menu in menuPages)
