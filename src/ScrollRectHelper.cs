@@ -14,7 +14,7 @@ public class ScrollRectHelper : MonoBehaviour
 	public int FixedCount;
 
 	private ScrollRect scrollrect;
-	private Coroutine behaviour;
+	private Coroutine scrollRoutine;
 	private float velocityref;
 
 	public float AnimationTime = 0.4f;
@@ -47,9 +47,9 @@ public class ScrollRectHelper : MonoBehaviour
 		var targetpos = 1.0f - TUtilities.MapValue(index, 0, count - 1, 0.0f, 1.0f);
 		
 		// Stops any running scroll so two animations never fight over the position.
-		if(behaviour != null)
-			StopCoroutine(behaviour);
-		behaviour = StartCoroutine(SetScrollPositionAnimation(targetpos, AnimationTime));
+		if(scrollRoutine != null)
+			StopCoroutine(scrollRoutine);
+		scrollRoutine = StartCoroutine(SetScrollPositionAnimation(targetpos, AnimationTime));
 		
 	}
 
