@@ -63,8 +63,7 @@ public class ScrollRectHelper : MonoBehaviour
 		while (Math.Abs(scrollrect.verticalNormalizedPosition - targetpos) > 0.01f && scrollrect.verticalNormalizedPosition != lastpos)
 		{
 			lastpos = scrollrect.verticalNormalizedPosition;
-			var newpos = Mathf.SmoothDamp(scrollrect.verticalNormalizedPosition, targetpos, ref velocityref, time);
-			scrollrect.verticalNormalizedPosition = newpos;
+			scrollrect.verticalNormalizedPosition = Mathf.SmoothDamp(scrollrect.verticalNormalizedPosition, targetpos, ref velocityref, time);
 			yield return new WaitForEndOfFrame();
 		}
 	}
