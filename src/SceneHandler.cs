@@ -185,7 +185,7 @@ public class SceneHandler : MonoBehaviour
         if (loadingScene)
         {
             LoadingScreen.SceneBuildIndex = sceneIndex;
-            AsyncOperation ao = SceneManager.LoadSceneAsync(_loadSceneIndex);
+            SceneManager.LoadSceneAsync(_loadSceneIndex);
         }
         else
         {
@@ -248,7 +248,7 @@ public class SceneHandler : MonoBehaviour
 
             // Supersize factor is rounded up so the capture is at least 4000 pixels wide; a 1920
             // screen gives factor 3.
-            float res = 4000.0f / (float)Screen.currentResolution.width;
+            float res = 4000.0f / Screen.currentResolution.width;
             Application.CaptureScreenshot(filename, Mathf.CeilToInt(res));
             Debug.Log("SCREENSHOT CAPTURED: " + filename);
         }
