@@ -312,36 +312,36 @@ public class SceneHandler : MonoBehaviour
             {
                 // 10 is a sentinel meaning no digit key is held; Shift with 1 to 6 jumps to slot 0
                 // to 5 in the current scene group.
-                int NewID = 10;
+                int newSlot = 10;
                 if (Input.GetKey(KeyCode.Alpha1))
                 {
-                    NewID = 0;
+                    newSlot = 0;
                 }
                 else if (Input.GetKey(KeyCode.Alpha2))
                 {
-                    NewID = 1;
+                    newSlot = 1;
                 }
                 else if (Input.GetKey(KeyCode.Alpha3))
                 {
-                    NewID = 2;
+                    newSlot = 2;
                 }
                 else if (Input.GetKey(KeyCode.Alpha4))
                 {
-                    NewID = 3;
+                    newSlot = 3;
                 }
                 else if (Input.GetKey(KeyCode.Alpha5))
                 {
-                    NewID = 4;
+                    newSlot = 4;
                 }
                 else if (Input.GetKey(KeyCode.Alpha6))
                 {
-                    NewID = 5;
+                    newSlot = 5;
                 }
                 
-                if(NewID < 10)
+                if(newSlot < 10)
                 {
                     debugModeActive = false;
-                    int cp = ((CurrentProgress / 10) * 10) + NewID;
+                    int cp = ((CurrentProgress / 10) * 10) + newSlot;
                     DialogueSystem.TapeGraveyard.Clear();
                     LoadCheckPoint(cp);
                 }                
@@ -379,10 +379,10 @@ public class SceneHandler : MonoBehaviour
     {
         // The next build index becomes a checkpoint ID at slot 0; from build index 3 this gives
         // 20.
-        int sceneIndex = (SceneManager.GetActiveScene().buildIndex + 1 - _gameIndexOffset) * 10;
+        int checkpointID = (SceneManager.GetActiveScene().buildIndex + 1 - _gameIndexOffset) * 10;
         // Only the listed chapter ends unlock achievements; other scene groups just load their
         // first checkpoint.
-        switch (sceneIndex)
+        switch (checkpointID)
         {         
             case 10:
                 //Intro cinematic
@@ -415,7 +415,7 @@ public class SceneHandler : MonoBehaviour
                 break;
         }
 
-        LoadCheckPoint(sceneIndex);
+        LoadCheckPoint(checkpointID);
     }
 
 
