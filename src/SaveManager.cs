@@ -36,8 +36,8 @@ public class SaveManager
 					unlocks[j] = 0;
 				}
 			}
-			int j2 = id & 7;
-			unlocks[i] |= (1 << j2);
+			int bit = id & 7;
+			unlocks[i] |= (1 << bit);
 			// ReadSaveFile returns the copy held in memory once it is loaded, so this writes that
 			// copy, which may be a different object from this one.
 			WriteSaveFile(ReadSaveFile());
@@ -49,8 +49,8 @@ public class SaveManager
 			if (i > unlocks.Length - 1) {
 				return false;
 			}
-			int j = id & 7;
-			return ((unlocks[i] & (1 << j)) != 0);
+			int bit = id & 7;
+			return ((unlocks[i] & (1 << bit)) != 0);
 		}
 
 		//
@@ -64,8 +64,8 @@ public class SaveManager
 					doorfoundunlocks[j] = 0;
 				}
 			}
-			int j2 = id & 7;
-			doorfoundunlocks[i] |= (1 << j2);
+			int bit = id & 7;
+			doorfoundunlocks[i] |= (1 << bit);
 			WriteSaveFile(ReadSaveFile());
 			return true;
 		}
@@ -74,8 +74,8 @@ public class SaveManager
 			if (i > doorfoundunlocks.Length - 1) {
 				return false;
 			}
-			int j = id & 7;
-			return ((doorfoundunlocks[i] & (1 << j)) != 0);
+			int bit = id & 7;
+			return ((doorfoundunlocks[i] & (1 << bit)) != 0);
 		}
 
 
@@ -90,8 +90,8 @@ public class SaveManager
 					doorOpenedunlocks[j] = 0;
 				}
 			}
-			int j2 = id & 7;
-			doorOpenedunlocks[i] |= (1 << j2);
+			int bit = id & 7;
+			doorOpenedunlocks[i] |= (1 << bit);
 			WriteSaveFile(ReadSaveFile());
 			return true;
 		}
@@ -100,8 +100,8 @@ public class SaveManager
 			if (i > doorOpenedunlocks.Length - 1) {
 				return false;
 			}
-			int j = id & 7;
-			return ((doorOpenedunlocks[i] & (1 << j)) != 0);
+			int bit = id & 7;
+			return ((doorOpenedunlocks[i] & (1 << bit)) != 0);
 		}
 
 	}
