@@ -116,8 +116,7 @@ public class SaveManager
 		{
 			// The file sits under Application.persistentDataPath, the folder the platform keeps writable for
 			// the game.
-			string datapath = Path.Combine(Application.persistentDataPath, _datapath);
-			return datapath;
+			return Path.Combine(Application.persistentDataPath, _datapath);
 		}
 	}
 
