@@ -280,10 +280,10 @@ public class EventPlay : MonoBehaviour
                     float posCos = Vector3.Dot(fromHeadToThis.normalized, LookAtTarget.LookDirection);
                     if (posCos >= 0.85f)
                     { //at least sortof in the right direction and no terrain/objects blocking...
-                        LayerMask ignoreLayer = (LayerMask)(LayersAndTags.AllSeeableLayers_Mask);
+                        LayerMask blockingLayers = LayersAndTags.AllSeeableLayers_Mask;
                         // The ray runs from the spot back toward the camera. Any seeable geometry
                         // in between hides the prompt.
-                        if (Physics.Raycast(thisPos, -fromHeadToThis, fromHeadToThis.magnitude, ignoreLayer)) return false; //collides with something
+                        if (Physics.Raycast(thisPos, -fromHeadToThis, fromHeadToThis.magnitude, blockingLayers)) return false; //collides with something
                         displayInteractButton = true;
                         if (posCos > runningBestScore)
                         {
@@ -331,10 +331,10 @@ public class EventPlay : MonoBehaviour
                 float posCos = Vector3.Dot(fromCameraToThis.normalized, playerCameraTransform.forward);
                 if (posCos >= req.lookAtCos)
                 { //at least sortof in the right direction and no terrain/objects blocking...
-                    LayerMask ignoreLayer = (LayerMask)(LayersAndTags.Terrain_Mask | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.PhysicsAndGraphicsCollider_Mask);
+                    LayerMask blockingLayers = LayersAndTags.Terrain_Mask | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.PhysicsAndGraphicsCollider_Mask;
                     // The ray stops 0.3 m short of the object so the object's own collider does
                     // not count as blocking it.
-                    if (Physics.Raycast(playerCameraTransform.position, fromCameraToThis, fromCameraToThis.magnitude - 0.3f, ignoreLayer) == false)
+                    if (Physics.Raycast(playerCameraTransform.position, fromCameraToThis, fromCameraToThis.magnitude - 0.3f, blockingLayers) == false)
                         return true;
                 }
             }
