@@ -157,10 +157,10 @@ public class OuthouseHelper : MonoBehaviour
                     float distance = 4f;
                     // The path from Mother back toward the camera must be clear, so the child spot
                     // behind her is not blocked by stopping geometry.
-                    if (!Physics.SphereCast(sphereStartPos, sphereSize, -cameraForward, out rayHit, distance + sphereSize, (int)LayersAndTags.AllStoppingLayers_Mask))
+                    if (!Physics.SphereCast(sphereStartPos, sphereSize, -cameraForward, out rayHit, distance + sphereSize, LayersAndTags.AllStoppingLayers_Mask))
                     {
                         // Check that there is ground behind Mom to put ghost child on from camera's point of view
-                        if (Physics.Raycast(Mother.transform.position + Vector3.up - cameraForward * distance, Vector3.down, out rayHit, 1.5f, (int)LayersAndTags.AllWalkableLayers_Mask))
+                        if (Physics.Raycast(Mother.transform.position + Vector3.up - cameraForward * distance, Vector3.down, out rayHit, 1.5f, LayersAndTags.AllWalkableLayers_Mask))
                         {
                             readyToProceed = true;
                             Child.transform.position = rayHit.point;
