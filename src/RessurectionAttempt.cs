@@ -81,7 +81,7 @@ public class RessurectionAttempt : MonoBehaviour {
 			float scale = 0.6f + Mathf.Clamp((6f - distanceVector.magnitude) * 0.1f, 0, 0.4f);
 			// At 1080 pixels high and scale 1, the icon is about 75 pixels square and the text
 			// about 22 pixels.
-			float textureWidth = (((float)Screen.height) * (7f/100f)) * scale;
+			float textureWidth = (Screen.height * (7f/100f)) * scale;
 
 			// GUI rects count y from the top, while WorldToScreenPoint counts from the bottom,
 			// hence the flip.
@@ -104,7 +104,7 @@ public class RessurectionAttempt : MonoBehaviour {
 			Vector3 buttonScreen = Camera.main.WorldToScreenPoint(QuitButtonLocation.position);
 			Vector3 distanceVector = Camera.main.transform.position - QuitButtonLocation.position;
 			float scale = 0.6f + Mathf.Clamp((6f - distanceVector.magnitude) * 0.1f, 0, 0.4f);
-			float textureWidth = (((float)Screen.height) * (7f/100f)) * scale;
+			float textureWidth = (Screen.height * (7f/100f)) * scale;
 			
 			Rect buttonRect = new Rect((int)(buttonScreen.x - (textureWidth * 0.5f)), (int)(Screen.height - buttonScreen.y - (textureWidth * 0.5f)), (int)textureWidth, (int)textureWidth);
 			// The quit prompt fades in over two seconds after quitting becomes possible.
@@ -223,8 +223,8 @@ public class RessurectionAttempt : MonoBehaviour {
 	/// </summary>
 	void TriggerFade() {
 		triggerCount++;
-		int divide = triggerCount / triggersToBlack;
-		GetTexture().color = Color.Lerp(Color.clear, Color.black, (float)divide);
+		int blackness = triggerCount / triggersToBlack;
+		GetTexture().color = Color.Lerp(Color.clear, Color.black, blackness);
 		if(triggerCount == triggersToBlack) {
 			EndScene();
 		}
