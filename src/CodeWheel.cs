@@ -92,13 +92,11 @@ public class CodeWheel : MonoBehaviour
         {
             float t = duration / time;
             float val = Mathf.Lerp(from, to, t);
-            var vec = this.transform.localEulerAngles;
-            vec.z = value = val;
+            value = val;
             this.transform.localEulerAngles = new Vector3(-90, 0, val);
             yield return new WaitForEndOfFrame();
         }
-        var vecd = this.transform.localEulerAngles;
-        vecd.z = value = to;
+        value = to;
         this.transform.localEulerAngles = new Vector3(-90, 0, to);
 
         animating = false;
