@@ -164,13 +164,11 @@ public class DialogueSystem : MonoBehaviour {
     }
 
     for (int i = 0; i < instance.currentlyPlaying.Count; i++) {
-      int j = i;
-
-      bool shouldStop = (abortTapeDialogue && instance.currentlyPlaying[j].useTapeLoop);
-      shouldStop = shouldStop || (abortIngameDialogue && !instance.currentlyPlaying[j].useTapeLoop);
+      bool shouldStop = (abortTapeDialogue && instance.currentlyPlaying[i].useTapeLoop);
+      shouldStop = shouldStop || (abortIngameDialogue && !instance.currentlyPlaying[i].useTapeLoop);
 
       if (shouldStop) {
-        UnfabricManager.StopEvent(instance.currentlyPlaying[j].dialogue.soundClipName);
+        UnfabricManager.StopEvent(instance.currentlyPlaying[i].dialogue.soundClipName);
       }
     }
 
