@@ -22,9 +22,7 @@ public class GrassBend : MonoBehaviour
 
 	private void Update()
 	{
-		Vector3 tempPosition = Avoider.position;
-
-		UpdateValues( tempPosition, Strength, Distance );
+		UpdateValues( Avoider.position, Strength, Distance );
 	}
 
 	private void UpdateValues( Vector3 position, float strength, float radius )
