@@ -90,7 +90,6 @@ public class TerrainDetailMap
 
         // Indexes as [y, x], matching the layout GetDetailLayer returns; positions off the terrain
         // throw. Any density of 1 or more reads as 1.
-        float detAmount = Mathf.Clamp01(totalDetailMap[yPos, xPos]);
-        return detAmount;
+        return Mathf.Clamp01(totalDetailMap[yPos, xPos]);
     }
 }
