@@ -206,8 +206,7 @@ public class UnfabricManager : MonoBehaviour
 
         // Compares the component's name, which is the GameObject name, so this matches the same
         // events as PlayEvent.
-        UnfabricEvent evt = instance.eventList.Find(x => x.name == eventName);
-        return evt;
+        return instance.eventList.Find(x => x.name == eventName);
     }
 
 
