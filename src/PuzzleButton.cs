@@ -59,9 +59,8 @@ public class PuzzleButton : MonoBehaviour {
 	/// </summary>
 	void AnimatePush(bool reverse) {
 		if (animationRoutine != null) StopCoroutine(animationRoutine);
-		Vector3 startLocal = startLocation;
-		Vector3 endLocal = startLocation + (transform.forward * -indendtDistance);
-		animationRoutine = StartCoroutine(AnimationRoutine(startLocal, endLocal, slideSpeed, reverse));
+		Vector3 endLocation = startLocation + (transform.forward * -indendtDistance);
+		animationRoutine = StartCoroutine(AnimationRoutine(startLocation, endLocation, slideSpeed, reverse));
 	}
 
 	/// <summary>
