@@ -26,8 +26,8 @@ public class MusicTrigger : MonoBehaviour
 	{
 		if( col.transform.tag == "Player" )
 		{
-			var isHit = Vector3.Dot( col.transform.position - transform.position, transform.forward ) >= 0;
-			if( isHit )
+			var leftForward = Vector3.Dot( col.transform.position - transform.position, transform.forward ) >= 0;
+			if( leftForward )
 			{
 				if( audioSource.loop || !triggeredEver )
 				{
@@ -42,7 +42,7 @@ public class MusicTrigger : MonoBehaviour
 					triggeredEver = true;
 				}
 			}
-			if( !isHit && audioSource.loop )
+			if( !leftForward && audioSource.loop )
 			{
 				if( fadeCoroutine != null )
 				{
