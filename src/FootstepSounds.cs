@@ -138,22 +138,21 @@ public class FootstepSounds : MonoBehaviour
                 float[,,] alphaMap = terrainData.GetAlphamaps(texturePosX, texturePosZ, 1, 1);
 
                 // Copies the splat weights of the single cell, one weight per terrain layer.
-                float[] array = new float[alphaMap.GetUpperBound(2) + 1];
-                var i = 0;
-                for (; i < array.Length; i++)
+                float[] layerWeights = new float[alphaMap.GetUpperBound(2) + 1];
+                for (var i = 0; i < layerWeights.Length; i++)
                 {
-                    array[i] = alphaMap[0, 0, i];
+                    layerWeights[i] = alphaMap[0, 0, i];
                 }
 
                 float maxOpacity = 0;
                 int mostPresentLayer = 0;
 
-                for (int j = 0; j < array.Length; j++)
+                for (int j = 0; j < layerWeights.Length; j++)
                 {
-                    if (array[j] > maxOpacity)
+                    if (layerWeights[j] > maxOpacity)
                     {
                         mostPresentLayer = j;
-                        maxOpacity = array[j];
+                        maxOpacity = layerWeights[j];
                     }
                 }
 
