@@ -39,10 +39,10 @@ public class OdinBoat : MonoBehaviour
         PlayOnObject(fireHolder, false);
     }
 
-    void PlayOnObject(GameObject ob, bool play = true)
+    void PlayOnObject(GameObject holder, bool play = true)
     {
         // A null holder falls back to this object's own particle systems.
-        var particles = (ob != null ? ob : gameObject).GetComponentsInChildren<ParticleSystem>();
+        var particles = (holder != null ? holder : gameObject).GetComponentsInChildren<ParticleSystem>();
 
         foreach (ParticleSystem p in particles)
             if (play) p.Play(); else p.Stop();
