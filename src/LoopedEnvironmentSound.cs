@@ -40,15 +40,15 @@ public class LoopedEnvironmentSound : MonoBehaviour {
 			// Distances are from this object's position and compared squared to avoid a square
 			// root.
 			var sqrDist = (camPos - this.transform.position).sqrMagnitude;
-			var maxDistance = loopedSources[sourceIndex].maxDistance * loopedSources[sourceIndex].maxDistance;
+			var sqrMaxDistance = loopedSources[sourceIndex].maxDistance * loopedSources[sourceIndex].maxDistance;
 			if (loopedSources[sourceIndex].enabled) {
 				// The 0.5 margin on the squared distance keeps a camera sitting at the edge from
 				// toggling the source on every check.
-				if (sqrDist > maxDistance + 0.5f) {
+				if (sqrDist > sqrMaxDistance + 0.5f) {
 					StopAudio(loopedSources[sourceIndex]);
 				}
 			} else {
-				if (sqrDist < maxDistance - 0.5f) {
+				if (sqrDist < sqrMaxDistance - 0.5f) {
 					StartAudio(loopedSources[sourceIndex]);
 				}
 			}
