@@ -38,17 +38,17 @@ public class SneakTutorial : MonoBehaviour
 
         // Angle weight runs from 1 straight ahead to 0 at the edge of view; squaring it makes it
         // drop fast off-centre, e.g. 75 degrees gives 0.5, squared 0.25.
-        float playerangle = (1 - (angletoplayer / fov));
-        playerangle *= playerangle;
+        float angleWeight = (1 - (angletoplayer / fov));
+        angleWeight *= angleWeight;
 
 
         // Uses the player's real position, height included, unlike the flattened one used for the
         // angle; 0 at or beyond the range, 1 when standing on this object.
-        float playerdistance = Mathf.Clamp01(1 - (Vector3.Distance(Player.transform.position,position) / Detectionrange));
+        float distanceWeight = Mathf.Clamp01(1 - (Vector3.Distance(Player.transform.position,position) / Detectionrange));
 
         // The constant 0.2 raises the baseline, so a player dead ahead (angle weight 1) always
         // exceeds 1 even at distance.
-        detectionvalue = playerangle + (Player.Detection * 0.5f) + (playerdistance* 0.5f) + 0.2f;
+        detectionvalue = angleWeight + (Player.Detection * 0.5f) + (distanceWeight* 0.5f) + 0.2f;
 
         // Detection only builds up while the value is above 1 and never decays, so brief exposures
         // add up.
