@@ -211,11 +211,10 @@ public class Skydome : MonoBehaviour {
 				Vector3 myPos = Vector3.Slerp(celestialBodies[i].positions[indexA], celestialBodies[i].positions[indexB], indexFloat);
 
 				// hug horizon
-				Vector3 hugPos = myPos;
 				// Near the horizon, each body is pulled toward a flattened direction, up to
 				// hugHorizon.
 				Vector3 lowerPos = new Vector3(myPos.x, myPos.y*0.6f, myPos.z);
-				myPos = Vector3.Lerp(hugPos, lowerPos.normalized, horizonProgress * celestialBodies[i].hugHorizon);
+				myPos = Vector3.Lerp(myPos, lowerPos.normalized, horizonProgress * celestialBodies[i].hugHorizon);
 
 				myPos = myPos * celestialBodies[i].distanceFromCamera;
 				celestialBodies[i].gameObject.transform.position = transform.position + myPos;
