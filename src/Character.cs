@@ -136,7 +136,7 @@ public class Character : MonoBehaviour
 	{
 		if (lookAtIK != null && lookAtEnabled)
 		{
-			float time = Time.time - lastIKCall;
+			float timeSinceLookAtCall = Time.time - lastIKCall;
 			Vector3 headPos = lookAtIK.solver.head.transform.position;
 			
 			// Get the goal direction
@@ -206,7 +206,7 @@ public class Character : MonoBehaviour
 			}
 
 			// Weight is 1 when in first permanent seconds or if in front of NPC, 0 when out of FOV, linear scale between
-			bool isWithinDuration = (time < 3f || permanentIK);
+			bool isWithinDuration = (timeSinceLookAtCall < 3f || permanentIK);
 			
 			float visionAngle = maxAngle * 0.7f; // Start turning neck after this angle
 			float realAngle = Mathf.Max(Vector3.Angle(forwardDir, goalDir), goalAngle);
@@ -238,9 +238,9 @@ public class Character : MonoBehaviour
 		// 30 units and less than two step heights of vertical difference.
 		if (gameObject.layer != LayersAndTags.Player_Layer)
 		{
-			Vector3 playerPosition = PlayerCharacter.transform.position - transform.position;
-			float playerDistance = playerPosition.magnitude;
-			float heightDifference = Mathf.Abs(playerPosition.y);
+			Vector3 toPlayer = PlayerCharacter.transform.position - transform.position;
+			float playerDistance = toPlayer.magnitude;
+			float heightDifference = Mathf.Abs(toPlayer.y);
 			
 			if (playerDistance < 30 && heightDifference < Movement.maxStepHeight * 2)
 			{
@@ -249,7 +249,7 @@ public class Character : MonoBehaviour
 				
 				// The sphere starts above the head, so thin low obstacles do not block sight; any
 				// hit on a stopping layer means the player is not in sight.
-				playerInSight = !Physics.SphereCast(headTop, Movement.ScaledRadius, playerPosition, out hit, playerDistance, (int)LayersAndTags.AllStoppingLayers_Mask);
+				playerInSight = !Physics.SphereCast(headTop, Movement.ScaledRadius, toPlayer, out hit, playerDistance, LayersAndTags.AllStoppingLayers_Mask);
 			}
 		}
 
@@ -292,10 +292,10 @@ public class Character : MonoBehaviour
 					transform.position = (Vector3)lastValidNode.position + Vector3.up;
 					
 					// Reset rigidbody velocity
-					Rigidbody r = GetComponent<Rigidbody>();
-					if (r != null)
+					Rigidbody body = GetComponent<Rigidbody>();
+					if (body != null)
 					{
-						r.velocity = Vector3.zero;
+						body.velocity = Vector3.zero;
 					}
 				}			
 			}
@@ -484,12 +484,12 @@ public class Character : MonoBehaviour
 			
 			for (int i = 0; i < points.Count; i++)
 			{
-				Vector3 d = (points[i] - transform.position);
-				float f = d.magnitude;
+				Vector3 toPoint = (points[i] - transform.position);
+				float distance = toPoint.magnitude;
 				
-				if (f < closestDistance)
+				if (distance < closestDistance)
 				{
-					closestDistance = f;
+					closestDistance = distance;
 					closestIndex = i;
 				}
 			}
