@@ -134,23 +134,23 @@ public class CH_TrollAI : Character
         float fadeDownSpeed = Time.deltaTime * 0.05f;
         float fadeUpSpeed = Time.deltaTime * 0.75f;
         // Closeness level reaches 1 at 40 m and 0 at 70 m; at 55 m it is about 0.5.
-        float hasBeenChased = Mathf.Clamp01((-playerDistance + 70f) * 0.0333f);
+        float closeness = Mathf.Clamp01((-playerDistance + 70f) * 0.0333f);
 
         if(playerCantHearMe.IsTrue)
         {
-            hasBeenChased = 0f;
+            closeness = 0f;
         }
 
         float isChasing = myFSM.currentState.GetType() == typeof(TrollState_Chase) ? 1f : 0f;
 
         if(playerKilled)
         {
-            hasBeenChased = isChasing = 0f;
+            closeness = isChasing = 0f;
             fadeUpSpeed = fadeDownSpeed = Time.deltaTime * 0.25f;
         }
 
         // Closeness music moves at 0.05 per second both ways, so a full fade takes 20 s.
-        musicLevel1 += Mathf.Clamp(hasBeenChased - musicLevel1, -fadeDownSpeed, fadeDownSpeed);
+        musicLevel1 += Mathf.Clamp(closeness - musicLevel1, -fadeDownSpeed, fadeDownSpeed);
         // Chase music rises at 0.75 per second but falls at 0.05, swelling fast and lingering
         // after the chase ends.
         musicLevel2 += Mathf.Clamp(isChasing - musicLevel2, -fadeDownSpeed, isChasing > musicLevel2 ? fadeUpSpeed : fadeDownSpeed);
@@ -230,17 +230,17 @@ public class CH_TrollAI : Character
         {
             // This is a difficulty score, not a distance: crouching triples it, poor eyesight
             // raises it and a lit torch quarters it. Under 30 sees, under 15 really sees.
-            float howFarCanSee = playerDistance * (player.outputInfo.crouchAmount <= 0.5f ? 1f : 3f);
-            howFarCanSee /= Mathf.Max(eyeSightQuality, 0.1f);
+            float seeDifficulty = playerDistance * (player.outputInfo.crouchAmount <= 0.5f ? 1f : 3f);
+            seeDifficulty /= Mathf.Max(eyeSightQuality, 0.1f);
             // A torch above 0.5 always counts as burning, so even the idle strength of 1 makes the
             // player four times easier to see.
             if (PlayerCharacter.Torch.FireStrength > 0.5f)
-                howFarCanSee /= 4f;
+                seeDifficulty /= 4f;
 
-            if (howFarCanSee < 30f)
+            if (seeDifficulty < 30f)
             {
                 seesPlayer = true;
-                if (howFarCanSee < 15f)
+                if (seeDifficulty < 15f)
                 {
                     reallySeesPlayer = true;
                 }
@@ -253,12 +253,12 @@ public class CH_TrollAI : Character
 		if (flashlight.ShiningOnObject(headTransform.position))
         {
             Vector3 lightSourcePos = flashlight.lightSource.transform.position;
-            Vector3 headPos = positionOfEyes - lightSourcePos;
-            if (headPos.sqrMagnitude <= 40f * 40f)
+            Vector3 lightToHead = positionOfEyes - lightSourcePos;
+            if (lightToHead.sqrMagnitude <= 40f * 40f)
             {
                 shinedOnByFlashlight = true;
             }
-            if (headPos.sqrMagnitude <= 20f * 20f)
+            if (lightToHead.sqrMagnitude <= 20f * 20f)
             {
                 shineClose = true;
             }
@@ -273,8 +273,8 @@ public class CH_TrollAI : Character
 
 		#endregion
 
-        detectionLevel1.IsTrue = seesPlayer || shinedOnByFlashlight ? true : gotHeard;
-        detectionLevel2.IsTrue =  reallySeesPlayer ? true : shineClose;
+        detectionLevel1.IsTrue = seesPlayer || shinedOnByFlashlight || gotHeard;
+        detectionLevel2.IsTrue = reallySeesPlayer || shineClose;
 
         if (detectionLevel1.IsTrue)
         {
@@ -303,9 +303,8 @@ public class CH_TrollAI : Character
 		RaycastHit hitInfo = new RaycastHit();
 
 		//If it hits something between the point and this object it is not reachable
-		bool reachable = !Physics.SphereCast(originFloor, checkSize, targetFloor - originFloor, out hitInfo,
+		return !Physics.SphereCast(originFloor, checkSize, targetFloor - originFloor, out hitInfo,
 			(targetFloor - originFloor).magnitude - checkSize, stoppingLayers);
-		return reachable;
 	}
 
     // AI Action functions (should be used by fsm states)
