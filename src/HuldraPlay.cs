@@ -19,7 +19,7 @@ public class HuldraPlay : FSMState
 	public HuldraPlay(FSMMachine fsm, Huldra huldra)
 		: base(fsm)
 	{
-		base.stateName = "Play";
+		stateName = "Play";
 		this.huldra = huldra;
 	}
 
@@ -43,23 +43,23 @@ public class HuldraPlay : FSMState
 		{
 			UnfabricManager.PlayEvent("HuldraRandomHiss", huldra.gameObject);
 		}
-		Vector3 vector = playPosition - huldra.transform.position;
-		float magnitude = vector.magnitude;
-		if (magnitude < 10f)
+		Vector3 toPlayPosition = playPosition - huldra.transform.position;
+		float distToPlayPosition = toPlayPosition.magnitude;
+		if (distToPlayPosition < 10f)
 		{
 			// Slows to a stop near the target: at 6 units away the sprint weight is 0.5, at 1 unit
 			// or closer it is 0.
-			huldra.SprintWeight = Mathf.Clamp01((magnitude - 1f) * 0.1f);
+			huldra.SprintWeight = Mathf.Clamp01((distToPlayPosition - 1f) * 0.1f);
 		}
-		Vector3 vector2 = huldra.PlayerCharacter.transform.position - huldra.transform.position;
-		float magnitude2 = vector2.magnitude;
+		Vector3 toPlayer = huldra.PlayerCharacter.transform.position - huldra.transform.position;
+		float distToPlayer = toPlayer.magnitude;
 		// The timer starts only once the player is within 1.2 times the play distance, then keeps
 		// running.
-		if (playDuration > 0f || magnitude2 < huldra.playDistance * 1.2f)
+		if (playDuration > 0f || distToPlayer < huldra.playDistance * 1.2f)
 		{
 			playDuration += Time.deltaTime;
 		}
-		if (magnitude2 < huldra.tooClose || playDuration > huldra.maxPlayTime)
+		if (distToPlayer < huldra.tooClose || playDuration > huldra.maxPlayTime)
 		{
 			notFunAnymore = true;
 		}
@@ -84,8 +84,8 @@ public class HuldraPlay : FSMState
 			{
 				// Casts from 30 units above down 60 units, so ground up to 30 below or above the
 				// player's height is found.
-				Vector3 vector = preyPosition + playDirection * huldra.playDistance * ((float)i * 0.2f) + Vector3.up * 30f;
-				if (Physics.Raycast(vector, Vector3.down, out rayHit, 60f, (int)LayersAndTags.AllWalkableLayers_Mask))
+				Vector3 rayOrigin = preyPosition + playDirection * huldra.playDistance * (i * 0.2f) + Vector3.up * 30f;
+				if (Physics.Raycast(rayOrigin, Vector3.down, out rayHit, 60f, LayersAndTags.AllWalkableLayers_Mask))
 				{
 					playPosition = rayHit.point;
 					if (huldra.IsPointAccessible(playPosition))
@@ -99,15 +99,15 @@ public class HuldraPlay : FSMState
 					playPosition = preyPosition;
 				}
 			}
-			Vector3 vector2 = playPosition - huldra.transform.position;
-			float sprint = ((!(vector2.magnitude > 10f)) ? 0f : 1f);
+			Vector3 toPlayPosition = playPosition - huldra.transform.position;
+			float sprint = (toPlayPosition.magnitude > 10f) ? 1f : 0f;
 			huldra.MoveTo(playPosition, 1f, sprint);
-			float num = (preyPosition - huldra.transform.position).magnitude;
-			if (num < huldra.playDistance * 1.5f)
+			float distToPrey = (preyPosition - huldra.transform.position).magnitude;
+			if (distToPrey < huldra.playDistance * 1.5f)
 			{
 				// Each update rotates the circling direction 30 degrees, or 60 when bothered, but
 				// only once within 1.5 times the play distance.
-				playDirection = Quaternion.AngleAxis(30f * rotDir * ((!huldra.beingBothered.IsTrue) ? 1f : 2f), Vector3.up) * playDirection;
+				playDirection = Quaternion.AngleAxis(30f * rotDir * (huldra.beingBothered.IsTrue ? 2f : 1f), Vector3.up) * playDirection;
 			}
 			yield return new WaitForSeconds(delay);
 		}
