@@ -44,9 +44,9 @@ public class Fairy : MonoBehaviour
                 else
                 {
                     // Mirrors the player's position through the wisp, giving a point directly away
-                    // from the player (the name says otherwise).
-                    Vector3 towardsPlayer = transform.position + (transform.position - player.transform.position);
-                    FlyTowards(towardsPlayer);
+                    // from the player.
+                    Vector3 awayFromPlayer = transform.position + (transform.position - player.transform.position);
+                    FlyTowards(awayFromPlayer);
                 }
             }
         }
