@@ -10,12 +10,12 @@ public class StateIdle : CharacterBaseState
 
     protected override IEnumerator EnterStateCoroutine()
     {
-        var color = character.GetComponent<Light>();
+        var light = character.GetComponent<Light>();
 
         // Characters with no Light on the same GameObject are left unchanged.
-        if (color != null)
+        if (light != null)
         {
-            color.color = Color.magenta;
+            light.color = Color.magenta;
         }
 
         // Entry finishes at once.
