@@ -43,7 +43,7 @@ public class DraugAttack : FSMState
 		GameObject enemy  = (GameObject)Object.Instantiate(Resources.Load("Objects/DraugClean"), playerTransform.position, playerTransform.rotation); 
 		Animator playerAnim = player.GetComponent<Animator>();
 		Animator enemyAnim = enemy.GetComponent<Animator>();
-		int randomAnimation;
+		int animationIndex;
 		
 		// Standing picks indices 0/1, otherwise 3/4; the same index drives both animators so their
 		// clips pair up.
@@ -51,28 +51,28 @@ public class DraugAttack : FSMState
 		{
 			if (isFront)
 			{
-				randomAnimation = 0;
+				animationIndex = 0;
 			}
 			else
 			{
-				randomAnimation = 1;
+				animationIndex = 1;
 			}
 		}
 		else
 		{
 			if (isFront)
 			{
-				randomAnimation = 3;
+				animationIndex = 3;
 			}
 			else
 			{
-				randomAnimation = 4;
+				animationIndex = 4;
 			}
 		}
 
 		
-		playerAnim.SetInteger("index", randomAnimation);
-		enemyAnim.SetInteger("index", randomAnimation);
+		playerAnim.SetInteger("index", animationIndex);
+		enemyAnim.SetInteger("index", animationIndex);
 		draug.PlayerCharacter.SendMessage("Die", 5f);
 		playerTransform.gameObject.SetActive(false);
 		npcTransform.gameObject.SetActive(false);
