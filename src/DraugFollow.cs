@@ -24,7 +24,7 @@ public class DraugFollow : FSMState
 	{
 		Vector3 playerPos = draug.PlayerCharacter.transform.position;
 		Vector3 npcPos = draug.transform.position;
-		float dif = Vector3.Distance(playerPos, npcPos);
+		float distToPlayer = Vector3.Distance(playerPos, npcPos);
 
 		// While watched, re-paths straight to the player at most once a second.
 		if (draug.BeingWatched)
@@ -35,17 +35,17 @@ public class DraugFollow : FSMState
 				moveupdate = 0;
 			}
 		}
-		else if (dif < draug.ObserveRange) 
+		else if (distToPlayer < draug.ObserveRange) 
 		{
 			if (moving)
 			{
 				StopMove();
 			}
 
-		} else if (dif > draug.ObserveRange * 1.1f && !moving) 
+		} else if (distToPlayer > draug.ObserveRange * 1.1f && !moving) 
 		{
-			Vector3 dv = (npcPos - playerPos).normalized;
-			Vector3 point = playerPos + dv * (draug.ObserveRange);
+			Vector3 awayFromPlayer = (npcPos - playerPos).normalized;
+			Vector3 point = playerPos + awayFromPlayer * (draug.ObserveRange);
 			if (moveupdate > 1 )
 			{
 				MoveTo(point, 1, 0, OnEndMove);

@@ -28,11 +28,11 @@ public class DraugIdle : FSMState
 	{
 		Vector3 restPos = draug.SpawnLocation;
 		Vector3 npcPos = draug.transform.position;
-		float dif = Vector3.Distance(restPos, npcPos);
+		float distToRest = Vector3.Distance(restPos, npcPos);
 		
 		// Within 1 unit of spawn counts as home; a new move starts only after the previous
 		// callback clears moving.
-		if (!moving && dif > 1f)
+		if (!moving && distToRest > 1f)
 		{
 			MoveTo(draug.SpawnLocation, 1, 0, OnEndMove);
 		}
