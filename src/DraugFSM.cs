@@ -21,14 +21,14 @@ public class DraugFSM
 						() => Vector3.Distance(draug.PlayerCharacter.transform.position, draug.transform.position) < draug.AttackRange);
 				
 				// Follow state to Idle state.
-				CharacterTransition t1 = new CharacterTransition ( machine , followState , idleState , false, draug );
+				CharacterTransition followToIdle = new CharacterTransition ( machine , followState , idleState , false, draug );
 				// Gives up beyond 30 units, or beyond FollowRange when that is longer, so it never gives up
 				// where Idle would follow again; with the default FollowRange of 30 the two thresholds meet.
-				t1.SetDelegates ( null , () => Vector3.Distance( draug.transform.position, draug.PlayerCharacter.transform.position ) > Mathf.Max(30f, draug.FollowRange) );
+				followToIdle.SetDelegates ( null , () => Vector3.Distance( draug.transform.position, draug.PlayerCharacter.transform.position ) > Mathf.Max(30f, draug.FollowRange) );
 				
 				// Idle state to Follow state.
-				CharacterTransition t2 = new CharacterTransition ( machine , idleState , followState , false, draug);
-				t2.SetDelegates ( null , () => Vector3.Distance ( draug.transform.position, draug.PlayerCharacter.transform.position ) < draug.FollowRange );
+				CharacterTransition idleToFollow = new CharacterTransition ( machine , idleState , followState , false, draug);
+				idleToFollow.SetDelegates ( null , () => Vector3.Distance ( draug.transform.position, draug.PlayerCharacter.transform.position ) < draug.FollowRange );
 
 				return machine;
 		}
