@@ -54,17 +54,17 @@ public class Huldra : Character
         beingBothered.IsTrue = beingShoneOn.TimeSinceTrue < 0.2f && distance < 40;
         beingHurt.IsTrue = beingShoneOn.TimeSinceTrue < 0.2f && distance < 15;
 
-        var shouldBeImmune = false;
+        var playerNearLight = false;
         for (var i = 0; i < pointLights.Length; i++)
         {
             // 49 is 7 squared, so the player counts as in light within 7 units of a point light.
             if ((pointLights[i].transform.position - PlayerCharacter.transform.position).sqrMagnitude < 49)
             {
-                shouldBeImmune = true;
+                playerNearLight = true;
                 break;
             }
         }
         // Once the Huldra is immune to light, safe zones no longer protect the player.
-        playerInLight.IsTrue = shouldBeImmune && !immuneToLight;
+        playerInLight.IsTrue = playerNearLight && !immuneToLight;
     }
 }	
