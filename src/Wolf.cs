@@ -86,8 +86,8 @@ public class Wolf : Character {
                 Vector3 lookDirCopy = PlayerCharacter.transform.position - transform.position;
                 
                 //Proximity
-                float distance = (moonRange - lookDirCopy.magnitude) / moonRange;
-                moonTarget = distance;
+                float proximity = (moonRange - lookDirCopy.magnitude) / moonRange;
+                moonTarget = proximity;
             }
 
             onFireMeterTarget += Mathf.Clamp01(moonTarget);
