@@ -17,16 +17,16 @@ public class BoarFSM
         BoarAttack attack = new BoarAttack(fsm, boar);
 
         // sleep -> defend
-        CharacterTransition trans0 = new CharacterTransition(fsm, sleep, defend, false, boar);
-        trans0.SetDelegates
+        CharacterTransition sleepToDefend = new CharacterTransition(fsm, sleep, defend, false, boar);
+        sleepToDefend.SetDelegates
         (
             null,
             delegate { return sleep.hasBeenWoken; }
         );
 
         // defend -> attack
-        CharacterTransition trans1 = new CharacterTransition(fsm, defend, attack, false, boar);
-        trans1.SetDelegates
+        CharacterTransition defendToAttack = new CharacterTransition(fsm, defend, attack, false, boar);
+        defendToAttack.SetDelegates
         (
             null,
             delegate
@@ -38,8 +38,8 @@ public class BoarFSM
         );
 
         // attack -> defend
-        CharacterTransition trans2 = new CharacterTransition(fsm, attack, defend, false, boar);
-        trans2.SetDelegates
+        CharacterTransition attackToDefend = new CharacterTransition(fsm, attack, defend, false, boar);
+        attackToDefend.SetDelegates
         (
             null,
             delegate
