@@ -62,7 +62,7 @@ public class TrollState_LoiterWander : FSMState {
         RaycastHit hit;
         // Casts from 5 above the point down 10 units, which covers ground within 5 units up or
         // down. If nothing walkable is hit, the unsnapped point is used as is.
-        if (Physics.Raycast(randPos + Vector3.up * 5, Vector3.down, out hit, 10, (int)LayersAndTags.AllWalkableLayers_Mask)) {
+        if (Physics.Raycast(randPos + Vector3.up * 5, Vector3.down, out hit, 10, LayersAndTags.AllWalkableLayers_Mask)) {
             randPos = hit.point;
         }
 
