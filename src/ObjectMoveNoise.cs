@@ -95,24 +95,24 @@ public class MoveNoise {
 
 	}
 
-	public void Update(float velocity, float lastVelocity, bool lastRange) {
+	public void Update(float velocity, float lastVelocity, bool isLastBand) {
 		// Moves 60% toward the new speed to soften spikes. Example: last 2, now 1 gives 1.4.
 		float transformedVelocity = Mathf.Lerp(lastVelocity, velocity, 0.6f);
-		float fVal = TUtilities.ValueInRangeTo01Clamped(velocityRange.x, velocityRange.y, transformedVelocity);
+		float bandValue = TUtilities.ValueInRangeTo01Clamped(velocityRange.x, velocityRange.y, transformedVelocity);
 		if (moveAudioSource.enabled) {
-			moveAudioSource.pitch = TUtilities.MapValue(fVal, 0, 1,
+			moveAudioSource.pitch = TUtilities.MapValue(bandValue, 0, 1,
 			                                            pitchRange.x, pitchRange.y );
-			if (fVal >= 0.9f && !lastRange) {
+			if (bandValue >= 0.9f && !isLastBand) {
 				// Above 0.9, bands other than the last fall steeply so the next band takes over:
-				// fVal 0.95 becomes 0.45, 1 becomes 0.
-				fVal -= (fVal-0.9f) * 10;
+				// bandValue 0.95 becomes 0.45, 1 becomes 0.
+				bandValue -= (bandValue-0.9f) * 10;
 			}
-			// The volume mapping spans fVal 0 to 0.2, so the sound ramps in over the first fifth
+			// The volume mapping spans bandValue 0 to 0.2, so the sound ramps in over the first fifth
 			// of the band.
-			moveAudioSource.volume = TUtilities.MapValue(fVal, 0, .2f, volumeRange.x, volumeRange.y );
+			moveAudioSource.volume = TUtilities.MapValue(bandValue, 0, .2f, volumeRange.x, volumeRange.y );
 		}
 		// At most once a second, and only when speed falls below a tenth of the previous frame's.
-		if (Time.time > lastStopSound + 1f && velocity < lastVelocity * 0.1f && (lastVelocity >= velocityRange.x) && fVal >= 0.1f)
+		if (Time.time > lastStopSound + 1f && velocity < lastVelocity * 0.1f && (lastVelocity >= velocityRange.x) && bandValue >= 0.1f)
 		{
 			UnfabricManager.PlayEvent(stopSoundEvent, gameObject);
 			lastStopSound = Time.time;
