@@ -138,7 +138,7 @@ public class OnRails : MonoBehaviour
     /// </summary>
     void TraversePathReverse(List<RailPointInfo> points, float walkInput, float sprintInput, Character.TraversePathEndDelegate callback = null)
     {
-        int walkCount = 0;
+        int closestIndex = 0;
         float distance = float.MaxValue;
 
         //Gets closest point
@@ -152,19 +152,19 @@ public class OnRails : MonoBehaviour
             else
             {
                 distance = curr;
-                walkCount = i;
+                closestIndex = i;
             }
         }
 
         // Standing nearest the first point means the reverse path has ended.
-        if (walkCount == 0)
+        if (closestIndex == 0)
         {
             Stop();
             return;
         }
 
         // Always heads for the point before the nearest one.
-        int index = walkCount > 0 ? walkCount - 1 : walkCount;
+        int index = closestIndex > 0 ? closestIndex - 1 : closestIndex;
         RailPointInfo point = points[index];
 
         // Passing changer points rewrites this component's speeds, which later points then keep,
@@ -194,7 +194,7 @@ public class OnRails : MonoBehaviour
 
     void TraversePath(List<RailPointInfo> points, float walkInput, float sprintInput, Character.TraversePathEndDelegate callback = null)
     {
-        int walkCount = 0;
+        int closestIndex = 0;
         float distance = float.MaxValue;
 
         //Gets closest point
@@ -207,20 +207,20 @@ public class OnRails : MonoBehaviour
             else
             {
                 distance = curr;
-                walkCount = i;
+                closestIndex = i;
             }
         }
 
         // Being nearest the last point ends the path. The character therefore steers toward the
         // next point index until the last point is its nearest point.
-        if (walkCount == points.Count - 1)
+        if (closestIndex == points.Count - 1)
         {
             Stop();
             return;
         }
 
         // Always aims at the point after the nearest one, so movement never goes backward.
-        int index = walkCount < points.Count - 1 ? walkCount + 1 : walkCount;
+        int index = closestIndex < points.Count - 1 ? closestIndex + 1 : closestIndex;
         RailPointInfo point = points[index];
 
         if (point.changer)
