@@ -69,11 +69,11 @@ public class OnRailsProximityChanger : MonoBehaviour
                 continue;
             }
 
-            EventPlay number = item.Object as EventPlay;
-            if(number != null)
+            EventPlay eventPlay = item.Object as EventPlay;
+            if(eventPlay != null)
             {
                 if(item.enable)
-                number.TriggerEvent();
+                eventPlay.TriggerEvent();
                 continue;
             }
 
