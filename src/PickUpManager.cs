@@ -71,9 +71,9 @@ public class PickUpManager : MonoBehaviour
 
     void OnPickup(PickUp pickup)
     {
-        // Throws further down if no collectible or story matches, since col and c are used without
-        // null checks.
-        var col = PickUp.Collectibles.Collectibles.FirstOrDefault(p => p.id == pickup.ID);
+        // Throws further down if no collectible or story matches, since collectible and story are
+        // used without null checks.
+        var collectible = PickUp.Collectibles.Collectibles.FirstOrDefault(p => p.id == pickup.ID);
 
         // The coroutine runs only up to its first yield here. The overlay text below is set before
         // it is shown.
@@ -81,11 +81,11 @@ public class PickUpManager : MonoBehaviour
 
         ActivateClearText(false);
 
-        StoryID c = PickUp.StoryIDfromSID(col.sid);
-        OverlayText.text = c.type == StoryID.StoryType.Journal ? col.description : col.itemdescription;
+        StoryID story = PickUp.StoryIDfromSID(collectible.sid);
+        OverlayText.text = story.type == StoryID.StoryType.Journal ? collectible.description : collectible.itemdescription;
 
-        Title.text = col.name;
-        Subtitle.text = c.title;
+        Title.text = collectible.name;
+        Subtitle.text = story.title;
     }
 
     #endregion
