@@ -166,24 +166,24 @@ public class PickUpManager : MonoBehaviour
         actor.gamepad.enabled = enable;
     }
 
-    IEnumerator MoveTransformTo(Transform ob, PositionInfo start, PositionInfo target, float delay)
+    IEnumerator MoveTransformTo(Transform ob, PositionInfo start, PositionInfo target, float moveDuration)
     {
-        float duration = 0;
+        float elapsed = 0;
         float t = 0;
         bool flashLightHalfPointHandled = false;
 
         while (t < 1)
         {
             // t is computed before it is applied, so the final loop step can overshoot 1. The
-            // exact assignment after the loop corrects this. A delay of zero gives NaN.
-            t = duration / delay;
+            // exact assignment after the loop corrects this. A moveDuration of zero gives NaN.
+            t = elapsed / moveDuration;
 
             // Slerp on positions moves along an arc, not a straight line.
             ob.position = Vector3.Slerp(start.position, target.position, t);
             ob.rotation = Quaternion.Slerp(start.rotation, target.rotation, t);
 
             yield return new WaitForEndOfFrame();
-            duration += Time.deltaTime;
+            elapsed += Time.deltaTime;
 
             if (t > 0.5f && !flashLightHalfPointHandled)
             {
