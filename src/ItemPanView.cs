@@ -91,11 +91,11 @@ public class ItemPanView : MonoBehaviour
         Transform camera = cam.transform;
         Vector3 originPos = camera.position;
         Quaternion originRot = camera.rotation;
-        for (float duration = 0; duration < 1; duration += Time.deltaTime)
+        for (float elapsed = 0; elapsed < 1; elapsed += Time.deltaTime)
         {
-            camera.position = Vector3.Lerp(originPos, Overview.position, duration);
-            camera.rotation = Quaternion.Lerp(originRot, Overview.rotation, duration);
-            // Duration advances by frame time, so the fly-in takes about 1 s; the snap afterwards
+            camera.position = Vector3.Lerp(originPos, Overview.position, elapsed);
+            camera.rotation = Quaternion.Lerp(originRot, Overview.rotation, elapsed);
+            // Elapsed advances by frame time, so the fly-in takes about 1 s; the snap afterwards
             // covers the final step.
             yield return new WaitForEndOfFrame();
         }
