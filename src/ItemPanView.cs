@@ -51,9 +51,9 @@ public class ItemPanView : MonoBehaviour
         localY = Mathf.Clamp01(localY + y * panSpeed * Time.deltaTime);
         localZoom = Mathf.Clamp01(localZoom + zoom * zoomSpeed * Time.deltaTime);
 
-        cam.transform.position = ProcessInput(localX, localY, localZoom);
+        cam.transform.position = PanViewPosition(localX, localY, localZoom);
     }
-    Vector3 ProcessInput(float x, float y, float zoom)
+    Vector3 PanViewPosition(float x, float y, float zoom)
     {
         Vector3 westEast = Vector3.Lerp(W.position, E.position, x);
         Vector3 southNorth = Vector3.Lerp(S.position, N.position, y);
