@@ -63,21 +63,21 @@ public class FN_DeathFlashlightControl : MonoBehaviour {
 		float timeNow = Time.timeSinceLevelLoad - timeStart;
 
 		//offset the camera's position based on the flashlight's position
-		Vector3 deathToEnemy = deathPosition - this.transform.position;
-		deathToEnemy = Vector3.ProjectOnPlane(deathToEnemy, Vector3.up);
-		Vector3 camToEnemyDir = deathToEnemy.normalized;
+		Vector3 bodyToDeath = deathPosition - this.transform.position;
+		bodyToDeath = Vector3.ProjectOnPlane(bodyToDeath, Vector3.up);
+		Vector3 bodyToDeathDir = bodyToDeath.normalized;
 		// About one unit toward the death position, one up and half to the side; straight above
 		// the death position only the upward unit remains.
-		Vector3 camDiff = camToEnemyDir + Vector3.up;
-		camDiff += Vector3.Cross(Vector3.up, camToEnemyDir).normalized*.5f;//from side camera
+		Vector3 camDiff = bodyToDeathDir + Vector3.up;
+		camDiff += Vector3.Cross(Vector3.up, bodyToDeathDir).normalized*.5f;//from side camera
 		// Smoothing time falls from 1 s to 0.2 s by 0.4 s in, so the camera drifts first and then
 		// follows tightly. Example: 0.1 s gives 0.8.
 		var camMoveTime = Mathf.Clamp(1-timeNow*2, 0.2f, 1);
 		camPos = Vector3.SmoothDamp(camPos, this.transform.position + camDiff, ref camPosVelocity, camMoveTime);
 		camScript.transform.position = camPos;
 
-		Vector3 camToEnemy = this.transform.position-camPos;
-		camForward = Vector3.SmoothDamp(camForward, camToEnemy, ref camForwardVelocity, 0.2f);
+		Vector3 camToBody = this.transform.position-camPos;
+		camForward = Vector3.SmoothDamp(camForward, camToBody, ref camForwardVelocity, 0.2f);
 		camScript.transform.forward = camForward;
 	}
 }
