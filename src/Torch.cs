@@ -97,9 +97,9 @@ public class Torch : MonoBehaviour
     /// </summary>
     public float BurnAmount(GameObject burnedCharacter)
     {
-        Vector3 dirToPlayer = Vector3.ProjectOnPlane(burnedCharacter.transform.position - transform.position, Vector3.up);
-        float adjacency = (Vector3.Dot(dirToPlayer.normalized, transform.forward) + 1f) * 0.5f;
-        float magnitudeBurn = Mathf.Clamp01(1f - (dirToPlayer.magnitude / (burnRange * FireStrength)));
+        Vector3 dirToCharacter = Vector3.ProjectOnPlane(burnedCharacter.transform.position - transform.position, Vector3.up);
+        float adjacency = (Vector3.Dot(dirToCharacter.normalized, transform.forward) + 1f) * 0.5f;
+        float magnitudeBurn = Mathf.Clamp01(1f - (dirToCharacter.magnitude / (burnRange * FireStrength)));
         return adjacency * magnitudeBurn;
     }
 }
