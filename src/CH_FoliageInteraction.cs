@@ -62,9 +62,9 @@ public class CH_FoliageInteraction : MonoBehaviour
 		float grassChange = Time.deltaTime * 1f;
 
 		// Speed 5 or more counts as full walking.
-		float walkingNess = Mathf.Clamp01(body.velocity.magnitude * 0.2f);
+		float goalWalkingness = Mathf.Clamp01(body.velocity.magnitude * 0.2f);
 		// Each level moves at most 1 per second toward its goal, so sounds fade rather than snap.
-		walkingness += Mathf.Clamp(walkingNess - walkingness, -grassChange, grassChange);
+		walkingness += Mathf.Clamp(goalWalkingness - walkingness, -grassChange, grassChange);
 
 		float goalBushVolume = (IsInBush ? 1 : 0) * walkingness * maxSoundVolume;
 		bushVolume += Mathf.Clamp(goalBushVolume - bushVolume, -bushChange, bushChange);
