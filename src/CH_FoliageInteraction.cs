@@ -35,10 +35,10 @@ public class CH_FoliageInteraction : MonoBehaviour
 	/// <summary>
 	/// A counter, not a flag, so overlapping bushes stay counted until the last one is left.
 	/// </summary>
-	int isInBush;
-	float isInGrass;
+	int bushCount;
+	float grassAmount;
 
-	public bool IsInBush { get { return isInBush > 0; } }
+	public bool IsInBush { get { return bushCount > 0; } }
 
 	// Use this for initialization
 	void Start ()
@@ -70,7 +70,7 @@ public class CH_FoliageInteraction : MonoBehaviour
 		bushVolume += Mathf.Clamp(goalBushVolume - bushVolume, -bushChange, bushChange);
 
 		// Grass plays at a quarter of bush loudness, scaled by how much grass is under the player.
-		float goalGrassVolume = isInGrass * walkingness * maxSoundVolume * 0.25f;
+		float goalGrassVolume = grassAmount * walkingness * maxSoundVolume * 0.25f;
 		grassVolume += Mathf.Clamp(goalGrassVolume - grassVolume, -bushChange, bushChange);
 
 		BushAudioSource.volume = bushVolume;
@@ -119,7 +119,7 @@ public class CH_FoliageInteraction : MonoBehaviour
 	{
 		if (col.gameObject.layer == LayersAndTags.DenseFoliage_Layer)
 		{
-			isInBush++;
+			bushCount++;
 		}
 	}
 
@@ -127,21 +127,21 @@ public class CH_FoliageInteraction : MonoBehaviour
 	{
 		if (col.gameObject.layer == LayersAndTags.DenseFoliage_Layer)
 		{
-			isInBush--;
+			bushCount--;
 		}
 	}
 
 	void UpdateGrassiness()
 	{
 		// Stays 0 unless a terrain surface lies within 1 unit below the position.
-		isInGrass = 0;
+		grassAmount = 0;
 
 		RaycastHit info = new RaycastHit();
 		if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out info, 2f, LayersAndTags.Terrain_Mask))
 		{
 			if (info.collider.tag == LayersAndTags.Terrain_Tag)
 			{
-				isInGrass = TerrainDetailMap.Instance.GetDetailAmount(transform.position.x, transform.position.z);
+				grassAmount = TerrainDetailMap.Instance.GetDetailAmount(transform.position.x, transform.position.z);
 			}
 		}
 	}
