@@ -36,7 +36,7 @@ public class DarkenScreenByProximity : MonoBehaviour
 		{
 			Vector3 closest = transform.position;
 			if (box != null)
-				closest = ((Collider)box).ClosestPointOnBounds(player.transform.position);
+				closest = box.ClosestPointOnBounds(player.transform.position);
 			var dist = (closest - player.transform.position).magnitude;
 
 			if (dist <= fadingStartDist)
