@@ -38,8 +38,7 @@ public class PickUp : MonoBehaviour
 
         // Throws if the resource is missing, because .text is read without a null check.
         TextAsset dataContents = Resources.Load(datapath) as TextAsset;
-        CollectibleInfo results = JsonUtility.FromJson<CollectibleInfo>(dataContents.text);
-        return results;
+        return JsonUtility.FromJson<CollectibleInfo>(dataContents.text);
     }
 
     #endregion
