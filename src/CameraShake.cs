@@ -77,11 +77,11 @@ public class CameraShake : MonoBehaviour
         for(int i = 0; i < toRemove.Count; i++) {
             shakes.Remove(toRemove[i]);
         }
-        float sinshake = Mathf.Sin(Time.time * 35f) * 0.3f * totalNow;
-        float sinshake3 = Mathf.Sin(Time.time * 45f + 0.33f) * 0.75f * totalNow;
+        float pitchShake = Mathf.Sin(Time.time * 35f) * 0.3f * totalNow;
+        float yawShake = Mathf.Sin(Time.time * 45f + 0.33f) * 0.75f * totalNow;
         // The sine frequencies differ, so the motion does not repeat in a simple loop. SmoothDamp
         // softens the start and the end.
-        smoothShake = Vector2.SmoothDamp(smoothShake, new Vector2(sinshake, sinshake3), ref smoothShakeVelocity, 0.05f, 10000f, Time.deltaTime);
+        smoothShake = Vector2.SmoothDamp(smoothShake, new Vector2(pitchShake, yawShake), ref smoothShakeVelocity, 0.05f, 10000f, Time.deltaTime);
         Quaternion rot = Quaternion.Euler(smoothShake.x, smoothShake.y, 0);
         nestedMainCamera.localRotation = rot;
         nestedMainCamera.localPosition = new Vector3(smoothShake.y * 0.05f, -smoothShake.x * 0.05f, 0);
