@@ -488,10 +488,10 @@ public class CameraControl : MonoBehaviour {
                 forwardDir = targetRelativeDirNormalized;
                 // If first iteration, do nothing but check raycast directly
                 if(i != 0) {
-                    float fraction = (float)(i + 1) / (float)obstacleDetectionOptions.spreadIterations;
+                    float fraction = (float)(i + 1) / obstacleDetectionOptions.spreadIterations;
                     // Worked example with 4 spreads: i = 1 gives (1 + 0.5) / 4 = 0.375, squared to
                     // about 0.14. Rings cluster near the centre ray.
-                    lerpFraction = ((float)i + fraction)/(float)obstacleDetectionOptions.spreadIterations;
+                    lerpFraction = (i + fraction)/obstacleDetectionOptions.spreadIterations;
                     lerpFraction *= lerpFraction;
                     // Rotate up and out sideways
                     forwardDir = Quaternion.AngleAxis(areaMaxAngle * lerpFraction, areaAngleVector) * forwardDir;
