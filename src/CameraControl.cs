@@ -214,8 +214,8 @@ public class CameraControl : MonoBehaviour {
         float deltaTime = Time.deltaTime; 
         float x = 0f;
         float y = 0f;
-        Vector2 handling = PlayerInput.ProcessCameraInput();
-        x = handling.x * (IgnoreInput ? 0 : inputSensitivity);
+        Vector2 cameraInput = PlayerInput.ProcessCameraInput();
+        x = cameraInput.x * (IgnoreInput ? 0 : inputSensitivity);
         // Calls ProcessCameraInput a second time for y. If that call consumes input, x and y come
         // from different reads.
         y = PlayerInput.ProcessCameraInput().y * (IgnoreInput ? 0 : inputSensitivity);
