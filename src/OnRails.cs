@@ -123,8 +123,8 @@ public class OnRails : MonoBehaviour
         float walkinput;
         // Only forward/back input (y) drives movement along the rail. The rail itself sets the
         // direction.
-        Vector2 v2 = PlayerInput.ProcessMovementInput();
-        walkinput = v2.y;
+        Vector2 movementInput = PlayerInput.ProcessMovementInput();
+        walkinput = movementInput.y;
 
         float sprintinput = PlayerInput.GetValue(PlayerInput.Buttons.GAME_SPRINT);
 
