@@ -214,8 +214,8 @@ public class CameraControl : MonoBehaviour {
         float deltaTime = Time.deltaTime; 
         float x = 0f;
         float y = 0f;
-        Vector2 handling = PlayerInput.ProcessCameraInput();
-        x = handling.x * (IgnoreInput ? 0 : inputSensitivity);
+        Vector2 cameraInput = PlayerInput.ProcessCameraInput();
+        x = cameraInput.x * (IgnoreInput ? 0 : inputSensitivity);
         // Calls ProcessCameraInput a second time for y. If that call consumes input, x and y come
         // from different reads.
         y = PlayerInput.ProcessCameraInput().y * (IgnoreInput ? 0 : inputSensitivity);
@@ -488,10 +488,10 @@ public class CameraControl : MonoBehaviour {
                 forwardDir = targetRelativeDirNormalized;
                 // If first iteration, do nothing but check raycast directly
                 if(i != 0) {
-                    float fraction = (float)(i + 1) / (float)obstacleDetectionOptions.spreadIterations;
+                    float fraction = (float)(i + 1) / obstacleDetectionOptions.spreadIterations;
                     // Worked example with 4 spreads: i = 1 gives (1 + 0.5) / 4 = 0.375, squared to
                     // about 0.14. Rings cluster near the centre ray.
-                    lerpFraction = ((float)i + fraction)/(float)obstacleDetectionOptions.spreadIterations;
+                    lerpFraction = (i + fraction)/obstacleDetectionOptions.spreadIterations;
                     lerpFraction *= lerpFraction;
                     // Rotate up and out sideways
                     forwardDir = Quaternion.AngleAxis(areaMaxAngle * lerpFraction, areaAngleVector) * forwardDir;

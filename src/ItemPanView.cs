@@ -51,9 +51,9 @@ public class ItemPanView : MonoBehaviour
         localY = Mathf.Clamp01(localY + y * panSpeed * Time.deltaTime);
         localZoom = Mathf.Clamp01(localZoom + zoom * zoomSpeed * Time.deltaTime);
 
-        cam.transform.position = ProcessInput(localX, localY, localZoom);
+        cam.transform.position = PanViewPosition(localX, localY, localZoom);
     }
-    Vector3 ProcessInput(float x, float y, float zoom)
+    Vector3 PanViewPosition(float x, float y, float zoom)
     {
         Vector3 westEast = Vector3.Lerp(W.position, E.position, x);
         Vector3 southNorth = Vector3.Lerp(S.position, N.position, y);
@@ -91,11 +91,11 @@ public class ItemPanView : MonoBehaviour
         Transform camera = cam.transform;
         Vector3 originPos = camera.position;
         Quaternion originRot = camera.rotation;
-        for (float duration = 0; duration < 1; duration += Time.deltaTime)
+        for (float elapsed = 0; elapsed < 1; elapsed += Time.deltaTime)
         {
-            camera.position = Vector3.Lerp(originPos, Overview.position, duration);
-            camera.rotation = Quaternion.Lerp(originRot, Overview.rotation, duration);
-            // Duration advances by frame time, so the fly-in takes about 1 s; the snap afterwards
+            camera.position = Vector3.Lerp(originPos, Overview.position, elapsed);
+            camera.rotation = Quaternion.Lerp(originRot, Overview.rotation, elapsed);
+            // Elapsed advances by frame time, so the fly-in takes about 1 s; the snap afterwards
             // covers the final step.
             yield return new WaitForEndOfFrame();
         }

@@ -71,9 +71,9 @@ public class PickUpManager : MonoBehaviour
 
     void OnPickup(PickUp pickup)
     {
-        // Throws further down if no collectible or story matches, since col and c are used without
-        // null checks.
-        var col = PickUp.Collectibles.Collectibles.FirstOrDefault(p => p.id == pickup.ID);
+        // Throws further down if no collectible or story matches, since collectible and story are
+        // used without null checks.
+        var collectible = PickUp.Collectibles.Collectibles.FirstOrDefault(p => p.id == pickup.ID);
 
         // The coroutine runs only up to its first yield here. The overlay text below is set before
         // it is shown.
@@ -81,11 +81,11 @@ public class PickUpManager : MonoBehaviour
 
         ActivateClearText(false);
 
-        StoryID c = PickUp.StoryIDfromSID(col.sid);
-        OverlayText.text = c.type == StoryID.StoryType.Journal ? col.description : col.itemdescription;
+        StoryID story = PickUp.StoryIDfromSID(collectible.sid);
+        OverlayText.text = story.type == StoryID.StoryType.Journal ? collectible.description : collectible.itemdescription;
 
-        Title.text = col.name;
-        Subtitle.text = c.title;
+        Title.text = collectible.name;
+        Subtitle.text = story.title;
     }
 
     #endregion
@@ -166,24 +166,24 @@ public class PickUpManager : MonoBehaviour
         actor.gamepad.enabled = enable;
     }
 
-    IEnumerator MoveTransformTo(Transform ob, PositionInfo start, PositionInfo target, float delay)
+    IEnumerator MoveTransformTo(Transform ob, PositionInfo start, PositionInfo target, float moveDuration)
     {
-        float duration = 0;
+        float elapsed = 0;
         float t = 0;
         bool flashLightHalfPointHandled = false;
 
         while (t < 1)
         {
             // t is computed before it is applied, so the final loop step can overshoot 1. The
-            // exact assignment after the loop corrects this. A delay of zero gives NaN.
-            t = duration / delay;
+            // exact assignment after the loop corrects this. A moveDuration of zero gives NaN.
+            t = elapsed / moveDuration;
 
             // Slerp on positions moves along an arc, not a straight line.
             ob.position = Vector3.Slerp(start.position, target.position, t);
             ob.rotation = Quaternion.Slerp(start.rotation, target.rotation, t);
 
             yield return new WaitForEndOfFrame();
-            duration += Time.deltaTime;
+            elapsed += Time.deltaTime;
 
             if (t > 0.5f && !flashLightHalfPointHandled)
             {
